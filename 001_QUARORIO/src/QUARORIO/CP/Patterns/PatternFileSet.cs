@@ -1,0 +1,333 @@
+namespace QUARORIO.CP.Patterns
+{
+    /// <summary>
+    /// One group of files that share a pattern. Groups form a singly linked list through m_next.
+    /// m_pattern holds one slot per pattern position, and the same slot in m_patternIndex is true
+    /// when that slot is a fixed common part.
+    /// </summary>
+    public class PatternFileSet
+    {
+        private PatternFile m_files;
+        private System.Collections.Generic.List<string> m_pattern = new System.Collections.Generic.List<string>();
+        private System.Collections.Generic.List<bool> m_patternIndex = new System.Collections.Generic.List<bool>();
+        private PatternFileSet m_next;
+
+        public PatternFileSet()
+        {
+        }
+
+        /// <summary>
+        /// Clear only drops references here, so this finalizer frees nothing beyond what the
+        /// garbage collector already does.
+        /// </summary>
+        ~PatternFileSet()
+        {
+            Clear();
+        }
+
+        public PatternFileSet GetNext()
+        {
+            return m_next;
+        }
+
+        /// <summary>
+        /// Hands out copies, so callers can change the returned lists without touching this set.
+        /// </summary>
+        public void GetPattern(out System.Collections.Generic.List<string> pat, out System.Collections.Generic.List<bool> patIndex, out System.Collections.Generic.List<string> desc)
+        {
+            pat = new System.Collections.Generic.List<string>(m_pattern);
+            patIndex = new System.Collections.Generic.List<bool>(m_patternIndex);
+            desc = new System.Collections.Generic.List<string>();
+            m_files?.GetPart(0, ref desc);
+        }
+
+        /// <summary>
+        /// Replaces the contents with one PatternFile per name, each carrying its "|"-joined
+        /// pattern. Returns false on an empty list, when no common substring is found, or when any
+        /// file fails to be added.
+        /// </summary>
+        public bool SetFiles(System.Collections.Generic.List<string> files, bool fixe)
+        {
+            Clear();
+            int count = files.Count;
+            if (count <= 0)
+            {
+                return false;
+            }
+
+            System.Collections.Generic.List<string> pats;
+            System.Collections.Generic.List<string> parts = new System.Collections.Generic.List<string>();
+            if (!PatternUtils.GetStringIntersec(files, out pats, true, fixe))
+            {
+                return false;
+            }
+
+            // Each file must get exactly one pattern string in the same order, because pats[index]
+            // is paired with files[index].
+            if (pats.Count != count)
+            {
+                return false;
+            }
+
+            PatternFile patternFile1 = null;
+            int index;
+            for (index = 0; index < count; ++index)
+            {
+                patternFile1 = new PatternFile(files[index]);
+                if (patternFile1 == null)
+                {
+                    break;
+                }
+
+                parts.Clear();
+                parts.Add(pats[index]);
+                if (!patternFile1.SetParts(parts))
+                {
+                    break;
+                }
+
+                // The first file becomes the head, and later files are attached to it through Set.
+                if (m_files != null)
+                {
+                    if (!m_files.Set(patternFile1))
+                    {
+                        break;
+                    }
+                }
+                else
+                {
+                    m_files = patternFile1;
+                }
+
+                patternFile1 = null;
+            }
+
+            parts.Clear();
+            // Any early break leaves index below count, so a partial load is reported as failure.
+            // The files loaded before the break remain in m_files.
+            if (patternFile1 != null || index < count)
+            {
+                patternFile1 = null;
+                return false;
+            }
+
+            return true;
+        }
+
+        public void Clear()
+        {
+            m_files = null;
+            m_pattern.Clear();
+            m_patternIndex.Clear();
+            m_next = null;
+        }
+
+        /// <summary>
+        /// Rebuilds m_pattern from the head file's parts only. It fails if there is no file, no
+        /// part, or no slot that could be built.
+        /// </summary>
+        public bool FinishSet()
+        {
+            m_pattern.Clear();
+            m_patternIndex.Clear();
+            if (m_files == null)
+            {
+                return false;
+            }
+
+            System.Collections.Generic.List<string> parts = new System.Collections.Generic.List<string>();
+            if (!m_files.GetPart(0, ref parts))
+            {
+                return false;
+            }
+
+            int count = parts.Count;
+            if (count <= 0)
+            {
+                return false;
+            }
+
+            for (int index = 0; index < count; ++index)
+            {
+                if (!AddPattern(parts[index]))
+                {
+                    return false;
+                }
+            }
+
+            if (m_pattern.Count <= 0)
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        public bool AddFileSet(PatternFileSet pSet)
+        {
+            if (pSet == null)
+            {
+                return false;
+            }
+
+            // Appends at the end of the list by recursion, so the call depth grows with the number
+            // of sets already linked.
+            if (m_next != null)
+            {
+                return m_next.AddFileSet(pSet);
+            }
+
+            m_next = pSet;
+            return true;
+        }
+
+        /// <summary>
+        /// Merges one pattern of the form "a|b:|c" into the slots. The text before ":" marks a
+        /// fixed common part. An empty piece becomes "*", and a leading ":" is rejected.
+        /// </summary>
+        public bool AddPattern(string pattern)
+        {
+            if (string.IsNullOrEmpty(pattern))
+            {
+                return false;
+            }
+
+            string str1 = pattern;
+            int index1 = 0;
+            int num1 = m_pattern.Count;
+            bool flag1 = false;
+            // The first pattern defines the slot layout. Later patterns must line up with it slot
+            // by slot.
+            if (num1 <= 0)
+            {
+                flag1 = true;
+            }
+
+            int num2;
+            bool flag2;
+            while (!string.IsNullOrEmpty(str1))
+            {
+                flag2 = false;
+                // Splits off one "|"-separated piece at a time, so "pre|mid:|post" gives three
+                // slots.
+                int num3 = str1.IndexOf("|");
+                string str2;
+                if (num3 < 0)
+                {
+                    str2 = str1;
+                    str1 = string.Empty;
+                }
+                else
+                {
+                    str2 = str1.Substring(0, num3);
+                    str1 = str1.Substring(num3 + 1);
+                }
+
+                if (string.IsNullOrEmpty(str2))
+                {
+                    str2 = "*";
+                }
+                else
+                {
+                    num2 = str2.IndexOf(":");
+                    if (num2 > 0)
+                    {
+                        flag2 = true;
+                        str2 = str2.Substring(0, num2);
+                    }
+                    else if (num2 == 0)
+                    {
+                        return false;
+                    }
+                }
+
+                if (flag1)
+                {
+                    m_pattern.Add(str2);
+                    int index2 = m_pattern.Count - 1;
+                    if (index2 < 0)
+                    {
+                        return false;
+                    }
+
+                    if (flag2)
+                    {
+                        m_patternIndex.Add(true);
+                    }
+                    else
+                    {
+                        m_patternIndex.Add(false);
+                    }
+                }
+                else
+                {
+                    // A later pattern with more pieces than there are slots is rejected.
+                    if (index1 >= num1)
+                    {
+                        return false;
+                    }
+
+                    if (flag2)
+                    {
+                        // A fixed piece that lands on a variable slot closes that slot with a
+                        // wildcard and moves to the next slot. The next slot must be fixed.
+                        if (m_patternIndex.Count <= index1 || !m_patternIndex[index1])
+                        {
+                            m_pattern[index1] += "|*";
+                            ++index1;
+                            if (m_patternIndex.Count <= index1 || !m_patternIndex[index1])
+                            {
+                                return false;
+                            }
+                        }
+
+                        // Fixed pieces must agree across patterns, ignoring case.
+                        if (PatternUtils.CompareNoCase(m_pattern[index1], str2) != 0)
+                        {
+                            return false;
+                        }
+                    }
+                    else
+                    {
+                        if (m_patternIndex.Count <= index1 && m_patternIndex[index1])
+                        {
+                            System.Collections.Generic.List<string> stringList = new System.Collections.Generic.List<string>();
+                            System.Collections.Generic.List<bool> boolList = new System.Collections.Generic.List<bool>();
+                            int index3 = 0;
+                            for (; index3 < index1; ++index3)
+                            {
+                                stringList.Add(m_pattern[index3]);
+                                boolList[index3] = m_patternIndex[index3];
+                            }
+
+                            stringList.Add("*");
+                            int index4 = index1;
+                            for (; index4 < num1; index4++)
+                            {
+                                stringList.Add(m_pattern[index4]);
+                                boolList[index4 + 1] = m_patternIndex[index4];
+                            }
+
+                            ++num1;
+                            m_pattern = new System.Collections.Generic.List<string>(stringList);
+                            m_patternIndex = new System.Collections.Generic.List<bool>(boolList);
+                            if (m_pattern.Count != num1)
+                            {
+                                return false;
+                            }
+                        }
+
+                        // Variable slots collect the alternatives of each pattern, separated by
+                        // "|".
+                        m_pattern[index1] += "|";
+                        m_pattern[index1] += str2;
+                    }
+                }
+
+                ++index1;
+            }
+
+            return true;
+        }
+    }
+}
