@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BasicTools;
 
 using CPTools.Pools;
-using CPTools.Pools.Interfaces;
 
 namespace CPTools.Pools.Base
 {

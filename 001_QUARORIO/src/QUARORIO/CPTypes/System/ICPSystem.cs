@@ -1,0 +1,10 @@
+namespace QUARORIO.CPTypes.System
+{
+    /// <summary>
+    /// The root object of a running server: its database, settings and pools.
+    /// </summary>
+    public interface ICPSystem
+    {
+        ICPDatabase SystemDB { get; }
+    }
+}
