@@ -213,6 +213,7 @@ namespace QUARORIO.CP.Patterns
                 }
                 // Emptied per set, so the same example is not re-offered from an earlier set.
                 tmpExamples.Clear();
+                tmpExamplesIndex.Clear();
             }
 
             if (string.IsNullOrEmpty(m_patternDesc))
@@ -538,9 +539,6 @@ namespace QUARORIO.CP.Patterns
                                 return false;
                             }
                         }
-
-                        // back to ':'
-                        pos2--;
 
                         // skip subsequent '?'
                         while (sym1 == '?')
@@ -1010,10 +1008,10 @@ namespace QUARORIO.CP.Patterns
 
                             // With the colour at the start of the stored pattern, a shared part
                             // found in the middle of both strings is searched again from the end,
-                            // which also updates iPos2.
+                            // which also updates iPos1 and iPos2.
                             if (position == 0 && iPos1 > 0 && iPos2 > 0)
                             {
-                                intersecPart = PatternUtils.GetLastIntersec(str1, str2, iPos1, ref iPos2,
+                                intersecPart = PatternUtils.GetLastIntersec(str1, str2, ref iPos1, ref iPos2,
                                     m_fixed);
                                 if (string.IsNullOrEmpty(intersecPart) || iPos1 < 0 || iPos2 < 0)
                                 {
@@ -1063,7 +1061,7 @@ namespace QUARORIO.CP.Patterns
                             }
                             else
                             {
-                                intersecPart = PatternUtils.GetLastIntersec(tmpStr1, tmpStr2, iPos1, ref iPos2,
+                                intersecPart = PatternUtils.GetLastIntersec(tmpStr1, tmpStr2, ref iPos1, ref iPos2,
                                     m_fixed);
                                 if (string.IsNullOrEmpty(intersecPart) || iPos1 < 0 || iPos2 < 0)
                                 {
@@ -1256,7 +1254,7 @@ namespace QUARORIO.CP.Patterns
                             // When there are two literals, or the colour starts with a wildcard,
                             // the last literal is matched from the end of str2. Otherwise the
                             // single literal is matched from the front.
-                            intersecPart = PatternUtils.GetLastIntersec(tmpStr, str2, n1, ref n3,
+                            intersecPart = PatternUtils.GetLastIntersec(tmpStr, str2, ref n1, ref n3,
                                 m_fixed);
                         }
                         else

@@ -289,7 +289,7 @@ namespace QUARORIO.CP.Patterns
                     }
                     else
                     {
-                        if (m_patternIndex.Count <= index1 && m_patternIndex[index1])
+                        if (m_patternIndex.Count > index1 && m_patternIndex[index1])
                         {
                             System.Collections.Generic.List<string> stringList = new System.Collections.Generic.List<string>();
                             System.Collections.Generic.List<bool> boolList = new System.Collections.Generic.List<bool>();
@@ -297,15 +297,16 @@ namespace QUARORIO.CP.Patterns
                             for (; index3 < index1; ++index3)
                             {
                                 stringList.Add(m_pattern[index3]);
-                                boolList[index3] = m_patternIndex[index3];
+                                boolList.Add(m_patternIndex[index3]);
                             }
 
                             stringList.Add("*");
+                            boolList.Add(false);
                             int index4 = index1;
                             for (; index4 < num1; index4++)
                             {
                                 stringList.Add(m_pattern[index4]);
-                                boolList[index4 + 1] = m_patternIndex[index4];
+                                boolList.Add(m_patternIndex[index4]);
                             }
 
                             ++num1;

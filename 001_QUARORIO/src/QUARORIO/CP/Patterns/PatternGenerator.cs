@@ -1,4 +1,3 @@
-using BlackTrident.StartUp;
 using CPTools.Patterns;
 using QUARORIO.CP;
 using QUARORIO.CPTypes;
@@ -142,7 +141,7 @@ namespace QUARORIO.CP.Patterns
 
             string tmpPattern = generator.GetPattern();
 
-            _wizard = new PatternWiz3(_data.Wizard, tmpPattern, description, false, false, _data.Wizard.Fixed);
+            _wizard = new PatternWiz3(_data.Wizard, tmpPattern, description, false, _data.Wizard.CustomColor, _data.Wizard.Fixed);
 
             if (!_wizard.FillOne(string.Empty))
             {

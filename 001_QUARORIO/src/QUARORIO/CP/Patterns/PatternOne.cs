@@ -178,8 +178,8 @@ namespace QUARORIO.CP.Patterns
             }
 
             // The word examples from the failed pass are dropped before the letter pass.
-            // examplesIndex is not cleared, so it can hold more entries than examples.
             examples.Clear();
+            examplesIndex.Clear();
             int num10 = 0;
             // The fallback pass accepts single-letter separations. A part counts only when it
             // starts with c, m, y or k, so "c.tif" counts but "abc.tif" does not.
@@ -270,6 +270,7 @@ namespace QUARORIO.CP.Patterns
             // Leaves examples empty on failure so the caller can tell that no colour set was
             // found.
             examples.Clear();
+            examplesIndex.Clear();
             return false;
         }
     }

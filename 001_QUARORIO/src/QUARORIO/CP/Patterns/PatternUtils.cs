@@ -278,8 +278,7 @@ namespace QUARORIO.CP.Patterns
                 return false;
             }
 
-            // This only replaces the local parameter, so the caller's list is unchanged.
-            names = new System.Collections.Generic.List<string>(pats);
+            pats = new System.Collections.Generic.List<string>(names);
             return true;
         }
 
@@ -322,13 +321,12 @@ namespace QUARORIO.CP.Patterns
 
         /// <summary>
         /// Searches from the longest length down, returning the longest substring of str1 that
-        /// occurs in str2. pos2 receives the last occurrence in str2. pos1 is a by-value parameter,
-        /// so the position written to it never reaches the caller.
+        /// occurs in str2. pos1 receives its start in str1 and pos2 the last occurrence in str2.
         /// </summary>
         public static string GetLastIntersec(
           string str1,
           string str2,
-          int pos1,
+          ref int pos1,
           ref int pos2,
           bool fixe)
         {

@@ -1826,7 +1826,7 @@ namespace QUARORIO.CP.Patterns
                     return false;
                 }
 
-                int len = pattern.Length;
+                int len = GetStringLength(pattern);
                 if (len <= 0)
                 {
                     return false;
