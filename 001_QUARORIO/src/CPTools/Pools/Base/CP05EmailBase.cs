@@ -6,13 +6,8 @@ using System.Windows.Forms;
 using BasicTools.Logging;
 
 using CPTools.ProductInfo;
-using CPTypes.localization;
-using CPTypes.other;
-using CPTypes.ProductInfo;
 
 using QUARORIO.CPTypes;
-using QUARORIO.CPTypes.Db;
-using QUARORIO.CPTypes.ExportImport;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.Db;

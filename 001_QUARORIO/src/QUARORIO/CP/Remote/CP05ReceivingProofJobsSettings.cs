@@ -946,9 +946,9 @@ namespace QUARORIO.CP.Remote
             if (result.Length >= 1)
             {
                 StringBuilder normalizePath = new StringBuilder(result);
-                // The loop below starts at index 1, so a space right after the first character is
+                // The loop below starts at index 1, so a space right after a leading slash is
                 // cleared here. For example, "/ a" becomes "/a".
-                if (normalizePath.Length > 1 && normalizePath[1] == ' ')
+                if (normalizePath.Length > 1 && normalizePath[0] == '/' && normalizePath[1] == ' ')
                 {
                     // Spaces are marked with '\0' rather than removed, so the indexes the loop
                     // walks stay valid. The markers are stripped after the loop.

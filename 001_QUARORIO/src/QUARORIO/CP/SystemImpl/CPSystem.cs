@@ -1,6 +1,15 @@
 using System.Collections.Generic;
+using CPTools.Pools.Base;
+using CPTools.ProductInfo;
+using QUARORIO.Caching;
+using QUARORIO.CP.ICCDefaults;
+using QUARORIO.CP.Remote;
+using QUARORIO.CPTypes.Interfaces.RemoteProofing;
+using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
 using QUARORIO.Db;
+using QUARORIO.Util;
+using QUARORIO.Util.Interfaces;
 
 namespace QUARORIO.CP.SystemImpl
 {
@@ -8,13 +17,66 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem
+    public class CPSystem : ICPSystem, ISystemPools
     {
+        /// <summary>
+        /// The database exists from the start, so that rows can be put in before the pools load.
+        /// </summary>
+        public CPSystem()
+        {
+            SystemDB = new CPDatabase();
+        }
+
         public ICPDatabase SystemDB { get; private set; }
+
+        public ISystemPools SystemPools => this;
+
+        public IInfoTablePool InfoTablePool { get; private set; }
+
+        public IUnitPool Units { get; private set; }
+
+        public IProductInfo ProductInfo { get; private set; }
+
+        public IPathTranslate PathTranslator { get; private set; }
+
+        public ICPSystemDefaults SystemDefaults { get; private set; }
+
+        public ImagePlacement ImagePlacement { get; private set; }
+
+        public IRemoteSitePool RemoteSitePool { get; private set; }
+
+        public IMeasurementDevicePool MeasurementDevices { get; private set; }
+
+        public ICP05EmailSettings EmailSettings { get; private set; }
+
+        public ICP05SendingProofJobsSettings SendingProofJobsSettings { get; private set; }
+
+        public ICP05ReceivingProofJobsSettings ReceivingProofJobsSettings { get; private set; }
 
         public void Start()
         {
-            SystemDB = new CPDatabase();
+            ProductInfo = new ProductInfoProvider();
+            PathTranslator = new PathTranslator();
+            InfoTablePool = new InfoTablePool(SystemDB.DBCommon);
+            ImagePlacement = new ImagePlacement();
+
+            // Init reads the RIP and ICC defaults and writes through SystemDefaults, so both are
+            // set first and SystemDefaults is this same object.
+            CPSystemDefaults defaults = new CPSystemDefaults(SystemDB, PathTranslator, ProductInfo);
+            defaults.RipProperties = new RipProperties();
+            defaults.ICCDefaults = new ICCDefaultSettings();
+            SystemDefaults = defaults;
+            defaults.Init(this);
+
+            RemoteSitePool = new RemoteSitePool(SystemDB.DBCommon);
+            MeasurementDevices = MeasurementDevicePool.Create(SystemDB);
+
+            EmailSettings = new CP05EmailBase(SystemDB.DBCommon, ProductInfo);
+            EmailSettings.Init();
+            SendingProofJobsSettings = new CP05SendingProofJobsSettings(SystemDB.DBCommon, ProductInfo);
+            SendingProofJobsSettings.Init();
+            ReceivingProofJobsSettings = new CP05ReceivingProofJobsSettings(SystemDB.DBCommon);
+            ReceivingProofJobsSettings.Init();
         }
 
         /// <summary>
@@ -24,11 +86,18 @@ namespace QUARORIO.CP.SystemImpl
         {
             List<string> lines = new List<string>();
             lines.Add("Database: in memory");
+            lines.Add("System settings: length unit " + SystemDefaults.DefaultUnit + ", job cleanup " + SystemDefaults.JobCleanupMode);
+            lines.Add("Remote sites: " + RemoteSitePool.GetAllRemoteSites().Length);
+            lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
+            lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
             return lines;
         }
 
         public void Shutdown()
         {
+            CPSystemDefaults defaults = SystemDefaults as CPSystemDefaults;
+            if (defaults != null)
+                defaults.CleanUp();
         }
     }
 }

@@ -843,12 +843,11 @@ namespace QUARORIO.CP.SystemImpl
       }
       set
       {
-        // This tests the value held before the assignment, not the incoming one. The start date is
-        // therefore restamped when the flag was already on, whatever the new value is.
-        if (ColorProofUpdateCenterAutomaticallySearchUpdates)
+        // The start date is restamped when the flag is switched on.
+        if (value && !ColorProofUpdateCenterAutomaticallySearchUpdates)
         {
           // Setting this property writes to the database whenever the date differs from the held
-          // one, so toggling the flag persists a new start date.
+          // one, so switching the flag on persists a new start date.
           ColorProofUpdateCenterStartSchedulerDate = DateTime.Now;
         }
 
@@ -937,6 +936,7 @@ namespace QUARORIO.CP.SystemImpl
                                     DateTimeStyles.AllowWhiteSpaces, out dt))
           {
             Logging.LogMessage("ColorProof Update Center Settings - StartAt cannot be parsed");
+            dt = _startAt;
           }
 
           if (_startAt != dt)
@@ -1325,6 +1325,7 @@ namespace QUARORIO.CP.SystemImpl
       {
         _cpSystem.SystemDefaults.SyncOpenColorServer = syncOpenColorServer;
         _cpSystem.SystemDefaults.SyncOpenColorKeywords = syncOpenColorKeywords;
+        _cpSystem.SystemDefaults.SyncUseEnhancedProfilingGlobal = syncUseEnhancedProfiling;
 
         _cpSystem.SystemDefaults.ColorProofUpdateCenterAutomaticallyInstallUpdates = automaticallyInstallUpdate;
         _cpSystem.SystemDefaults.ColorProofUpdateCenterAutomaticallySearchUpdates = automaticallySearchUpdates;
@@ -2078,6 +2079,36 @@ namespace QUARORIO.CP.SystemImpl
         if (ReadDbInfoInternal("SystemDefaults", "LoggerEnableBackup", out val) && !string.IsNullOrEmpty(val))
         {
           _cpSystem.SystemDefaults.LoggerEnableBackup = Convert.ToBoolean(val);
+        }
+        if (ReadDbInfoInternal("DefaultCleanupSettings", "JobCleanupMode", out val) && !string.IsNullOrEmpty(val))
+        {
+          o = Enum.Parse(typeof(JobCleanupMode), val, true);
+          cpSystem.SystemDefaults.JobCleanupMode = (JobCleanupMode)o;
+        }
+        if (ReadDbInfoInternal("DefaultCleanupSettings", "CleanupCountValue", out val) && !string.IsNullOrEmpty(val))
+        {
+          cpSystem.SystemDefaults.CleanupCountValue = Convert.ToInt32(val);
+        }
+        if (ReadDbInfoInternal("DefaultCleanupSettings", "CleanupTimeValue", out val) && !string.IsNullOrEmpty(val))
+        {
+          cpSystem.SystemDefaults.CleanupTimeValue = Convert.ToInt32(val);
+        }
+        if (ReadDbInfoInternal("DefaultCleanupSettings", "CleanupTimeUnit", out val) && !string.IsNullOrEmpty(val))
+        {
+          o = Enum.Parse(typeof(DayTimeUnit), val, true);
+          cpSystem.SystemDefaults.CleanupTimeUnit = (DayTimeUnit)o;
+        }
+        if (ReadDbInfoInternal("MeasurementOutputDataFolder", "EnableMeasurementOutputDataCleanup", out val) && !string.IsNullOrEmpty(val))
+        {
+          cpSystem.SystemDefaults.IsMeasurementOutputDataCleanupEnabled = Convert.ToBoolean(val);
+        }
+        if (ReadDbInfoInternal("MeasurementOutputDataFolder", "MeasurementOutputDataCleanupPeriodDays", out val) && !string.IsNullOrEmpty(val))
+        {
+          cpSystem.SystemDefaults.MeasurementOutputDataCleanupPeriodDays = Convert.ToInt32(val);
+        }
+        if (ReadDbInfoInternal("ShowWarningsToUserSettings", "ShowWarningsAboutNetworkQualityToUser", out val) && !string.IsNullOrEmpty(val))
+        {
+          cpSystem.SystemDefaults.ShowWarningsAboutNetworkQualityToUser = Convert.ToBoolean(val);
         }
       }
     }

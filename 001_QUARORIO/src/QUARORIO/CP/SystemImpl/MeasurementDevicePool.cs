@@ -11,7 +11,6 @@ using QUARORIO.CPTypes.Types;
 using QUARORIO.Tools.XML;
 
 using QUARORIO.Db;
-using QUARORIO_Localized_Resources;
 
 namespace QUARORIO.CP.SystemImpl
 {

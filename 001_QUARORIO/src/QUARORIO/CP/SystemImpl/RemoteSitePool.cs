@@ -140,7 +140,7 @@ namespace QUARORIO.CP.SystemImpl
 			{
 				if (!this._list.ContainsKey(id))
 				{
-					return QuarorioResultFactory.GetCustomError(Localized.Resources.Properties.Resources.Pools_NoObjectToInsert);
+					return QuarorioResultFactory.GetCustomError(Localized.Resources.Properties.Resources.Pools_NoObjectToRemove);
 				}
 				else
 				{

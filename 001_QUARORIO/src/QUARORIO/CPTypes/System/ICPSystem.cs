@@ -6,5 +6,11 @@ namespace QUARORIO.CPTypes.System
     public interface ICPSystem
     {
         ICPDatabase SystemDB { get; }
+
+        ISystemPools SystemPools { get; }
+
+        ICPSystemDefaults SystemDefaults { get; }
+
+        ImagePlacement ImagePlacement { get; }
     }
 }

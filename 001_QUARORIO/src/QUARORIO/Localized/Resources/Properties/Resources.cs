@@ -112,6 +112,8 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string FileLoadServiceOpenColor_Error => ResourceManager.GetString("FileLoadServiceOpenColor_Error", Culture);
         public static string FileLoadService_FileEntityReferenceMissing => ResourceManager.GetString("FileLoadService_FileEntityReferenceMissing", Culture);
         public static string GenericError_UnexpectedException => ResourceManager.GetString("GenericError_UnexpectedException", Culture);
+        public static string InfoTablePool_NoInfoRow => ResourceManager.GetString("InfoTablePool_NoInfoRow", Culture);
+        public static string InfoTablePool_WriteFailed => ResourceManager.GetString("InfoTablePool_WriteFailed", Culture);
         public static string JobMsg_NumberofCopies => ResourceManager.GetString("JobMsg_NumberofCopies", Culture);
         public static string JobMsg_NumberofLayers => ResourceManager.GetString("JobMsg_NumberofLayers", Culture);
         public static string JobMsg_NumberofLayersUnknown => ResourceManager.GetString("JobMsg_NumberofLayersUnknown", Culture);
@@ -124,6 +126,7 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string Main_Printer_DeleteInProgress => ResourceManager.GetString("Main_Printer_DeleteInProgress", Culture);
         public static string Multiple => ResourceManager.GetString("Multiple", Culture);
         public static string Pools_NoObjectToInsert => ResourceManager.GetString("Pools_NoObjectToInsert", Culture);
+        public static string Pools_NoObjectToRemove => ResourceManager.GetString("Pools_NoObjectToRemove", Culture);
         public static string PrinterPool_NoLicenseToAddPrinter => ResourceManager.GetString("PrinterPool_NoLicenseToAddPrinter", Culture);
         public static string QuarorioResultType_CorruptedJob => ResourceManager.GetString("QuarorioResultType_CorruptedJob", Culture);
         public static string QuarorioResultType_RuntimeError => ResourceManager.GetString("QuarorioResultType_RuntimeError", Culture);

@@ -1,0 +1,10 @@
+namespace QUARORIO.CPTypes.ProductInfo
+{
+    /// <summary>
+    /// The product's name and licences, as the licence service reports them.
+    /// </summary>
+    public interface IProductInfo
+    {
+        string ProductCaption { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace QUARORIO.CPTypes.System
+{
+    /// <summary>
+    /// The pools of a running server, by the names the code reads them under.
+    /// </summary>
+    public interface ISystemPools
+    {
+        IInfoTablePool InfoTablePool { get; }
+
+        IUnitPool Units { get; }
+    }
+}

@@ -1,0 +1,17 @@
+using QUARORIO.Caching.Interfaces;
+
+namespace QUARORIO.Caching
+{
+    /// <summary>
+    /// The settings of the PostScript/PDF RIP, as the system settings load them.
+    /// </summary>
+    public class RipProperties : IRipProperties
+    {
+        private readonly AdvancedRipProperties _advancedRipProperties = new AdvancedRipProperties();
+
+        public AdvancedRipProperties AdvancedRipProperties
+        {
+            get { return _advancedRipProperties; }
+        }
+    }
+}
