@@ -6,5 +6,7 @@ namespace QUARORIO.CPTypes.CoZone
     public static class CoZoneConstants
     {
         public const string CoZoneUploadPath = "CoZoneUpload";
+
+        public const string CoZoneHotfolderPath = "CoZoneHotfolder";
     }
 }

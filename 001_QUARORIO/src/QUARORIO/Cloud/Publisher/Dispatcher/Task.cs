@@ -89,7 +89,7 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
             }
             catch (Exception ex)
             {
-                Logging.Logging.Log(ex, ColorProofProductThread.DISPATCHER, ToString());
+                Logging.Log(ex, ColorProofProductThread.DISPATCHER, ToString());
                 _inProgress = false;
                 return;
             }

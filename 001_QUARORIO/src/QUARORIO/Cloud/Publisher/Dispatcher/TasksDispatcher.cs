@@ -339,7 +339,7 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
                     }
                     catch(Exception ex)
                     {
-                        Logging.Logging.LogException(ex);
+                        Logging.LogException(ex);
                         // Waiting on the stop event lets Stop cut the error delay short. The
                         // continue then also waits waitingTime in the loop condition.
                         _stopThreadEvent.WaitOne(currentTask.ErrorWaitingTime);
@@ -374,7 +374,7 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
                 catch (Exception ex)
                 {
                     // An unexpected error ends the worker; the next AddTask starts a new one.
-                    Logging.Logging.LogException(ex);
+                    Logging.LogException(ex);
                     break;
                 }
             }

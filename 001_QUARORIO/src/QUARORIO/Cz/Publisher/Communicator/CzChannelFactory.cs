@@ -1,5 +1,4 @@
 using System;
-using BasicTools.IO;
 using BasicTools.Logging;
 using QUARORIO.Cz.Network.Interfaces;
 using QUARORIO.Cz.ContainerServer.Tasks;
@@ -18,7 +17,7 @@ namespace QUARORIO.Cz.Publisher.Communicator
     /// </summary>
     [ComVisible(false)]
     [Log("CoZone")]
-    public class CzChannelFactory: BasicTools.TraceBase<CzChannelFactory>, ICzChannelFactory
+    public class CzChannelFactory: global::BasicTools.TraceBase<CzChannelFactory>, ICzChannelFactory
     {
         #region Privates
         private Type _typeOfBinding;
@@ -63,7 +62,7 @@ namespace QUARORIO.Cz.Publisher.Communicator
                 {
                     return;
                 }
-                Trace(BasicTools.Logging.TraceLevels.TraceInformation, "Communication protocol change. New connection supports https: " + isSslUsed);
+                Trace(global::BasicTools.Logging.TraceLevels.TraceInformation, "Communication protocol change. New connection supports https: " + isSslUsed);
                 // The old factory is given up to one minute to close before it is replaced.
                 _channelFactory.Close(new TimeSpan(0, 1, 0));
             }

@@ -1,5 +1,4 @@
 using System;
-using BasicTools.IO;
 using BasicTools.Logging;
 using QUARORIO.Cz.Network.Interfaces;
 using QUARORIO.Cz.ContainerServer.Tasks;
@@ -15,7 +14,7 @@ namespace QUARORIO.Cz.Publisher.Communicator
 {
     [ComVisible(false)]
     [Log("CoZone")]
-    public class CzCommunicator : BasicTools.TraceBase<CzCommunicator>, ICzCommunicator
+    public class CzCommunicator : global::BasicTools.TraceBase<CzCommunicator>, ICzCommunicator
     {
         #region Privates
         private ICzChannelFactory _channelFactory;
@@ -78,27 +77,27 @@ namespace QUARORIO.Cz.Publisher.Communicator
             catch (TimeoutException tmEx)
             {
                 Trace(tmEx);
-                return CreateCzResult(CzResult.TimeOutException);
+                return CreateCzResult(CzResult.Timeout);
             }
             catch (ProtocolException prEx)
             {
                 Trace(prEx);
-                return CreateCzResult(CzResult.EndpointNotFoundException);
+                return CreateCzResult(CzResult.ServiceNotAvailable);
             }
             catch (CommunicationException ex)
             {
                 Trace(ex);
-                return CreateCzResult(CzResult.CommunicationException); ;
+                return CreateCzResult(CzResult.ConnectionFailed); ;
             }
             catch (UriFormatException ex)
             {
                 Trace(ex);
-                return CreateCzResult(CzResult.UriFormatException);
+                return CreateCzResult(CzResult.UriAddressWrong);
             }
             catch (Exception ex)
             {
                 Trace(ex);
-                return CreateCzResult(CzResult.GeneralException);
+                return CreateCzResult(CzResult.UnspecifiedError);
             }
             finally
             {

@@ -1,8 +1,7 @@
 using QUARORIO.Cz.Publisher.Types;
 using QUARORIO.Cz.Network.Data;
-using QUARORIO.Cz.Extensions;
 using BasicTools.Logging;
-using BasicTypes;
+using BasicTools;
 using QUARORIO.CPTypes.CoZone;
 using QUARORIO.Cz.Publisher.Interfaces;
 using System.Runtime.InteropServices;

@@ -88,7 +88,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                 }
                 if (!IsCheckSumCorrect(requestResult, coZoneFile, filePath))
                 {
-                    return CzResult.FileCorrupt;
+                    result = CzResult.FileCorrupt;
                 }
 
                 

@@ -6,7 +6,6 @@ using QUARORIO.Cz.Network.Data;
 using QUARORIO.Db;
 using QUARORIO.Cz.Publisher.Interfaces;
 using QUARORIO.CPTypes.CoZone.DTO;
-using QUARORIO.CPTypes.CoZone.JT;
 
 
 namespace QUARORIO.Cz.Publisher.Dispatcher

@@ -10,7 +10,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
     /// </summary>
     [ComVisible(false)]
     [Log("Task")]
-    public class Task : BasicTools.TraceBase<Task>
+    public class Task : global::BasicTools.TraceBase<Task>
     {
         #region Attributes
 

@@ -157,15 +157,14 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
         }
 
         /// <summary>
-        /// Cancels every queued item but leaves them queued. Each item is cast to Download, so the
-        /// queue is expected to hold only Download instances.
+        /// Cancels every queued item, upload or download, but leaves them queued.
         /// </summary>
         private void Clear()
         {
             Trace(TraceLevels.Debug, "Clear Download Queue");
             lock (_downloadQueue)
             {
-                foreach (Download d in _downloadQueue)
+                foreach (ITransfer d in _downloadQueue)
                 {
                     d.Cancel();
                 }

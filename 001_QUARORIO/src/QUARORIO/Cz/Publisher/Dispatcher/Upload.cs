@@ -11,8 +11,8 @@ using QUARORIO.CPTypes.CoZone.DTO;
 namespace QUARORIO.Cz.Publisher.Dispatcher
 {
     /// <summary>
-    /// Uploads a local file chunk by chunk, sending the checksum of the whole file with every
-    /// chunk.
+    /// Uploads a local file, the path its record's FileName holds, chunk by chunk, sending the
+    /// checksum of the whole file with every chunk.
     /// </summary>
     public abstract class Upload : Transfer<Upload>
     {
@@ -32,7 +32,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
             FileStream file = null;
             
             CzResult result = CzResult.RequestCompleted;
-            string localFilePath = GetLocalFilePath(coZoneFile.ID, coZoneFile.FileName);
+            string localFilePath = coZoneFile.FileName;
             try
             {
                 // A missing local file is reported as FileCorrupt, which goes down the retry path

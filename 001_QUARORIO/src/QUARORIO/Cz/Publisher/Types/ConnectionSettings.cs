@@ -1,5 +1,4 @@
 using BasicTools.Logging;
-using BasicTools.IO;
 using QUARORIO.Cz.Publisher.Dispatcher;
 using System.ServiceModel;
 using System.Runtime.InteropServices;

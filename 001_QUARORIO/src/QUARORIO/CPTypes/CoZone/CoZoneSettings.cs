@@ -1,0 +1,18 @@
+namespace QUARORIO.CPTypes.CoZone
+{
+    /// <summary>
+    /// How the server reaches CoZone: address, account and the optional proxy.
+    /// </summary>
+    public class CoZoneSettings
+    {
+        public string CoZoneServerName { get; set; }
+        public bool CoZoneConnectionEnabled { get; set; }
+        public string CoZoneServerUserName { get; set; }
+        public string CoZoneServerPassword { get; set; }
+        public bool CoZoneUseProxy { get; set; }
+        public string CoZoneProxyServerAddress { get; set; }
+        public int CoZoneProxyServerPort { get; set; }
+        public string CoZoneProxyServerUserName { get; set; }
+        public string CoZoneProxyServerPassword { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace QUARORIO.CPTypes.CoZone
+{
+    /// <summary>
+    /// State of the record of a file that is uploaded to or downloaded from CoZone.
+    /// </summary>
+    public enum TransferState
+    {
+        NotRunning,
+        Running,
+        Completed,
+        Failed,
+        Canceled,
+    }
+}
