@@ -9,13 +9,18 @@ namespace QUARORIO.Db
     /// one table per entity kind in the partial files beside this one. Every member locks the
     /// database while it reads or changes a table.
     /// </summary>
-    public partial class CPDatabase : ICPDatabase, IDbCommon
+    public partial class CPDatabase : ICPDatabase, IDbCommon, IDbGUI
     {
         private readonly object _lock = new object();
 
         private readonly Dictionary<string, string> _info = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
         public IDbCommon DBCommon
+        {
+            get { return this; }
+        }
+
+        public IDbGUI DBGUI
         {
             get { return this; }
         }

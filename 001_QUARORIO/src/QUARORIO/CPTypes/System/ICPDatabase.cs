@@ -8,5 +8,7 @@ namespace QUARORIO.CPTypes.System
     public interface ICPDatabase
     {
         IDbCommon DBCommon { get; }
+
+        IDbGUI DBGUI { get; }
     }
 }
