@@ -35,6 +35,8 @@ namespace QUARORIO.CP.SystemImpl
 
         public IUnitPool Units { get; private set; }
 
+        public IPaperPool PaperPool { get; private set; }
+
         public IProductInfo ProductInfo { get; private set; }
 
         public IPathTranslate PathTranslator { get; private set; }
@@ -68,6 +70,9 @@ namespace QUARORIO.CP.SystemImpl
             SystemDefaults = defaults;
             defaults.Init(this);
 
+            Units = new UnitPool(SystemDefaults);
+            PaperPool = new PaperPool(SystemDB, Units, SystemDefaults.DefaultUnit);
+
             RemoteSitePool = new RemoteSitePool(SystemDB.DBCommon);
             MeasurementDevices = MeasurementDevicePool.Create(SystemDB);
 
@@ -87,6 +92,7 @@ namespace QUARORIO.CP.SystemImpl
             List<string> lines = new List<string>();
             lines.Add("Database: in memory");
             lines.Add("System settings: length unit " + SystemDefaults.DefaultUnit + ", job cleanup " + SystemDefaults.JobCleanupMode);
+            lines.Add("Papers: " + PaperPool.GetAllActivatedPaperIDs().Count + " activated types, " + PaperPool.GetAllPaperSizeSettings().Length + " sizes");
             lines.Add("Remote sites: " + RemoteSitePool.GetAllRemoteSites().Length);
             lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));

@@ -10,5 +10,7 @@ namespace QUARORIO.CPTypes.System
         IDbCommon DBCommon { get; }
 
         IDbGUI DBGUI { get; }
+
+        IDbEntities Entities { get; }
     }
 }

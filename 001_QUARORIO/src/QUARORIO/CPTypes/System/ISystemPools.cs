@@ -8,5 +8,7 @@ namespace QUARORIO.CPTypes.System
         IInfoTablePool InfoTablePool { get; }
 
         IUnitPool Units { get; }
+
+        IPaperPool PaperPool { get; }
     }
 }

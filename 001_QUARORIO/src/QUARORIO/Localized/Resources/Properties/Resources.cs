@@ -85,6 +85,9 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string CzUploadContainerController_ContentSameAsOnServer => ResourceManager.GetString("CzUploadContainerController_ContentSameAsOnServer", Culture);
         public static string CzUploadContainerController_SyncWithServersNeeded => ResourceManager.GetString("CzUploadContainerController_SyncWithServersNeeded", Culture);
         public static string DTOCoZoneContainerTicket_FileDonwloadFailedErrorMessage => ResourceManager.GetString("DTOCoZoneContainerTicket_FileDonwloadFailedErrorMessage", Culture);
+        public static string Db_PaperSizeNotFound => ResourceManager.GetString("Db_PaperSizeNotFound", Culture);
+        public static string Db_PaperTypeNameInUse => ResourceManager.GetString("Db_PaperTypeNameInUse", Culture);
+        public static string Db_PaperTypeNotFound => ResourceManager.GetString("Db_PaperTypeNotFound", Culture);
         public static string DefaultSpotDBGradation => ResourceManager.GetString("DefaultSpotDBGradation", Culture);
         public static string Dialogs_Standard_ProofControlStandardDuplicatedConfigurations => ResourceManager.GetString("Dialogs_Standard_ProofControlStandardDuplicatedConfigurations", Culture);
         public static string Dialogs_Standard_SelectedXmlFileIsNotProofControlStandardXml_ErrorMessage => ResourceManager.GetString("Dialogs_Standard_SelectedXmlFileIsNotProofControlStandardXml_ErrorMessage", Culture);
