@@ -690,10 +690,12 @@ namespace QUARORIO.CP.SystemImpl
             var paperTypes = new [] { paperType};
 
             string error;
-            // A failed database update is only traced. The type is still added to the pool,
-            // listeners are still told, and true is returned.
+            // A failed database update is traced, and the pool is left as it was.
             if (!_db.DBGUI.UpdatePaperTypes(paperTypes, out error))
+            {
                 Trace(TraceLevels.Error, error);
+                return false;
+            }
 
             //add paper to the _allPaperTypes list for immediate use without cp restart
             AddPaperInPool(paperType);
@@ -1191,16 +1193,16 @@ namespace QUARORIO.CP.SystemImpl
                         {
                             //check if the unit of the size fits to the default set unit -> if not convert it
                             var sizeUnit = _unitPool.GetLengthUnit(size.Unit);
-                            // Here the target is the default unit given to the constructor.
-                            // UpdatePaperSizePool converts to the unit pool's default unit ID
-                            // instead.
-                            if (sizeUnit != _defaultUnit)
+                            // The target is the unit pool's current default unit, as in
+                            // UpdatePaperSizePool, so a reload follows a change of the system unit.
+                            var defaultUnit = _unitPool.GetLengthUnit(_unitPool.DefaultLengthUnitID);
+                            if (sizeUnit != defaultUnit)
                             {
-                                size.Width = _unitPool.ConvertLength(sizeUnit, _defaultUnit, size.Width);
-                                size.Height = _unitPool.ConvertLength(sizeUnit, _defaultUnit, size.Height);
+                                size.Width = _unitPool.ConvertLength(sizeUnit, defaultUnit, size.Width);
+                                size.Height = _unitPool.ConvertLength(sizeUnit, defaultUnit, size.Height);
                                 // The unit is set last, after width and height were converted from
                                 // the original unit.
-                                size.Unit = _unitPool.GetLengthUnitID(_defaultUnit);
+                                size.Unit = _unitPool.GetLengthUnitID(defaultUnit);
                             }
 
                             sizeList.Add(size.ID, size);
