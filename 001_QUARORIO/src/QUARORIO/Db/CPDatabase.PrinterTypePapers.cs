@@ -8,57 +8,45 @@ namespace QUARORIO.Db
     /// <summary>
     /// The printer-type and paper-type assignments, by assignment ID.
     /// </summary>
-    public partial class CPDatabase : IDbEntities
+    public partial class CPDatabase : IDbEntities, IDbPrinterTypePaper
     {
         private readonly Dictionary<Guid, PrinterTypePaperAssignment> _printerTypePapers = new Dictionary<Guid, PrinterTypePaperAssignment>();
-
-        private PrinterTypePaperTable _printerTypePaperTable;
 
         public IDbEntities Entities
         {
             get { return this; }
         }
 
-        public IDbPrinterTypePaper PrinterTypePaper
+        IDbPrinterTypePaper IDbEntities.PrinterTypePaper
         {
-            get { return _printerTypePaperTable ?? (_printerTypePaperTable = new PrinterTypePaperTable(this)); }
+            get { return this; }
         }
 
-        private class PrinterTypePaperTable : IDbPrinterTypePaper
+        PrinterTypePaperAssignment[] IDbPrinterTypePaper.Get()
         {
-            private readonly CPDatabase _db;
-
-            public PrinterTypePaperTable(CPDatabase db)
+            lock (_lock)
             {
-                _db = db;
+                return _printerTypePapers.Values.ToArray();
             }
+        }
 
-            public PrinterTypePaperAssignment[] Get()
+        bool IDbPrinterTypePaper.Set(IEnumerable<PrinterTypePaperAssignment> assignments)
+        {
+            lock (_lock)
             {
-                lock (_db._lock)
-                {
-                    return _db._printerTypePapers.Values.ToArray();
-                }
+                foreach (PrinterTypePaperAssignment assignment in assignments)
+                    _printerTypePapers[assignment.ID] = assignment;
+                return true;
             }
+        }
 
-            public bool Set(IEnumerable<PrinterTypePaperAssignment> assignments)
+        bool IDbPrinterTypePaper.Remove(IEnumerable<PrinterTypePaperAssignment> assignments)
+        {
+            lock (_lock)
             {
-                lock (_db._lock)
-                {
-                    foreach (PrinterTypePaperAssignment assignment in assignments)
-                        _db._printerTypePapers[assignment.ID] = assignment;
-                    return true;
-                }
-            }
-
-            public bool Remove(IEnumerable<PrinterTypePaperAssignment> assignments)
-            {
-                lock (_db._lock)
-                {
-                    foreach (PrinterTypePaperAssignment assignment in assignments)
-                        _db._printerTypePapers.Remove(assignment.ID);
-                    return true;
-                }
+                foreach (PrinterTypePaperAssignment assignment in assignments)
+                    _printerTypePapers.Remove(assignment.ID);
+                return true;
             }
         }
     }

@@ -6,6 +6,5 @@ namespace QUARORIO.Db
     /// </summary>
     public partial interface IDbEntities
     {
-        IDbPrinterTypePaper PrinterTypePaper { get; }
     }
 }
