@@ -1,3 +1,4 @@
+using QUARORIO.BasicTypes.Types;
 using QUARORIO.Caching.Interfaces;
 
 namespace QUARORIO.Caching
@@ -13,5 +14,15 @@ namespace QUARORIO.Caching
         {
             get { return _advancedRipProperties; }
         }
+
+        public int Resolution { get; set; }
+
+        public ResolutionUnit ResoulutionUnit { get; set; }
+
+        public bool Antialiasing { get; set; }
+
+        public int AntialiasingFilter { get; set; }
+
+        public int AntialiasingQuality { get; set; }
     }
 }

@@ -1,16 +1,25 @@
 using System;
 using System.IO;
 using QUARORIO.BasicTools;
+using QUARORIO.Db;
 using QUARORIO.Util.Interfaces;
 
 namespace QUARORIO.Util
 {
     /// <summary>
     /// Replaces the path variable a stored path begins with by the folder it stands for; a path
-    /// without a variable is already absolute.
+    /// without a variable is already absolute. *CPAppData* is the app-data folder; the folders of
+    /// the other variables are the database's info rows of section "CPPathVariable".
     /// </summary>
     public class PathTranslator : IPathTranslate
     {
+        private readonly IDbCommon _db;
+
+        public PathTranslator(IDbCommon db)
+        {
+            _db = db;
+        }
+
         public string SystemPath
         {
             get { return SoftwareSuiteEnvironment.GetAppDataPathForSuite().TrimEnd(Path.DirectorySeparatorChar); }
@@ -23,17 +32,44 @@ namespace QUARORIO.Util
                 return false;
             }
 
-            string variable = "*" + PathType.CPAppData + "*";
-            if (path.StartsWith(variable, StringComparison.OrdinalIgnoreCase))
+            absolutePath = path;
+            foreach (PathType variableType in Enum.GetValues(typeof(PathType)))
             {
-                absolutePath = SystemPath + path.Substring(variable.Length);
-                type = PathType.CPAppData;
-            }
-            else
-            {
-                absolutePath = path;
+                string variable = "*" + variableType + "*";
+                string folder = GetFolder(variableType);
+                if (path.StartsWith(variable, StringComparison.OrdinalIgnoreCase) && folder != null)
+                {
+                    absolutePath = folder + path.Substring(variable.Length);
+                    type = variableType;
+                }
             }
             return true;
+        }
+
+        public bool TranslateToRelativePath(string path, ref string relativePath, ref PathType type)
+        {
+            string folder = GetFolder(type);
+            if (string.IsNullOrEmpty(path) || string.IsNullOrEmpty(folder)
+                || !path.StartsWith(folder, StringComparison.OrdinalIgnoreCase)
+                || (path.Length > folder.Length && path[folder.Length] != '\\' && path[folder.Length] != '/'))
+            {
+                return false;
+            }
+
+            relativePath = "*" + type + "*" + path.Substring(folder.Length);
+            return true;
+        }
+
+        private string GetFolder(PathType type)
+        {
+            string folder;
+            if (type == PathType.CPAppData)
+            {
+                return SystemPath;
+            }
+            return _db.ReadDbInfo("CPPathVariable", "*" + type + "*", out folder) && !string.IsNullOrEmpty(folder)
+                ? folder.TrimEnd('\\', '/')
+                : null;
         }
     }
 }

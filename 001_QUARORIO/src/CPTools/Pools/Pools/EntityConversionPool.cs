@@ -38,7 +38,7 @@ namespace CPTools.Pools.Pools
         /// </summary>
         public void Refresh()
         {
-            MakeCache();
+            _init = MakeCache();
         }
 
         /// <summary>

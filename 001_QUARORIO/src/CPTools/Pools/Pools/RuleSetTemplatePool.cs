@@ -124,6 +124,7 @@ namespace CPTools.Pools.Pools
 
       string templateDirectory = Path.Combine(QUARORIO.BasicTools.SoftwareSuiteEnvironment.GetAppDataPathForSuite(), "ProofControlAddOnData\\RuleTemplates");
       string path = Path.Combine(templateDirectory, ruleSetTemplateName + ".xml");
+      Directory.CreateDirectory(templateDirectory);
       string[] fileNames = Directory.GetFiles(templateDirectory, "*.xml");
       int numberOfRepeatedName = 0;
       // Contains compares the exact path text, and GetFiles returns paths built on

@@ -1066,10 +1066,7 @@ namespace QUARORIO.CP.JobTemplate
                     string jobElementDefaults = _curJobElementDefaults;
                     if (string.IsNullOrEmpty(jobElementDefaults))
                     {
-                        // Fills the element cache from the JobTemplateParams node, not
-                        // JobElementDefaults. The value written here is then saved under the
-                        // element defaults name.
-                        jobElementDefaults = GetJobDefaultsNodeIntern(JobTemplateIDs.DefaultJobTID, "JobTemplateParams");
+                        jobElementDefaults = GetJobDefaultsNodeIntern(JobTemplateIDs.DefaultJobTID, "JobElementDefaults");
                         _curJobElementDefaults = jobElementDefaults;
                     }
 
@@ -1266,12 +1263,10 @@ namespace QUARORIO.CP.JobTemplate
                     // is applied to it, and its inner XML replaces the inner XML of the matching
                     // child of the template.
                     node.InnerXml = defaultsNode.InnerXml;
+                    result = true;
                 }
 
                 jobTemplateNode = jobTemplateNode.NextSibling;
-                // True once the file holds at least one JobTemplate node, even when none carries
-                // the fixed ID. A file with no templates returns false but is still saved.
-                result = true;
             }
 
             // The whole file is rewritten, so templates loaded from it are kept in their current

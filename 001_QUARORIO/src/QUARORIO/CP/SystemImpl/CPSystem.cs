@@ -1,10 +1,16 @@
 using System.Collections.Generic;
+using System.IO;
 using CPTools.Pools.Base;
+using CPTools.Pools.Pools;
 using CPTools.ProductInfo;
 using QUARORIO.Caching;
+using QUARORIO.Caching.Interfaces;
 using QUARORIO.CP.ICCDefaults;
+using QUARORIO.CP.JobTemplate;
 using QUARORIO.CP.Remote;
+using QUARORIO.CPTypes.Interfaces.ConversionRules;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
+using QUARORIO.CPTypes.JobTemplate;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
 using QUARORIO.Db;
@@ -53,10 +59,20 @@ namespace QUARORIO.CP.SystemImpl
 
         public ICP05ReceivingProofJobsSettings ReceivingProofJobsSettings { get; private set; }
 
+        public IJobAccessor JobAccessor { get; private set; }
+
+        public IPrinterPool PrinterPool { get; private set; }
+
+        public IJobTemplatePool JobTemplatePool { get; private set; }
+
+        public IRuleSetTemplatePool RuleSetTemplatePool { get; private set; }
+
+        public IEntityConversionPool EntityConversionPool { get; private set; }
+
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
-            PathTranslator = new PathTranslator();
+            PathTranslator = new PathTranslator(SystemDB.DBCommon);
             InfoTablePool = new InfoTablePool(SystemDB.DBCommon);
             ImagePlacement = new ImagePlacement();
 
@@ -77,6 +93,30 @@ namespace QUARORIO.CP.SystemImpl
             SendingProofJobsSettings.Init();
             ReceivingProofJobsSettings = new CP05ReceivingProofJobsSettings(SystemDB.DBCommon);
             ReceivingProofJobsSettings.Init();
+
+            JobAccessor = new JobAccessor();
+            InstallDefaultJobTemplates();
+            JobTemplatePool = new JobTemplatePool(SystemDB, SystemDefaults, PathTranslator);
+            RuleSetTemplatePool = new RuleSetTemplatePool();
+            EntityConversionPool = new EntityConversionPool(SystemDB);
+        }
+
+        /// <summary>
+        /// The default job templates ship inside the program; the file the settings name for them
+        /// is written from there when it is missing.
+        /// </summary>
+        private void InstallDefaultJobTemplates()
+        {
+            object setting;
+            string path = string.Empty;
+            PathType type = PathType.CPAppData;
+            if (SystemDefaults.GetAppConfigObject("DefaultJobTemplates", out setting)
+                && PathTranslator.TranslateToAbsolutePath((string)setting, ref path, ref type) && !File.Exists(path))
+            {
+                using (Stream shipped = typeof(CPSystem).Assembly.GetManifestResourceStream("QUARORIO.CP.JobTemplate.DefaultJobTemplates.xml"))
+                using (FileStream file = File.Create(path))
+                    shipped.CopyTo(file);
+            }
         }
 
         /// <summary>
@@ -90,6 +130,9 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Remote sites: " + RemoteSitePool.GetAllRemoteSites().Length);
             lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
+            lines.Add("Job templates: default template " + (string.IsNullOrEmpty(JobTemplatePool.GetJobTemplateParams(JobTemplateIDs.DefaultJobTID)) ? "missing" : "loaded"));
+            lines.Add("Rule-set templates: " + RuleSetTemplatePool.GetAllRuleSetTemplates().Count);
+            lines.Add("Entity conversion rules: " + EntityConversionPool.GetAllConversionRules().Count);
             return lines;
         }
 

@@ -1,3 +1,5 @@
+using QUARORIO.Caching.Interfaces;
+
 namespace QUARORIO.CPTypes.System
 {
     /// <summary>
@@ -12,5 +14,7 @@ namespace QUARORIO.CPTypes.System
         ICPSystemDefaults SystemDefaults { get; }
 
         ImagePlacement ImagePlacement { get; }
+
+        IJobAccessor JobAccessor { get; }
     }
 }

@@ -1,3 +1,6 @@
+using QUARORIO.CPTypes.Interfaces.ConversionRules;
+using QUARORIO.CPTypes.JobTemplate;
+
 namespace QUARORIO.CPTypes.System
 {
     /// <summary>
@@ -8,5 +11,13 @@ namespace QUARORIO.CPTypes.System
         IInfoTablePool InfoTablePool { get; }
 
         IUnitPool Units { get; }
+
+        IPrinterPool PrinterPool { get; }
+
+        IJobTemplatePool JobTemplatePool { get; }
+
+        IRuleSetTemplatePool RuleSetTemplatePool { get; }
+
+        IEntityConversionPool EntityConversionPool { get; }
     }
 }

@@ -1,3 +1,5 @@
+using QUARORIO.BasicTypes.Types;
+
 namespace QUARORIO.Caching.Interfaces
 {
     /// <summary>
@@ -6,5 +8,15 @@ namespace QUARORIO.Caching.Interfaces
     public interface IRipProperties
     {
         AdvancedRipProperties AdvancedRipProperties { get; }
+
+        int Resolution { get; }
+
+        ResolutionUnit ResoulutionUnit { get; }
+
+        bool Antialiasing { get; }
+
+        int AntialiasingFilter { get; }
+
+        int AntialiasingQuality { get; }
     }
 }

@@ -2,7 +2,7 @@ namespace QUARORIO.Util.Interfaces
 {
     /// <summary>
     /// Turns stored paths with a path variable (e.g. "*CPAppData*\Defaults.xml") into absolute
-    /// paths.
+    /// paths, and absolute paths into stored ones.
     /// </summary>
     public interface IPathTranslate
     {
@@ -12,5 +12,12 @@ namespace QUARORIO.Util.Interfaces
         string SystemPath { get; }
 
         bool TranslateToAbsolutePath(string path, ref string absolutePath, ref PathType type);
+
+        /// <summary>
+        /// Writes a path inside the folder of the variable <paramref name="type"/> as
+        /// "*Variable*" and the rest; false when the variable has no folder or the path lies
+        /// outside it.
+        /// </summary>
+        bool TranslateToRelativePath(string path, ref string relativePath, ref PathType type);
     }
 }

@@ -6,5 +6,6 @@ namespace QUARORIO.Util.Interfaces
     public enum PathType
     {
         CPAppData,
+        FileSystem,
     }
 }

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Xml;
+using QUARORIO.Caching.Interfaces;
+using QUARORIO.CPTypes.Image;
+using QUARORIO.CPTypes.JobTemplate;
+using Xunit;
+
+namespace QUARORIO.Tests
+{
+    public class JobTemplateTests
+    {
+        public class Label : ILabel
+        {
+            public Guid ID { get; set; }
+
+            public List<LabelElement> LabelElements { get; set; } = new List<LabelElement>();
+        }
+
+        public class LabelElement
+        {
+            public string ImagePathName { get; set; }
+        }
+
+        private class Image : IImage
+        {
+            public string Name => "page.pdf";
+
+            public CleanupBackupParams ImageFileCleanupBackupParams => new CleanupBackupParams();
+
+            public Sharpening SharpeningParameters => new Sharpening();
+
+            public IRipProperties RipProperties => null;
+        }
+
+        private static XmlNode Node(string xml, string xpath)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.SelectSingleNode(xpath);
+        }
+
+        [Fact]
+        public void Defaults_ShippedTemplateIsInstalledAndRead()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IJobTemplatePool pool = test.System.SystemPools.JobTemplatePool;
+
+                Assert.True(File.Exists(Path.Combine(test.AppData, "DefaultJobTemplates.xml")));
+                Assert.Equal("1", Node(pool.GetJobTemplateParams(JobTemplateIDs.DefaultJobTID), "/JobTemplateParams/Copies").InnerText);
+                Assert.NotNull(Node(pool.GetJobElementDefaults(JobTemplateIDs.DefaultJobTID), "/JobElementDefaults/Job/Label/LabelElements"));
+                Assert.Equal(string.Empty, pool.GetJobElementDefaults(Guid.NewGuid()));
+                Assert.Equal(string.Empty, pool.GetScreensetComboboxDefaultSelection());
+                Assert.Contains("Job templates: default template loaded", test.System.Describe());
+            }
+        }
+
+        [Fact]
+        public void Defaults_SavedLabelAndCleanupAreReadBackAfterUpdate()
+        {
+            using (TestSystem test = new TestSystem(start: false))
+            {
+                string fileSystem = Path.Combine(test.AppData, "FileSystem");
+                test.System.SystemDB.DBCommon.WriteDbInfo("CPPathVariable", "*FileSystem*", fileSystem);
+                test.System.Start();
+                IJobTemplatePool pool = test.System.SystemPools.JobTemplatePool;
+                Label label = new Label { ID = Guid.NewGuid() };
+                label.LabelElements.Add(new LabelElement { ImagePathName = Path.Combine(fileSystem, "logo.png") });
+
+                Assert.True(pool.SetJobLabelDefaults(test.System, label));
+                Assert.True(pool.SetJobCleanupParams(test.System, new Image()));
+                pool.UpdateTemplatePool();
+
+                string elements = pool.GetJobElementDefaults(JobTemplateIDs.DefaultJobTID);
+                Assert.Equal(label.ID.ToString(), Node(elements, "/JobElementDefaults/Job/Label/ID").InnerText);
+                Assert.Equal("*FileSystem*" + Path.DirectorySeparatorChar + "logo.png",
+                             Node(elements, "/JobElementDefaults/Job/Label/LabelElements/LabelElement/ImagePathName").InnerText);
+                Assert.NotNull(Node(pool.GetJobTemplateParams(JobTemplateIDs.DefaultJobTID), "/JobTemplateParams/CleanupBackupParams"));
+            }
+        }
+
+        [Fact]
+        public void Defaults_ChannelOrderSaveKeepsElementDefaults_AndAFileWithoutTheDefaultTemplateFails()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IJobTemplatePool pool = test.System.SystemPools.JobTemplatePool;
+
+                Assert.True(pool.SetJobImageChannelPrintOrderDefaults(ChannelOrder.Method.BeepBeep_v15_x_and_higher));
+                Assert.True(pool.SetJobLabelDefaults(test.System, null));
+
+                string path = Path.Combine(test.AppData, "DefaultJobTemplates.xml");
+                File.WriteAllText(path, Regex.Replace(File.ReadAllText(path), JobTemplateIDs.DefaultJobTID.ToString(), Guid.NewGuid().ToString(), RegexOptions.IgnoreCase));
+                Assert.False(pool.SetJobPriorityAndCopies(2, 3));
+            }
+        }
+    }
+}
