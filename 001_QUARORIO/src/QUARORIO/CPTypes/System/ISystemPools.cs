@@ -1,3 +1,6 @@
+using QUARORIO.CPTypes.Interfaces.ConversionRules;
+using QUARORIO.CPTypes.JobTemplate;
+
 namespace QUARORIO.CPTypes.System
 {
     /// <summary>
@@ -10,5 +13,13 @@ namespace QUARORIO.CPTypes.System
         IUnitPool Units { get; }
 
         IPaperPool PaperPool { get; }
+
+        IPrinterPool PrinterPool { get; }
+
+        IJobTemplatePool JobTemplatePool { get; }
+
+        IRuleSetTemplatePool RuleSetTemplatePool { get; }
+
+        IEntityConversionPool EntityConversionPool { get; }
     }
 }
