@@ -6,7 +6,6 @@ using System.Threading;
 using System.Xml;
 using BasicTools;
 using BasicTools.Logging;
-using QUARORIO.CP.Environment;
 using QUARORIO.CP.Paper;
 using QUARORIO.CP.Printer;
 using QUARORIO.CPTypes.QuarorioResult;
@@ -14,7 +13,6 @@ using QUARORIO.CPTypes.PaperSettings;
 using QUARORIO.CPTypes.System;
 using QUARORIO.Db;
 using QUARORIO.Tools.XML;
-using QUARORIO.Tools.XMLParse;
 
 namespace QUARORIO.CP.CaliContainers
 {

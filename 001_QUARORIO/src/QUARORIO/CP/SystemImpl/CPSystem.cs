@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using CPTools.Pools.Base;
 using CPTools.ProductInfo;
 using QUARORIO.Caching;
+using QUARORIO.CP.CaliContainers;
 using QUARORIO.CP.ICCDefaults;
 using QUARORIO.CP.Remote;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
@@ -49,6 +50,8 @@ namespace QUARORIO.CP.SystemImpl
 
         public ICP05EmailSettings EmailSettings { get; private set; }
 
+        public ICaliContainerPool CaliContainers { get; private set; }
+
         public ICP05SendingProofJobsSettings SendingProofJobsSettings { get; private set; }
 
         public ICP05ReceivingProofJobsSettings ReceivingProofJobsSettings { get; private set; }
@@ -77,6 +80,8 @@ namespace QUARORIO.CP.SystemImpl
             SendingProofJobsSettings.Init();
             ReceivingProofJobsSettings = new CP05ReceivingProofJobsSettings(SystemDB.DBCommon);
             ReceivingProofJobsSettings.Init();
+
+            CaliContainers = new CaliContainerPool(SystemDB);
         }
 
         /// <summary>
@@ -90,6 +95,7 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Remote sites: " + RemoteSitePool.GetAllRemoteSites().Length);
             lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
+            lines.Add("Calibration sets: " + CaliContainers.Get().Count + ", " + CaliContainers.GetActivatedCalisets().Count + " activated");
             return lines;
         }
 

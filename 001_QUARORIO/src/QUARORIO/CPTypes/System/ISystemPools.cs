@@ -8,5 +8,7 @@ namespace QUARORIO.CPTypes.System
         IInfoTablePool InfoTablePool { get; }
 
         IUnitPool Units { get; }
+
+        ICaliContainerPool CaliContainers { get; }
     }
 }

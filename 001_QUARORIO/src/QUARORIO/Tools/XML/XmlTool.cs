@@ -10,7 +10,7 @@ namespace QUARORIO.Tools.XML
         /// <summary>
         /// The first child element of that name, or null.
         /// </summary>
-        public static XmlNode GetXmlNode(XmlNode parent, string name)
+        public static XmlNode GetXmlNode(this XmlNode parent, string name)
         {
             return parent == null ? null : parent.SelectSingleNode(name);
         }
