@@ -12,14 +12,14 @@ namespace QUARORIO.Tests
         public static readonly Guid Printer = Guid.NewGuid(), Paper = Guid.NewGuid();
 
         /// <summary>
-        /// A set with one detail and one binding to Printer and Paper.
+        /// A set with one detail and one binding to Printer and Paper (or the paper given).
         /// </summary>
-        public static CaliContainer Set(Guid id, string status, string hardware, string settings, Guid? detail = null)
+        public static CaliContainer Set(Guid id, string status, string hardware, string settings, Guid? detail = null, Guid? paper = null)
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml("<CaliContainers><CaliContainer><ID>" + id + "</ID><Name>Set " + hardware + settings + "</Name><ActivationStatus>" + status
                 + "</ActivationStatus><Details><Detail><ID>" + (detail ?? Guid.NewGuid()) + "</ID></Detail></Details><Bindings><Binding><ID>" + Guid.NewGuid()
-                + "</ID><PrinterType>" + Printer + "</PrinterType><PaperType>" + Paper + "</PaperType><Hardware>" + hardware + "</Hardware><Settings>" + settings
+                + "</ID><PrinterType>" + Printer + "</PrinterType><PaperType>" + (paper ?? Paper) + "</PaperType><Hardware>" + hardware + "</Hardware><Settings>" + settings
                 + "</Settings><IsMaster>true</IsMaster></Binding></Bindings></CaliContainer></CaliContainers>");
             CaliContainer set = new CaliContainer();
             set.SetXml(doc.DocumentElement);

@@ -5,6 +5,7 @@ using QUARORIO.Caching;
 using QUARORIO.CP.CaliContainers;
 using QUARORIO.CP.ICCDefaults;
 using QUARORIO.CP.Remote;
+using QUARORIO.CP.Standard;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
@@ -18,7 +19,7 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem, ISystemPools
+    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools
     {
         /// <summary>
         /// The database exists from the start, so that rows can be put in before the pools load.
@@ -31,6 +32,8 @@ namespace QUARORIO.CP.SystemImpl
         public ICPDatabase SystemDB { get; private set; }
 
         public ISystemPools SystemPools => this;
+
+        public IWorkflowPools WorkflowPools => this;
 
         public IInfoTablePool InfoTablePool { get; private set; }
 
@@ -51,6 +54,8 @@ namespace QUARORIO.CP.SystemImpl
         public ICP05EmailSettings EmailSettings { get; private set; }
 
         public ICaliContainerPool CaliContainers { get; private set; }
+
+        public IStandardPool StdPool { get; private set; }
 
         public ICP05SendingProofJobsSettings SendingProofJobsSettings { get; private set; }
 
@@ -82,6 +87,9 @@ namespace QUARORIO.CP.SystemImpl
             ReceivingProofJobsSettings.Init();
 
             CaliContainers = new CaliContainerPool(SystemDB);
+            // No printer pool yet: the standards' environment is then not valid, so the pool
+            // starts empty and does not follow the calibration sets until it has one.
+            StdPool = new StandardPool(new StandardPoolEnvironment(SystemDB, CaliContainers, null));
         }
 
         /// <summary>
@@ -96,6 +104,7 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
             lines.Add("Calibration sets: " + CaliContainers.Get().Count + ", " + CaliContainers.GetActivatedCalisets().Count + " activated");
+            lines.Add("Proof standards: " + StdPool.GetDetail().Count + " details");
             return lines;
         }
 

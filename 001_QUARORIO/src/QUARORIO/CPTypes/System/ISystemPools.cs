@@ -10,5 +10,7 @@ namespace QUARORIO.CPTypes.System
         IUnitPool Units { get; }
 
         ICaliContainerPool CaliContainers { get; }
+
+        IStandardPool StdPool { get; }
     }
 }
