@@ -69,7 +69,7 @@ namespace QUARORIO.Tests
                 Assert.True(test.System.SystemPools.StdPool.UpdateStandardDetail(detail));
                 pool.Refresh();
                 Assert.Equal(second, pool.GetDeactivatedDetailIDs().Single());
-                Assert.Equal("Proof standards: 2 details", test.System.Describe().Last());
+                Assert.Contains("Proof standards: 2 details", test.System.Describe());
 
                 Assert.True(pool.RemoveStandardWithDetails(std.ID));
                 Assert.Null(pool.GetStandard(std.ID));

@@ -15,9 +15,9 @@ namespace QUARORIO.CP.Standard
     public class Standard
     {
         /// <summary>
-        /// Creator of the standards that ship with the product.
+        /// Creator of the entities that ship with the product (the ID the paper types use too).
         /// </summary>
-        public static readonly Guid QUARORIOCreatorID = new Guid("5b0f3a52-8c1d-4f6e-9a27-d3c4e1b8a690");
+        public static readonly Guid QUARORIOCreatorID = new Guid("bdea1e6e-10ca-4e1f-aa27-76d90a6c9a6b");
 
         private readonly List<StandardDetail> _details = new List<StandardDetail>();
 

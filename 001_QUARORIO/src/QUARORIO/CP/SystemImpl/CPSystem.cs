@@ -1,10 +1,13 @@
 using System.Collections.Generic;
 using CPTools.Pools.Base;
+using CPTools.Pools.Boundaries;
+using CPTools.Pools.Pools;
 using CPTools.ProductInfo;
 using QUARORIO.Caching;
 using QUARORIO.CP.CaliContainers;
 using QUARORIO.CP.ICCDefaults;
 using QUARORIO.CP.Remote;
+using QUARORIO.CP.SpotColors;
 using QUARORIO.CP.Standard;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.ProductInfo;
@@ -57,6 +60,17 @@ namespace QUARORIO.CP.SystemImpl
 
         public IStandardPool StdPool { get; private set; }
 
+        public ISpotColorPool SpotColorPool { get; private set; }
+
+        /// <summary>
+        /// Reads the spot-colour database files.
+        /// </summary>
+        public IDb3Connector Db3Connector { get; private set; }
+
+        public ISpotColorCache SpotColorCache { get; private set; }
+
+        public ISpotSetCache SpotSetCache { get; private set; }
+
         public ICP05SendingProofJobsSettings SendingProofJobsSettings { get; private set; }
 
         public ICP05ReceivingProofJobsSettings ReceivingProofJobsSettings { get; private set; }
@@ -90,6 +104,13 @@ namespace QUARORIO.CP.SystemImpl
             // No printer pool yet: the standards' environment is then not valid, so the pool
             // starts empty and does not follow the calibration sets until it has one.
             StdPool = new StandardPool(new StandardPoolEnvironment(SystemDB, CaliContainers, null));
+            // Without paper, printer-type and printer pools the spot colours load on first use.
+            SpotColorPoolEnvironment spotColors = new SpotColorPoolEnvironment(SystemDB, ProductInfo, new UpdatesCollector());
+            spotColors.CaliContainerPool = CaliContainers;
+            SpotColorPool = new SpotColorPool(spotColors);
+            Db3Connector = new Db3Connector();
+            SpotColorCache = CPTools.Pools.Boundaries.SpotColorCache.Create();
+            SpotSetCache = CPTools.Pools.Boundaries.SpotSetCache.Create(Db3Connector);
         }
 
         /// <summary>
@@ -105,6 +126,7 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
             lines.Add("Calibration sets: " + CaliContainers.Get().Count + ", " + CaliContainers.GetActivatedCalisets().Count + " activated");
             lines.Add("Proof standards: " + StdPool.GetDetail().Count + " details");
+            lines.Add("Spot colours: " + SpotColorPool.GetDetail().Count + " details");
             return lines;
         }
 

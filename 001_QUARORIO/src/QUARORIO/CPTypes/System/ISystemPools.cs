@@ -12,5 +12,7 @@ namespace QUARORIO.CPTypes.System
         ICaliContainerPool CaliContainers { get; }
 
         IStandardPool StdPool { get; }
+
+        ISpotColorPool SpotColorPool { get; }
     }
 }
