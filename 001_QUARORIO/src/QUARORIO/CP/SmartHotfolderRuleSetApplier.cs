@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using BasicTools.Logging;
 using QUARORIO.Db;
-using QUARORIO.CPTypes.Classes;
 using QUARORIO.CPTypes.SmartHotfolder;
 
 namespace QUARORIO.CP
@@ -282,28 +281,26 @@ namespace QUARORIO.CP
 
             if (isAsterixUsed)
             {
-                // An empty '*' capture removes just the first '*' in the rule value, while a
-                // non-empty capture replaces every '*'.
+                // The capture replaces every '*' in the rule value; an empty capture removes them.
                 if (!string.IsNullOrEmpty(asterixValue))
                 {
                     newString = originalString.Replace("*", asterixValue);
                 }
                 else
                 {
-                    int indexOfAsterix = originalString.IndexOf('*');
-                    newString = indexOfAsterix >= 0 ? originalString.Remove(indexOfAsterix, 1) : originalString;
+                    newString = originalString.Replace("*", string.Empty);
                 }
             }
             else if (questionMarkValues.Count > 0)
             {
-                // The loop advances progress on every pass, including the final one that finds no
-                // more '?', so it reads one value per '?' found.
+                // One value per '?' found, in order; a '?' beyond the captured values stays as it
+                // is.
                 int progress = 0;
                 int indexOfQuestionMark = -1;
                 do
                 {
                     indexOfQuestionMark = originalString.IndexOf('?', indexOfQuestionMark + 1);
-                    if (indexOfQuestionMark != -1)
+                    if (indexOfQuestionMark != -1 && progress < questionMarkValues.Count)
                     {
                         originalString = originalString.Remove(indexOfQuestionMark, 1);
                         // Searching continues after the inserted value, so a captured '?'

@@ -24,6 +24,21 @@ namespace QUARORIO.Db
             }
         }
 
+        public Dictionary<Guid, string> GetStandardNamesForJobCreation()
+        {
+            lock (_lock)
+            {
+                Dictionary<Guid, string> names = new Dictionary<Guid, string>();
+                foreach (QUARORIO.CP.Standard.Standard standard in _standards.Values.Where(s => s.ContextID == Guid.Empty
+                    && s.GetDetails().Any(d => d.ActivationStatus == QUARORIO.CPTypes.ActivationStatus.Activated)).OrderBy(s => s.Name))
+                {
+                    names.Add(standard.ID, standard.Name);
+                }
+
+                return names;
+            }
+        }
+
         public bool SetStandard(QUARORIO.CP.Standard.Standard standard)
         {
             lock (_lock)

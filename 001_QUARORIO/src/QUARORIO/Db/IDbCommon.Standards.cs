@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace QUARORIO.Db
@@ -13,5 +14,10 @@ namespace QUARORIO.Db
         /// All workflows, with the standard and the standard versions they use.
         /// </summary>
         List<WorkflowLight> GetWorkflowDefsOptimized();
+
+        /// <summary>
+        /// Names of the library standards with an activated detail, by standard ID, in name order.
+        /// </summary>
+        Dictionary<Guid, string> GetStandardNamesForJobCreation();
     }
 }
