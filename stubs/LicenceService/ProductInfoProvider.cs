@@ -1,6 +1,7 @@
 // Stand-in for the licence service behind IProductInfo (product name, serial number and
 // licences), which can't be had here. It names the product and never grants a licence: any
 // member that asks for one answers no.
+using System;
 using QUARORIO.CPTypes.ProductInfo;
 
 namespace CPTools.ProductInfo
@@ -13,6 +14,28 @@ namespace CPTools.ProductInfo
         public string ProductCaption
         {
             get { return "QUARORIO"; }
+        }
+
+        public bool IsLicenseAvailable(uint license)
+        {
+            return false;
+        }
+
+        public bool IsPrinterLicenseAvailable(uint license)
+        {
+            return false;
+        }
+
+        public bool TryIsLicenseAvailable(Licenses license)
+        {
+            return false;
+        }
+
+        /// <summary>
+        /// No printer cookie is ever given out, so there is none to give back.
+        /// </summary>
+        public void FreePrinterCookie(uint license, Guid printerId)
+        {
         }
     }
 }

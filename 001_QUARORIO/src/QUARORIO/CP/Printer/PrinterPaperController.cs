@@ -205,8 +205,9 @@ namespace QUARORIO.CP.Printer
 		/// <returns>True if Reset is useful</returns>
 		public bool IsResetAvailable()
 		{
-			// Returns false for every right except Printer_Only and Read.
-			if (_right != PrinterPaperAccessRight.Printer_Only && _right != PrinterPaperAccessRight.Read)
+			// Returns false for every right except Printer_Only and All_Configurable, the rights
+			// Reset acts on.
+			if (_right != PrinterPaperAccessRight.Printer_Only && _right != PrinterPaperAccessRight.All_Configurable)
 				return false;
 
 			foreach (IBasicPropertyInfo pi in GetProperties())
@@ -374,7 +375,7 @@ namespace QUARORIO.CP.Printer
                 return null;
             }
 
-            return _printerPaper.PrinterTypePaper.AdvancedSettings;
+            return _printerPaper.AdvancedSettings;
         }
 
         public List<object> GetPropertyInstances(string name)
@@ -413,7 +414,7 @@ namespace QUARORIO.CP.Printer
 			// through to build the provider; All_Configurable passes both lists as null.
 			switch (_right)
 			{
-                case PrinterPaperAccessRight.Readonly:
+                case PrinterPaperAccessRight.ReadOnly:
                     mustCopyFromBaseTypes = new List<Type> { typeof(PrinterTypePaper) };
                     goto case PrinterPaperAccessRight.All_Configurable;
 

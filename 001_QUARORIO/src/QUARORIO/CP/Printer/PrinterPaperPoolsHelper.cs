@@ -45,10 +45,8 @@ namespace QUARORIO.CP.Printer
         /// </summary>
         public IPrinterTypePool PrinterTypePool
         {
-            // Always returns null and ignores anything assigned, so callers must not rely on this
-            // helper for printer types.
-            get { return null; }
-            set { }
+            get { return _printerTypePool; }
+            set { _printerTypePool = value; }
         }
 
         /// <summary>
@@ -85,6 +83,7 @@ namespace QUARORIO.CP.Printer
         IPaperPool _paperPool;
         IPrinterPaperPool _printerPaperPool;
         IPrinterPool _printerPool;
+        IPrinterTypePool _printerTypePool;
         IUnitPool _unitsPool;
 
         #endregion Private members

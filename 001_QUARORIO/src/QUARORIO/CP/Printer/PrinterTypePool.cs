@@ -7,13 +7,9 @@ namespace QUARORIO.CP.Printer
     using System.Collections.Generic;
     using System.Reflection;
     using System.Xml;
-    using BasicTools.Logging;
+    using global::BasicTools.Logging;
     using CPTools.Pools.Pools;
-    using QUARORIO.Attributes;
-    using QUARORIO.CP.Env;
     using QUARORIO.CPTypes;
-    using QUARORIO.CPTypes.Caliset;
-    using QUARORIO.CPTypes.Paper;
     using QUARORIO.CPTypes.Printer;
     using QUARORIO.CPTypes.ProductInfo;
     using QUARORIO.CPTypes.System;
@@ -21,7 +17,6 @@ namespace QUARORIO.CP.Printer
     using QUARORIO.Db;
     using QUARORIO.Printers;
     using QUARORIO.Printers.PrinterUtilities;
-    using QUARORIO.Printers.PrinterUtilities.Advanced;
     using QUARORIO.Tools.Attributes;
     using QUARORIO.Tools.XML;
     using System.Diagnostics;
@@ -79,7 +74,7 @@ namespace QUARORIO.CP.Printer
             if (_searchManager == null)
                 return false;
 
-            return _searchManager.StartSearch();
+            return _searchManager.StartSearch(Guid.Empty);
         }
 
         /// <summary>
@@ -390,13 +385,13 @@ namespace QUARORIO.CP.Printer
                     switch (printerTypeFilter)
                     {
                         case PrinterTypeFilter.ALL:
-                            addEntry = entry.TypeSettings.ActivationStatus == ActivationStatus.Normal;
+                            addEntry = entry.TypeSettings.ActivationStatus == ActivationStatus.Activated;
                             break;
                         case PrinterTypeFilter.FILTER_NON_DEVELOPMENT:
-                            addEntry = entry.TreatAsNonDevelopment && entry.TypeSettings.ActivationStatus == ActivationStatus.Normal;
+                            addEntry = entry.TreatAsNonDevelopment && entry.TypeSettings.ActivationStatus == ActivationStatus.Activated;
                             break;
                         case PrinterTypeFilter.LICENSED:
-                            addEntry = entry.IsLicensed && entry.TypeSettings.ActivationStatus == ActivationStatus.Normal;
+                            addEntry = entry.IsLicensed && entry.TypeSettings.ActivationStatus == ActivationStatus.Activated;
                             break;
                         // FILTER_NO_LICENSES throws on the first entry; with empty content the
                         // result is just an empty list.
@@ -437,6 +432,9 @@ namespace QUARORIO.CP.Printer
                         case PrinterTypeFilter.LICENSED:
                             addEntry = entry.IsLicensed;
                             break;
+                        case PrinterTypeFilter.DynamicMediaPrinterTypesOnly:
+                            addEntry = PrinterFactoryUtil.CreatePrinterModelPart(entry.PrinterClassType).HasDynamicMedia;
+                            break;
                         case PrinterTypeFilter.FILTER_NO_LICENSES:
                             //No longer valid: the non dev lic cannot be filtered out
                             throw new NotImplementedException();
@@ -467,6 +465,8 @@ namespace QUARORIO.CP.Printer
                     switch (printerTypeFilter)
                     {
                         case PrinterTypeFilter.ALL:
+                        case PrinterTypeFilter.NoNetworkPrinter:
+                        case PrinterTypeFilter.InstalledPrinterInstance | PrinterTypeFilter.PrinterModel:
                             addEntry = true;
                             break;
                         case PrinterTypeFilter.FILTER_NON_DEVELOPMENT:
@@ -803,7 +803,7 @@ namespace QUARORIO.CP.Printer
         {
             var productInfo = _printerTypePoolEnvironment.ProductInfo;
             // This checks only the white product license. It does not look at any printer license.
-            return productInfo.IsLicenseAvailable(Licenses.WHITE_PRODUCT_LIC);
+            return productInfo.IsLicenseAvailable((uint)Licenses.WHITE_PRODUCT_LIC);
         }
 
         /// <summary>
@@ -840,7 +840,7 @@ namespace QUARORIO.CP.Printer
         public bool SomeLayerInkPrinterLicenseWithLayerChainLicenseAvailable()
         {
             var productInfo = _printerTypePoolEnvironment.ProductInfo;
-            return productInfo.IsLicenseAvailable(Licenses.LAYER_COLOR_LIC);
+            return productInfo.IsLicenseAvailable((uint)Licenses.LAYER_COLOR_LIC);
         }
 
         /// <summary>
@@ -1095,7 +1095,7 @@ namespace QUARORIO.CP.Printer
         {
             PrinterWorkflowSettings workflowSettings = new PrinterWorkflowSettings(entry.PrinterClassType);
             PrinterFactoryUtil.SetWorkflowSettingsEnvironment(
-                PrinterFactoryUtil.CreateJobSettingsEnvironment(
+                PrinterFactoryUtil.CreateWorkflowSettingsEnvironment(
                     workflowSettings.Parts,
                     null,
                     entry.TypeSettings,

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using CPTools.Pools.Base;
+using CPTools.Pools.Pools;
 using CPTools.ProductInfo;
 using QUARORIO.Caching;
 using QUARORIO.CP.ICCDefaults;
+using QUARORIO.CP.Printer;
 using QUARORIO.CP.Remote;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.ProductInfo;
@@ -55,12 +57,26 @@ namespace QUARORIO.CP.SystemImpl
 
         public ICP05ReceivingProofJobsSettings ReceivingProofJobsSettings { get; private set; }
 
+        public IPrinterTypePool PrinterTypePool { get; private set; }
+
+        /// <summary>
+        /// The printer types' and printers' paper settings, handed to the printer pools'
+        /// environments.
+        /// </summary>
+        public IPrinterPaperPool PrinterPaperPool { get; private set; }
+
+        private PrinterTypePoolInitializerFrontend _printerTypePoolInitializer;
+
+        private PrinterTypePaperUpdateOnFirstStart _printerTypePaperUpdate;
+
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
             PathTranslator = new PathTranslator();
             InfoTablePool = new InfoTablePool(SystemDB.DBCommon);
             ImagePlacement = new ImagePlacement();
+            // The printer models load in the background while the other pools start.
+            _printerTypePoolInitializer = new PrinterTypePoolInitializerFrontend(SystemDB, ProductInfo);
 
             // Init reads the RIP and ICC defaults and writes through SystemDefaults, so both are
             // set first and SystemDefaults is this same object.
@@ -72,6 +88,18 @@ namespace QUARORIO.CP.SystemImpl
 
             Units = new UnitPool(SystemDefaults);
             PaperPool = new PaperPool(SystemDB, Units, SystemDefaults.DefaultUnit);
+
+            // The printer-paper pool and the printer-type pool need each other: the first loads
+            // its rows, the second starts with it, then the first builds its indexes.
+            PrinterPaperPool printerPaperPool = new PrinterPaperPool(SystemDB);
+            printerPaperPool.PreInit(PaperPool);
+            PrinterTypePoolEnvironment printerTypes = new PrinterTypePoolEnvironment(SystemDB, ProductInfo, Units);
+            printerTypes.PaperPool = PaperPool;
+            printerTypes.PrinterPaperPool = printerPaperPool;
+            PrinterTypePool = new PrinterTypePool(printerTypes, _printerTypePoolInitializer);
+            printerPaperPool.Init(PaperPool, PrinterTypePool);
+            PrinterPaperPool = printerPaperPool;
+            _printerTypePaperUpdate = PrinterTypePaperUpdateOnFirstStart.StartIfNeeded(PrinterTypePool, (IDbInfoDetails)SystemDB);
 
             RemoteSitePool = new RemoteSitePool(SystemDB.DBCommon);
             MeasurementDevices = MeasurementDevicePool.Create(SystemDB);
@@ -93,6 +121,10 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Database: in memory");
             lines.Add("System settings: length unit " + SystemDefaults.DefaultUnit + ", job cleanup " + SystemDefaults.JobCleanupMode);
             lines.Add("Papers: " + PaperPool.GetAllActivatedPaperIDs().Count + " activated types, " + PaperPool.GetAllPaperSizeSettings().Length + " sizes");
+            lines.Add("Printer types: " + PrinterTypePool.GetFilteredPrinterTypeIds(PrinterTypeFilter.ALL, false).Count + " models, "
+                + PrinterTypePool.GetActivatedFilteredPrinterTypeIds(PrinterTypeFilter.ALL).Count + " activated, "
+                + (PrinterTypePool.HasAvailablePrinterLicenses ? "licensed" : "no printer licence"));
+            lines.Add("Printer papers: " + PrinterPaperPool.GetAllAdvancedPaperSettings().Length + " printer-type papers");
             lines.Add("Remote sites: " + RemoteSitePool.GetAllRemoteSites().Length);
             lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
@@ -101,6 +133,10 @@ namespace QUARORIO.CP.SystemImpl
 
         public void Shutdown()
         {
+            if (_printerTypePaperUpdate != null)
+                _printerTypePaperUpdate.Dispose();
+            if (_printerTypePoolInitializer != null)
+                _printerTypePoolInitializer.Dispose();
             CPSystemDefaults defaults = SystemDefaults as CPSystemDefaults;
             if (defaults != null)
                 defaults.CleanUp();

@@ -14,7 +14,7 @@ namespace QUARORIO.CP.SystemImpl
 	/// special IPrinterPaperPool implementation
 	/// </summary>
 	[System.Runtime.InteropServices.ComVisibleAttribute(false)]
-	public class PrinterPaperPool : BasicTools.TraceBase<PrinterPaperPool>, IPrinterPaperPool
+	public class PrinterPaperPool : global::BasicTools.TraceBase<PrinterPaperPool>, IPrinterPaperPool
 	{
 		#region private fields
 		private readonly ICPDatabase _db;

@@ -1,3 +1,5 @@
+using System;
+
 namespace QUARORIO.CPTypes.ProductInfo
 {
     /// <summary>
@@ -6,5 +8,26 @@ namespace QUARORIO.CPTypes.ProductInfo
     public interface IProductInfo
     {
         string ProductCaption { get; }
+
+        /// <summary>
+        /// True when the licence (a Licenses value) is available.
+        /// </summary>
+        bool IsLicenseAvailable(uint license);
+
+        /// <summary>
+        /// True when a printer licence of that number is available.
+        /// </summary>
+        bool IsPrinterLicenseAvailable(uint license);
+
+        /// <summary>
+        /// Asks the licence service once more for a licence it has not found yet.
+        /// </summary>
+        bool TryIsLicenseAvailable(Licenses license);
+
+        /// <summary>
+        /// Gives back the printer's cookie of a printer licence; Guid.Empty gives back those of the
+        /// licence that no printer holds.
+        /// </summary>
+        void FreePrinterCookie(uint license, Guid printerId);
     }
 }

@@ -10,5 +10,7 @@ namespace QUARORIO.CPTypes.System
         IUnitPool Units { get; }
 
         IPaperPool PaperPool { get; }
+
+        IPrinterTypePool PrinterTypePool { get; }
     }
 }

@@ -1,0 +1,9 @@
+namespace QUARORIO.CPInterop
+{
+    /// <summary>
+    /// The native colour engine, as it is handed on to the printer models.
+    /// </summary>
+    public interface IInterop
+    {
+    }
+}
