@@ -9,6 +9,7 @@ using QUARORIO.Caching.Interfaces;
 using QUARORIO.Caching;
 using QUARORIO.CP.ICCDefaults;
 using QUARORIO.CP.JobTemplate;
+using QUARORIO.CP.Printer;
 using QUARORIO.CP.Remote;
 using QUARORIO.CP.SpotColors;
 using QUARORIO.CP.Standard;
@@ -92,12 +93,26 @@ namespace QUARORIO.CP.SystemImpl
 
         public IEntityConversionPool EntityConversionPool { get; private set; }
 
+        public IPrinterTypePool PrinterTypePool { get; private set; }
+
+        /// <summary>
+        /// The printer types' and printers' paper settings, handed to the printer pools'
+        /// environments.
+        /// </summary>
+        public IPrinterPaperPool PrinterPaperPool { get; private set; }
+
+        private PrinterTypePoolInitializerFrontend _printerTypePoolInitializer;
+
+        private PrinterTypePaperUpdateOnFirstStart _printerTypePaperUpdate;
+
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
             PathTranslator = new PathTranslator(SystemDB.DBCommon);
             InfoTablePool = new InfoTablePool(SystemDB.DBCommon);
             ImagePlacement = new ImagePlacement();
+            // The printer models load in the background while the other pools start.
+            _printerTypePoolInitializer = new PrinterTypePoolInitializerFrontend(SystemDB, ProductInfo);
 
             // Init reads the RIP and ICC defaults and writes through SystemDefaults, so both are
             // set first and SystemDefaults is this same object.
@@ -110,6 +125,21 @@ namespace QUARORIO.CP.SystemImpl
             Units = new UnitPool(SystemDefaults);
             PaperPool = new PaperPool(SystemDB, Units, SystemDefaults.DefaultUnit);
 
+            CaliContainers = new CaliContainerPool(SystemDB);
+
+            // The printer-paper pool and the printer-type pool need each other: the first loads
+            // its rows, the second starts with it, then the first builds its indexes.
+            PrinterPaperPool printerPaperPool = new PrinterPaperPool(SystemDB);
+            printerPaperPool.PreInit(PaperPool);
+            PrinterTypePoolEnvironment printerTypes = new PrinterTypePoolEnvironment(SystemDB, ProductInfo, Units);
+            printerTypes.PaperPool = PaperPool;
+            printerTypes.PrinterPaperPool = printerPaperPool;
+            printerTypes.CaliContainerPool = CaliContainers;
+            PrinterTypePool = new PrinterTypePool(printerTypes, _printerTypePoolInitializer);
+            printerPaperPool.Init(PaperPool, PrinterTypePool);
+            PrinterPaperPool = printerPaperPool;
+            _printerTypePaperUpdate = PrinterTypePaperUpdateOnFirstStart.StartIfNeeded(PrinterTypePool, (IDbInfoDetails)SystemDB);
+
             RemoteSitePool = new RemoteSitePool(SystemDB.DBCommon);
             MeasurementDevices = MeasurementDevicePool.Create(SystemDB);
 
@@ -120,14 +150,14 @@ namespace QUARORIO.CP.SystemImpl
             ReceivingProofJobsSettings = new CP05ReceivingProofJobsSettings(SystemDB.DBCommon);
             ReceivingProofJobsSettings.Init();
 
-            CaliContainers = new CaliContainerPool(SystemDB);
             // No printer pool yet: the standards' environment is then not valid, so the pool
             // starts empty and does not follow the calibration sets until it has one.
             StdPool = new StandardPool(new StandardPoolEnvironment(SystemDB, CaliContainers, null));
-            // Without printer-type and printer pools the spot colours load on first use.
+            // Without a printer pool the spot colours load on first use.
             SpotColorPoolEnvironment spotColors = new SpotColorPoolEnvironment(SystemDB, ProductInfo, new UpdatesCollector());
             spotColors.CaliContainerPool = CaliContainers;
             spotColors.PaperPool = PaperPool;
+            spotColors.PrinterTypePool = PrinterTypePool;
             SpotColorPool = new SpotColorPool(spotColors);
             Db3Connector = new Db3Connector();
             SpotColorCache = CPTools.Pools.Boundaries.SpotColorCache.Create();
@@ -167,6 +197,10 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Database: in memory");
             lines.Add("System settings: length unit " + SystemDefaults.DefaultUnit + ", job cleanup " + SystemDefaults.JobCleanupMode);
             lines.Add("Papers: " + PaperPool.GetAllActivatedPaperIDs().Count + " activated types, " + PaperPool.GetAllPaperSizeSettings().Length + " sizes");
+            lines.Add("Printer types: " + PrinterTypePool.GetFilteredPrinterTypeIds(PrinterTypeFilter.ALL, false).Count + " models, "
+                + PrinterTypePool.GetActivatedFilteredPrinterTypeIds(PrinterTypeFilter.ALL).Count + " activated, "
+                + (PrinterTypePool.HasAvailablePrinterLicenses ? "licensed" : "no printer licence"));
+            lines.Add("Printer papers: " + PrinterPaperPool.GetAllAdvancedPaperSettings().Length + " printer-type papers");
             lines.Add("Remote sites: " + RemoteSitePool.GetAllRemoteSites().Length);
             lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
@@ -181,6 +215,10 @@ namespace QUARORIO.CP.SystemImpl
 
         public void Shutdown()
         {
+            if (_printerTypePaperUpdate != null)
+                _printerTypePaperUpdate.Dispose();
+            if (_printerTypePoolInitializer != null)
+                _printerTypePoolInitializer.Dispose();
             CPSystemDefaults defaults = SystemDefaults as CPSystemDefaults;
             if (defaults != null)
                 defaults.CleanUp();

@@ -21,10 +21,13 @@ namespace QUARORIO.CPTypes.System
         IRuleSetTemplatePool RuleSetTemplatePool { get; }
 
         IEntityConversionPool EntityConversionPool { get; }
+
         ICaliContainerPool CaliContainers { get; }
 
         IStandardPool StdPool { get; }
 
         ISpotColorPool SpotColorPool { get; }
+
+        IPrinterTypePool PrinterTypePool { get; }
     }
 }
