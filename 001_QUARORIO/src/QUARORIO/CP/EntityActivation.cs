@@ -114,7 +114,7 @@ namespace QUARORIO.CP
 
         public void Deactivate<T>(List<Guid> ids) where T : IEntity
         {
-            Activation<T>().SetActivationState(ids, ActivationStatus.NotActivated);
+            Activation<T>().SetActivationState(ids, ActivationStatus.Deactivated);
         }
 
         public void SetNotDownloaded<T>(List<Guid> ids) where T : IEntity

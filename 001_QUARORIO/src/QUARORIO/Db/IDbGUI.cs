@@ -6,5 +6,9 @@ namespace QUARORIO.Db
     /// </summary>
     public partial interface IDbGUI
     {
+        /// <summary>
+        /// The entity tables, one property a table.
+        /// </summary>
+        IDbEntities Entities { get; }
     }
 }

@@ -5,7 +5,6 @@ using System.IO;
 using BasicTools.Logging;
 
 using QUARORIO.Colors;
-using QUARORIO.CPTypes.BasicObjects;
 using QUARORIO.CPTypes.System;
 
 namespace CPTools.Pools.Boundaries

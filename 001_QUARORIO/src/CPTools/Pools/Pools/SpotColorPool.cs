@@ -10,8 +10,6 @@ using QUARORIO.Db;
 using QUARORIO.Localized.Resources.Properties;
 using System.Windows.Forms;
 using System.Linq;
-using QUARORIO.CP.Calibration.Serialize.XML;
-using QUARORIO.CPTypes.Globals;
 
 namespace CPTools.Pools.Pools
 {
@@ -163,7 +161,7 @@ namespace CPTools.Pools.Pools
 
             // General spot colors are searched before job-context ones, and the first match is
             // returned.
-            foreach (SpotColor spotColor in this.GetSpotColors(Guid.Empty))
+            foreach (SpotColor spotColor in this.GetSpotColors(Guid.Empty) ?? new SpotColor[0])
             {
                 SpotColorDetail detail = spotColor.GetDetail(id);
                 if (detail != null)
@@ -171,7 +169,7 @@ namespace CPTools.Pools.Pools
                     return detail;
                 }
             }
-            foreach (SpotColor contextSpotColor in GetContextSpotColors(Guid.Empty))
+            foreach (SpotColor contextSpotColor in GetContextSpotColors(Guid.Empty) ?? new SpotColor[0])
             {
                 SpotColorDetail detail = contextSpotColor.GetDetail(id);
                 if (detail != null)
@@ -189,7 +187,7 @@ namespace CPTools.Pools.Pools
                 LoadSpotColor();
             }
 
-            SpotColor[] spotColors = GetSpotColors(Guid.Empty);
+            SpotColor[] spotColors = GetSpotColors(Guid.Empty) ?? new SpotColor[0];
             List<SpotColorDetail> details = new List<SpotColorDetail>();
             Array.ForEach(spotColors, s => details.AddRange(s.GetDetails()));
             return details;
@@ -592,6 +590,7 @@ namespace CPTools.Pools.Pools
                 {
                     string gradationContext = string.Empty;
                     List<ColorDefinition> lstColorDefinitions = new List<ColorDefinition>();
+                    connector.ReadColorDefinitions(item.SpotDBSource, item.InternalSetName, lstColorDefinitions);
                     IList<string> gradationList = new List<string>();
                     foreach (ColorDefinition colorDef in lstColorDefinitions)
                     {
@@ -605,9 +604,8 @@ namespace CPTools.Pools.Pools
                     }
 
                     // Start with the default context: no gradations means default. A single
-                    // gradation is used only when the number of distinct gradations equals the
-                    // number of definitions. For example, two definitions that both use "A" give
-                    // one gradation for two definitions, so the result is Multiple.
+                    // gradation is used only when every definition uses it; a definition without
+                    // gradation makes it Multiple.
                     gradationContext = Resources.DefaultSpotDBGradation;
                     switch (gradationList.Count)
                     {
@@ -615,7 +613,7 @@ namespace CPTools.Pools.Pools
                             //do nothing, use default gradation context then
                             break;
                         case 1:
-                            if (gradationList.Count == lstColorDefinitions.Count)
+                            if (lstColorDefinitions.TrueForAll(c => c.Gradation == gradationList[0]))
                             {
                                 //all colors use the same gradation, take this
                                 gradationContext = gradationList[0];
@@ -747,7 +745,7 @@ namespace CPTools.Pools.Pools
             {
                 lock (_syncObject)
                 {
-                    if (_spotColors.Count == 0)
+                    if (pool.Count == 0)
                     {
                         return null;
                     }

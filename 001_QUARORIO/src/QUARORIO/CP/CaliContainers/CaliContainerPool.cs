@@ -6,15 +6,12 @@ using System.Threading;
 using System.Xml;
 using BasicTools;
 using BasicTools.Logging;
-using QUARORIO.CP.Environment;
-using QUARORIO.CP.Paper;
 using QUARORIO.CP.Printer;
 using QUARORIO.CPTypes.QuarorioResult;
 using QUARORIO.CPTypes.PaperSettings;
 using QUARORIO.CPTypes.System;
 using QUARORIO.Db;
 using QUARORIO.Tools.XML;
-using QUARORIO.Tools.XMLParse;
 
 namespace QUARORIO.CP.CaliContainers
 {

@@ -9,11 +9,9 @@ using QUARORIO.Db;
 
 using QUARORIO.CPTypes;
 using QUARORIO.CPTypes.Helpers;
-using QUARORIO.CPTypes.Compression;
 using QUARORIO.CPTypes.ColorProcessing;
 using QUARORIO.CPTypes.QuarorioResult;
 using QUARORIO.CPTypes.Types;
-using IPrinter = QUARORIO.CPTypes.System.IPrinter;
 
 namespace QUARORIO.CP.Standard
 {
@@ -167,8 +165,8 @@ namespace QUARORIO.CP.Standard
     /// The detail IDs and versions are copied under the lock, and the database is then called
     /// outside it. The lock is taken again for each removal, since the pool may change in between.
     /// The method stops at the first detail that is in use or that fails to be removed, so earlier
-    /// details may already be gone. It returns false when the standard is unknown or has no
-    /// details.
+    /// details may already be gone. It returns false when the standard is unknown, has no
+    /// details or has a version in use.
     /// </summary>
     public bool RemoveStandardWithDetails(Guid selStandard)
     {
@@ -200,7 +198,7 @@ namespace QUARORIO.CP.Standard
         if(IsInUse(selStandard, detail.Value))
         {
           Trace.TraceError(string.Format("{0}{1}{2}", GetType(), "RemoveStandardWithDetails", "Proof standard removal attempt is made while standard is in use."));
-          return result;
+          return false;
         }
 
         string resultMsg;
@@ -317,7 +315,7 @@ namespace QUARORIO.CP.Standard
         }
         else if(string.IsNullOrEmpty(sdi.MXN))
         {
-          BasicTools.Logging.Logging.LogMessage(string.Format("StandardPool -> no used profile in standard detail."));
+          global::BasicTools.Logging.Logging.LogMessage(string.Format("StandardPool -> no used profile in standard detail."));
         }
       }
       return QuarorioResultFactory.GetSuccess();
@@ -338,14 +336,14 @@ namespace QUARORIO.CP.Standard
       string stdName = String.Empty;
       int proofStyle = -1;
       string version = String.Empty;
-      ActivationStatus active = ActivationStatus.Active;
+      ActivationStatus active = ActivationStatus.Activated;
 
       return GetStandardDetailInfo(stdDetailID, false, out stdID, out stdName, out proofStyle, out active, out version);
     }
 
     public IQuarorioResult GetStandardDetailInfo(Guid stdDetailID, out Guid stdID, out string stdName, out int proofType, out string version)
     {
-        ActivationStatus sdiActive = ActivationStatus.Active;
+        ActivationStatus sdiActive = ActivationStatus.Activated;
         return GetStandardDetailInfo(stdDetailID, false, out stdID, out stdName, out proofType, out sdiActive, out version);
     }
 
@@ -364,7 +362,7 @@ namespace QUARORIO.CP.Standard
         return QuarorioResultFactory.GetErrorFromException(new ArgumentOutOfRangeException("No standard found"));
       }
 
-      var sdi = std.GetDetailsForCaliContainer(caliContainerID, version).FirstOrDefault(x => x.ActivationStatus == ActivationStatus.Active);
+      var sdi = std.GetDetailsForCaliContainer(caliContainerID, version).FirstOrDefault(x => x.ActivationStatus == ActivationStatus.Activated);
 
       if(sdi == null)
       {
@@ -409,7 +407,7 @@ namespace QUARORIO.CP.Standard
       {
         if(s.HasDetailsForCaliContainer(caliContainerID))
         {
-          if(s.GetDetails().Any(x => x.ActivationStatus == ActivationStatus.Active))
+          if(s.GetDetails().Any(x => x.ActivationStatus == ActivationStatus.Activated))
           {
             GUIControlingElement control = new GUIControlingElement();
             control.id = s.ID;
@@ -437,7 +435,7 @@ namespace QUARORIO.CP.Standard
 
         foreach(Standard s in installedStandard)
         {
-          if(s.GetDetails().Any(x => x.ActivationStatus == ActivationStatus.Active))
+          if(s.GetDetails().Any(x => x.ActivationStatus == ActivationStatus.Activated))
           {
             List<Guid> paperTypes = s.GetPaperTypesForPrinterType(outputTypeID);
             // A standard with no paper types for this output type still gets one entry, with empty
@@ -682,7 +680,7 @@ namespace QUARORIO.CP.Standard
     {
       string stdName = string.Empty;
       int proofStyle = -1;
-      ActivationStatus active = ActivationStatus.Active;
+      ActivationStatus active = ActivationStatus.Activated;
       string proofVersion = string.Empty;
 
       return GetStandardDetailInfo(stdDetailID, true, out stdID, out stdName, out proofStyle, out active, out proofVersion);
@@ -690,7 +688,7 @@ namespace QUARORIO.CP.Standard
 
     public IQuarorioResult GetContextStandardDetailInfo(Guid stdDetailID, out Guid stdID, out string stdName, out int proofType)
     {
-        ActivationStatus active = ActivationStatus.Active;
+        ActivationStatus active = ActivationStatus.Activated;
         string version = string.Empty;
         return GetStandardDetailInfo(stdDetailID, true, out stdID, out stdName, out proofType, out active, out version);
     }
@@ -889,7 +887,7 @@ namespace QUARORIO.CP.Standard
       }
       catch (Exception ex)
       {
-        BasicTools.Logging.Logging.LogException(ex);
+        global::BasicTools.Logging.Logging.LogException(ex);
         copy = null;
       }
 
@@ -944,7 +942,7 @@ namespace QUARORIO.CP.Standard
         }
         catch(Exception ex)
         {
-            BasicTools.Logging.Logging.LogException(ex);
+            global::BasicTools.Logging.Logging.LogException(ex);
             copy = null;
         }
 
@@ -1006,7 +1004,7 @@ namespace QUARORIO.CP.Standard
       standardID = Guid.Empty;
       standardName = string.Empty;
       proofType = -1;
-      active = ActivationStatus.Active;
+      active = ActivationStatus.Activated;
       version = string.Empty;
 
       if (standardDetailID == Guid.Empty)

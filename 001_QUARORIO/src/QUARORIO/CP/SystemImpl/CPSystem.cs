@@ -1,13 +1,17 @@
 using System.Collections.Generic;
 using System.IO;
 using CPTools.Pools.Base;
+using CPTools.Pools.Boundaries;
 using CPTools.Pools.Pools;
 using CPTools.ProductInfo;
-using QUARORIO.Caching;
+using QUARORIO.CP.CaliContainers;
 using QUARORIO.Caching.Interfaces;
+using QUARORIO.Caching;
 using QUARORIO.CP.ICCDefaults;
 using QUARORIO.CP.JobTemplate;
 using QUARORIO.CP.Remote;
+using QUARORIO.CP.SpotColors;
+using QUARORIO.CP.Standard;
 using QUARORIO.CPTypes.Interfaces.ConversionRules;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.JobTemplate;
@@ -23,7 +27,7 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem, ISystemPools
+    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools
     {
         /// <summary>
         /// The database exists from the start, so that rows can be put in before the pools load.
@@ -36,6 +40,8 @@ namespace QUARORIO.CP.SystemImpl
         public ICPDatabase SystemDB { get; private set; }
 
         public ISystemPools SystemPools => this;
+
+        public IWorkflowPools WorkflowPools => this;
 
         public IInfoTablePool InfoTablePool { get; private set; }
 
@@ -56,6 +62,21 @@ namespace QUARORIO.CP.SystemImpl
         public IMeasurementDevicePool MeasurementDevices { get; private set; }
 
         public ICP05EmailSettings EmailSettings { get; private set; }
+
+        public ICaliContainerPool CaliContainers { get; private set; }
+
+        public IStandardPool StdPool { get; private set; }
+
+        public ISpotColorPool SpotColorPool { get; private set; }
+
+        /// <summary>
+        /// Reads the spot-colour database files.
+        /// </summary>
+        public IDb3Connector Db3Connector { get; private set; }
+
+        public ISpotColorCache SpotColorCache { get; private set; }
+
+        public ISpotSetCache SpotSetCache { get; private set; }
 
         public ICP05SendingProofJobsSettings SendingProofJobsSettings { get; private set; }
 
@@ -99,6 +120,19 @@ namespace QUARORIO.CP.SystemImpl
             ReceivingProofJobsSettings = new CP05ReceivingProofJobsSettings(SystemDB.DBCommon);
             ReceivingProofJobsSettings.Init();
 
+            CaliContainers = new CaliContainerPool(SystemDB);
+            // No printer pool yet: the standards' environment is then not valid, so the pool
+            // starts empty and does not follow the calibration sets until it has one.
+            StdPool = new StandardPool(new StandardPoolEnvironment(SystemDB, CaliContainers, null));
+            // Without printer-type and printer pools the spot colours load on first use.
+            SpotColorPoolEnvironment spotColors = new SpotColorPoolEnvironment(SystemDB, ProductInfo, new UpdatesCollector());
+            spotColors.CaliContainerPool = CaliContainers;
+            spotColors.PaperPool = PaperPool;
+            SpotColorPool = new SpotColorPool(spotColors);
+            Db3Connector = new Db3Connector();
+            SpotColorCache = CPTools.Pools.Boundaries.SpotColorCache.Create();
+            SpotSetCache = CPTools.Pools.Boundaries.SpotSetCache.Create(Db3Connector);
+
             JobAccessor = new JobAccessor();
             InstallDefaultJobTemplates();
             JobTemplatePool = new JobTemplatePool(SystemDB, SystemDefaults, PathTranslator);
@@ -139,6 +173,9 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Job templates: default template " + (string.IsNullOrEmpty(JobTemplatePool.GetJobTemplateParams(JobTemplateIDs.DefaultJobTID)) ? "missing" : "loaded"));
             lines.Add("Rule-set templates: " + RuleSetTemplatePool.GetAllRuleSetTemplates().Count);
             lines.Add("Entity conversion rules: " + EntityConversionPool.GetAllConversionRules().Count);
+            lines.Add("Calibration sets: " + CaliContainers.Get().Count + ", " + CaliContainers.GetActivatedCalisets().Count + " activated");
+            lines.Add("Proof standards: " + StdPool.GetDetail().Count + " details");
+            lines.Add("Spot colours: " + SpotColorPool.GetDetail().Count + " details");
             return lines;
         }
 

@@ -11,5 +11,15 @@ namespace QUARORIO.CPTypes.System
         /// The printer type of an installed printer, or Guid.Empty for an unknown printer.
         /// </summary>
         Guid GetPrinterTypeID(Guid printerID);
+
+        /// <summary>
+        /// The printer types of the activated printers, as the filter selects them.
+        /// </summary>
+        Guid[] GetAllActivatedPrinterTypeIDs(PrinterTypeFilter filter);
+
+        /// <summary>
+        /// True when an installed printer is of that printer type.
+        /// </summary>
+        bool IsPrinterTypeInUse(Guid printerTypeID);
     }
 }

@@ -21,5 +21,10 @@ namespace QUARORIO.CPTypes.System
         IRuleSetTemplatePool RuleSetTemplatePool { get; }
 
         IEntityConversionPool EntityConversionPool { get; }
+        ICaliContainerPool CaliContainers { get; }
+
+        IStandardPool StdPool { get; }
+
+        ISpotColorPool SpotColorPool { get; }
     }
 }

@@ -1,0 +1,11 @@
+namespace QUARORIO.CPTypes.ColorProcessing
+{
+    /// <summary>
+    /// The colour space an MX profile converts from.
+    /// </summary>
+    public enum MxProfileType
+    {
+        CMYK,
+        RGB,
+    }
+}

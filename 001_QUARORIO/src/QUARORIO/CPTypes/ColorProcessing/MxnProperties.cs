@@ -1,0 +1,30 @@
+using System.Xml.Linq;
+
+namespace QUARORIO.CPTypes.ColorProcessing
+{
+    /// <summary>
+    /// The MXN profiles of a standard detail with their checksums, read from its MXN profile XML.
+    /// </summary>
+    public class MxnProperties
+    {
+        public bool InUse { get; set; }
+
+        public string ContoneProfile { get; set; }
+
+        public string OutputProfile { get; set; }
+
+        public uint CheckSumContone { get; private set; }
+
+        public uint CheckSumDotProof { get; private set; }
+
+        public void SetXml(string xml)
+        {
+            XElement mxn = string.IsNullOrEmpty(xml) ? new XElement("MXN") : XElement.Parse(xml);
+            InUse = (bool?)mxn.Element("InUse") ?? false;
+            ContoneProfile = (string)mxn.Element("ContoneProfile");
+            OutputProfile = (string)mxn.Element("OutputProfile");
+            CheckSumContone = (uint?)mxn.Element("CheckSumContone") ?? 0;
+            CheckSumDotProof = (uint?)mxn.Element("CheckSumDotProof") ?? 0;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace QUARORIO.CPTypes.System
+{
+    /// <summary>
+    /// The printer types the server knows.
+    /// </summary>
+    public interface IPrinterTypePool
+    {
+    }
+}
