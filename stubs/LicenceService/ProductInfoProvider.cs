@@ -14,5 +14,13 @@ namespace CPTools.ProductInfo
         {
             get { return "QUARORIO"; }
         }
+
+        /// <summary>
+        /// No licence dongle is attached.
+        /// </summary>
+        public uint UintSerNumber
+        {
+            get { return 0; }
+        }
     }
 }

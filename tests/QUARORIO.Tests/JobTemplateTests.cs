@@ -24,15 +24,15 @@ namespace QUARORIO.Tests
             public string ImagePathName { get; set; }
         }
 
-        private class Image : IImage
+        private class Image : TestImage
         {
-            public string Name => "page.pdf";
+            public override string Name => "page.pdf";
 
-            public CleanupBackupParams ImageFileCleanupBackupParams => new CleanupBackupParams();
+            public override CleanupBackupParams ImageFileCleanupBackupParams => new CleanupBackupParams();
 
-            public Sharpening SharpeningParameters => new Sharpening();
+            public override Sharpening SharpeningParameters => new Sharpening();
 
-            public IRipProperties RipProperties => null;
+            public override IRipProperties RipProperties => null;
         }
 
         private static XmlNode Node(string xml, string xpath)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using BasicTools.BasicTypes;
 using QUARORIO.CP.Dialogs;
 using QUARORIO.CPTypes.QuarorioResult;
 using QUARORIO.CPTypes.Interfaces;
@@ -135,15 +134,6 @@ namespace QUARORIO.CP
             {
                 return res;
             }
-            else
-            {
-                //check if files are creted
-                if (res.SpotData.Exists(s => !File.Exists(Path.Combine(_data.TaskPath, s.SpotColorDb3File))))
-                {
-                    res.HasCxFError = true;
-                    return res;
-                }
-            }
 
             foreach (var spotData in res.SpotData)
             {
@@ -173,6 +163,13 @@ namespace QUARORIO.CP
                     res = new MxnProfileResult(_data, this.GetHashCode(), modificationDate, message);
                     return res;
                 }
+            }
+
+            //check if files are creted
+            if (res.SpotData.Exists(s => !File.Exists(Path.Combine(_data.TaskPath, s.SpotColorDb3File))))
+            {
+                res.HasCxFError = true;
+                return res;
             }
 
             return new MxnProfileResult(_data, this.GetHashCode(), modificationDate);

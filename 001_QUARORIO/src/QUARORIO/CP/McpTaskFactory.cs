@@ -12,7 +12,7 @@ using QUARORIO.CPTypes.ColorDefinition;
 using QUARORIO.CPTypes.ColorProcessing;
 using QUARORIO.CPTypes.SpotColors;
 using QUARORIO.CPTypes.Classes;
-using QUARORIO.CPTypes.QuarorioResult;
+using QUARORIO.Tools.QuarorioResult;
 using System.Xml;
 using System.Threading;
 
@@ -385,6 +385,7 @@ namespace QUARORIO.CP
         private CPMcpProfileTaskData CreateData(IImage image, Guid projectId)
         {
             CPMcpProfileTaskData mcpTask = new CPMcpProfileTaskData();
+            mcpTask.taskHash = mcpTask.GetHashCode();
             string imageCxfData = image.SourceImageDescription.cxfData;
             mcpTask.cxfData.ImageId = image.ID;
             mcpTask.cxfData.Data = imageCxfData;

@@ -21,7 +21,7 @@ namespace QUARORIO.CP
     /// to every McpService it builds.
     /// </summary>
     [Log("OpenColor")]
-    public class OpenColorService : BasicTools.TraceBase<OpenColorService>, IOpenColorService
+    public class OpenColorService : global::BasicTools.TraceBase<OpenColorService>, IOpenColorService
     {
         protected ICPSystemDefaults _systemDefaults;
 
@@ -140,7 +140,7 @@ namespace QUARORIO.CP
         //--------------------------------------------------------------------------------
         #region OpenColorConnection class
         [Log("OpenColor")]
-        internal class OpenColorConnection : BasicTools.TraceBase<OpenColorConnection>, IOpenColorConnection
+        internal class OpenColorConnection : global::BasicTools.TraceBase<OpenColorConnection>, IOpenColorConnection
         {
             private OpenColorServiceEnv _env;
 

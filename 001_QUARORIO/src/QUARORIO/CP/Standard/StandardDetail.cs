@@ -1,5 +1,6 @@
 using System;
 using QUARORIO.CPTypes;
+using QUARORIO.CPTypes.ColorProcessing;
 
 namespace QUARORIO.CP.Standard
 {
@@ -46,6 +47,19 @@ namespace QUARORIO.CP.Standard
         public string MXNProfile { get; set; }
 
         public string MXN { get; set; }
+
+        /// <summary>
+        /// The OpenColor server, project and output profile the MXN XML names.
+        /// </summary>
+        public MxnProperties MXNProperties
+        {
+            get
+            {
+                MxnProperties properties = new MxnProperties();
+                properties.SetXml(MXN);
+                return properties;
+            }
+        }
 
         /// <summary>
         /// A ProofStyles value.

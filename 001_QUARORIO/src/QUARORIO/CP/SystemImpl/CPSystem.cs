@@ -12,6 +12,7 @@ using QUARORIO.CP.JobTemplate;
 using QUARORIO.CP.Remote;
 using QUARORIO.CP.SpotColors;
 using QUARORIO.CP.Standard;
+using QUARORIO.CPTypes.Interfaces;
 using QUARORIO.CPTypes.Interfaces.ConversionRules;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.JobTemplate;
@@ -27,7 +28,7 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools
+    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools, IWorkflowSystem
     {
         /// <summary>
         /// The database exists from the start, so that rows can be put in before the pools load.
@@ -92,6 +93,21 @@ namespace QUARORIO.CP.SystemImpl
 
         public IEntityConversionPool EntityConversionPool { get; private set; }
 
+        /// <summary>
+        /// Connects to the OpenColor servers with the system settings.
+        /// </summary>
+        public IOpenColorService OpenColorService { get; private set; }
+
+        /// <summary>
+        /// The OpenColor service of the job workflow.
+        /// </summary>
+        public IJobOpenColorService JobOpenColorService { get; private set; }
+
+        /// <summary>
+        /// The OpenColor service of the job workflow that keeps one connection to each server.
+        /// </summary>
+        public IJobOpenColorService WFMultiOpenColorService { get; private set; }
+
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
@@ -138,6 +154,10 @@ namespace QUARORIO.CP.SystemImpl
             JobTemplatePool = new JobTemplatePool(SystemDB, SystemDefaults, PathTranslator);
             RuleSetTemplatePool = new RuleSetTemplatePool();
             EntityConversionPool = new EntityConversionPool(SystemDB);
+
+            OpenColorService = new OpenColorService(SystemDefaults, ProductInfo.UintSerNumber, SystemDB.DBCommon);
+            JobOpenColorService = new OpenColorJobManagerService(this, SystemDefaults);
+            WFMultiOpenColorService = new OpenColorWFMultiService(this, SystemDefaults);
         }
 
         /// <summary>
@@ -176,6 +196,7 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Calibration sets: " + CaliContainers.Get().Count + ", " + CaliContainers.GetActivatedCalisets().Count + " activated");
             lines.Add("Proof standards: " + StdPool.GetDetail().Count + " details");
             lines.Add("Spot colours: " + SpotColorPool.GetDetail().Count + " details");
+            lines.Add("OpenColor server: " + (string.IsNullOrEmpty(SystemDefaults.SyncOpenColorServer) ? "not set" : SystemDefaults.SyncOpenColorServer));
             return lines;
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Linq;
 
 namespace QUARORIO.CPTypes.ColorProcessing
@@ -17,6 +18,16 @@ namespace QUARORIO.CPTypes.ColorProcessing
 
         public uint CheckSumDotProof { get; private set; }
 
+        /// <summary>
+        /// The address of the OpenColor server of an OpenColor standard.
+        /// </summary>
+        public string DatabaseConnection { get; private set; }
+
+        /// <summary>
+        /// The project of that server that defines the standard.
+        /// </summary>
+        public Guid OpenColorProjectId { get; private set; }
+
         public void SetXml(string xml)
         {
             XElement mxn = string.IsNullOrEmpty(xml) ? new XElement("MXN") : XElement.Parse(xml);
@@ -25,6 +36,8 @@ namespace QUARORIO.CPTypes.ColorProcessing
             OutputProfile = (string)mxn.Element("OutputProfile");
             CheckSumContone = (uint?)mxn.Element("CheckSumContone") ?? 0;
             CheckSumDotProof = (uint?)mxn.Element("CheckSumDotProof") ?? 0;
+            DatabaseConnection = (string)mxn.Element("DatabaseConnection");
+            OpenColorProjectId = (Guid?)mxn.Element("OpenColorProjectId") ?? Guid.Empty;
         }
     }
 }

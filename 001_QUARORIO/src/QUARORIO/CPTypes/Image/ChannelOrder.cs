@@ -14,5 +14,14 @@ namespace QUARORIO.CPTypes.Image
             QUARORIOGracolData__Usage,
             QUARORIOGracolData__Generic_Data,
         }
+
+        /// <summary>
+        /// Whether the OpenColor server keeps the colour order it is given: it does for an order
+        /// read from the image, not for the generic one.
+        /// </summary>
+        public static bool GetPreserveColorOrder4Val(Method method)
+        {
+            return method != Method.QUARORIOGracolData__Generic_Data;
+        }
     }
 }

@@ -6,5 +6,10 @@ namespace QUARORIO.CPTypes.ProductInfo
     public interface IProductInfo
     {
         string ProductCaption { get; }
+
+        /// <summary>
+        /// The serial number of the licence dongle; 0 when there is none.
+        /// </summary>
+        uint UintSerNumber { get; }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using QUARORIO.CPTypes.Image;
 
 namespace QUARORIO.Caching.Interfaces
@@ -7,6 +9,8 @@ namespace QUARORIO.Caching.Interfaces
     /// </summary>
     public interface IImage
     {
+        Guid ID { get; }
+
         /// <summary>
         /// The image's file name.
         /// </summary>
@@ -17,5 +21,26 @@ namespace QUARORIO.Caching.Interfaces
         Sharpening SharpeningParameters { get; }
 
         IRipProperties RipProperties { get; }
+
+        /// <summary>
+        /// The colour channels, in print order.
+        /// </summary>
+        IList<IChannel> Channels { get; }
+
+        /// <summary>
+        /// The separation files of the image, when each channel comes from one.
+        /// </summary>
+        IReadOnlyList<IImage> ReadOnlyChildsList { get; }
+
+        ChannelOrder.Method LastChannelOrderCreationMethod { get; }
+
+        /// <summary>
+        /// The method the last channel order was derived from.
+        /// </summary>
+        ChannelOrder.Method LastChannelOrderCreationMethodSrc { get; }
+
+        ISourceImageDescription SourceImageDescription { get; }
+
+        IColorProcess ColorProcess { get; }
     }
 }

@@ -1,0 +1,11 @@
+namespace QUARORIO.CPTypes.ColorProcessing
+{
+    /// <summary>
+    /// How an image is proofed.
+    /// </summary>
+    public enum ProofingType
+    {
+        ContoneProof,
+        RasterProof,
+    }
+}
