@@ -37,5 +37,13 @@ namespace CPTools.ProductInfo
         public void FreePrinterCookie(uint license, Guid printerId)
         {
         }
+
+        /// <summary>
+        /// No licence dongle is attached.
+        /// </summary>
+        public uint UintSerNumber
+        {
+            get { return 0; }
+        }
     }
 }

@@ -51,6 +51,8 @@ namespace QUARORIO.Tests
             public bool TryIsLicenseAvailable(Licenses license) { return _service.TryIsLicenseAvailable(license); }
 
             public void FreePrinterCookie(uint license, Guid printerId) { _service.FreePrinterCookie(license, printerId); }
+
+            public uint UintSerNumber { get { return _service.UintSerNumber; } }
         }
 
         public static PaperTypeClass Paper(string name)

@@ -13,6 +13,7 @@ using QUARORIO.CP.Printer;
 using QUARORIO.CP.Remote;
 using QUARORIO.CP.SpotColors;
 using QUARORIO.CP.Standard;
+using QUARORIO.CPTypes.Interfaces;
 using QUARORIO.CPTypes.Interfaces.ConversionRules;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.JobTemplate;
@@ -28,7 +29,7 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools
+    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools, IWorkflowSystem
     {
         /// <summary>
         /// The database exists from the start, so that rows can be put in before the pools load.
@@ -105,6 +106,21 @@ namespace QUARORIO.CP.SystemImpl
 
         private PrinterTypePaperUpdateOnFirstStart _printerTypePaperUpdate;
 
+        /// <summary>
+        /// Connects to the OpenColor servers with the system settings.
+        /// </summary>
+        public IOpenColorService OpenColorService { get; private set; }
+
+        /// <summary>
+        /// The OpenColor service of the job workflow.
+        /// </summary>
+        public IJobOpenColorService JobOpenColorService { get; private set; }
+
+        /// <summary>
+        /// The OpenColor service of the job workflow that keeps one connection to each server.
+        /// </summary>
+        public IJobOpenColorService WFMultiOpenColorService { get; private set; }
+
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
@@ -168,6 +184,10 @@ namespace QUARORIO.CP.SystemImpl
             JobTemplatePool = new JobTemplatePool(SystemDB, SystemDefaults, PathTranslator);
             RuleSetTemplatePool = new RuleSetTemplatePool();
             EntityConversionPool = new EntityConversionPool(SystemDB);
+
+            OpenColorService = new OpenColorService(SystemDefaults, ProductInfo.UintSerNumber, SystemDB.DBCommon);
+            JobOpenColorService = new OpenColorJobManagerService(this, SystemDefaults);
+            WFMultiOpenColorService = new OpenColorWFMultiService(this, SystemDefaults);
         }
 
         /// <summary>
@@ -210,6 +230,7 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Calibration sets: " + CaliContainers.Get().Count + ", " + CaliContainers.GetActivatedCalisets().Count + " activated");
             lines.Add("Proof standards: " + StdPool.GetDetail().Count + " details");
             lines.Add("Spot colours: " + SpotColorPool.GetDetail().Count + " details");
+            lines.Add("OpenColor server: " + (string.IsNullOrEmpty(SystemDefaults.SyncOpenColorServer) ? "not set" : SystemDefaults.SyncOpenColorServer));
             return lines;
         }
 

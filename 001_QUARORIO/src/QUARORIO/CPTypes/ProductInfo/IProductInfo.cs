@@ -29,5 +29,10 @@ namespace QUARORIO.CPTypes.ProductInfo
         /// licence that no printer holds.
         /// </summary>
         void FreePrinterCookie(uint license, Guid printerId);
+
+        /// <summary>
+        /// The serial number of the licence dongle; 0 when there is none.
+        /// </summary>
+        uint UintSerNumber { get; }
     }
 }
