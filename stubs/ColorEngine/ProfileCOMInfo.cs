@@ -14,6 +14,24 @@ namespace QUARORIO.CPTypes.ColorProcessing
     public class ProfileCOMInfo
     {
         /// <summary>
+        /// The parameters of a profile as the profile tools read them.
+        /// </summary>
+        public class OutputParams
+        {
+            private readonly uint _checksum;
+
+            public OutputParams(uint checksum)
+            {
+                _checksum = checksum;
+            }
+
+            public uint GetChecksum()
+            {
+                return _checksum;
+            }
+        }
+
+        /// <summary>
         /// The four-character ICC colour space signature, e.g. "CMYK" or "RGB "; null until a
         /// profile was read.
         /// </summary>

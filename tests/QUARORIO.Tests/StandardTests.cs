@@ -22,6 +22,7 @@ namespace QUARORIO.Tests
             public Guid GetPrinterTypeID(Guid printerID) { return CaliContainerTests.Printer; }
             public Guid[] GetAllActivatedPrinterTypeIDs(PrinterTypeFilter filter) { return new[] { CaliContainerTests.Printer }; }
             public bool IsPrinterTypeInUse(Guid printerTypeID) { return printerTypeID == CaliContainerTests.Printer; }
+            public void CreateDefaultPrinterCali(CaliContainer newCaliCont) { }
             public Guid CaliContainerID { get; set; }
             public Guid PrinterTypeID { get { return CaliContainerTests.Printer; } }
             public Guid PaperTypeID { get { return CaliContainerTests.Paper; } }

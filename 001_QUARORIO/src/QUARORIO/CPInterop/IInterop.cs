@@ -5,5 +5,9 @@ namespace QUARORIO.CPInterop
     /// </summary>
     public interface IInterop
     {
+        /// <summary>
+        /// The engine's profile tools.
+        /// </summary>
+        HFTools HFTools { get; }
     }
 }

@@ -53,6 +53,23 @@ namespace QUARORIO.Db
             }
         }
 
+        public bool SetPrinterCaliContainerActivationStatus(Guid caliContainerID, QUARORIO.CPTypes.ActivationStatus status)
+        {
+            lock (_lock)
+            {
+                string xml;
+                if (!_caliContainers.TryGetValue(caliContainerID, out xml))
+                {
+                    return false;
+                }
+
+                CaliContainer caliContainer = ReadCaliContainer(xml);
+                caliContainer.ActivationStatus = status;
+                _caliContainers[caliContainerID] = caliContainer.GetXml();
+                return true;
+            }
+        }
+
         private static CaliContainer ReadCaliContainer(string xml)
         {
             XmlDocument doc = new XmlDocument();

@@ -60,6 +60,13 @@ namespace QUARORIO.Util
             return true;
         }
 
+        public string CombineSystemPath(string path)
+        {
+            string absolutePath = path;
+            PathType type = PathType.CPAppData;
+            return TranslateToAbsolutePath(path, ref absolutePath, ref type) ? absolutePath : path;
+        }
+
         private string GetFolder(PathType type)
         {
             string folder;

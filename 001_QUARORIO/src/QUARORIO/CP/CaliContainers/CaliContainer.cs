@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using QUARORIO.CP.CaliContainers.Interfaces;
 using QUARORIO.CPTypes;
 using QUARORIO.Tools.XML;
 
@@ -12,7 +13,7 @@ namespace QUARORIO.CP.CaliContainers
     /// and paper types, each with the hardware and settings XML it was made for. It is stored as
     /// XML, the form SetXml reads and GetXml writes.
     /// </summary>
-    public class CaliContainer
+    public class CaliContainer : IEntity, ICaliContainerBase
     {
         /// <summary>
         /// One printer type and paper type the set is made for. Empty hardware or settings XML
@@ -48,6 +49,11 @@ namespace QUARORIO.CP.CaliContainers
         public bool IsQUARORIOCaliContainer { get; set; }
 
         /// <summary>
+        /// The printer profile of the set; empty for none.
+        /// </summary>
+        public string PrinterICC { get; set; }
+
+        /// <summary>
         /// The details by their ID; Details is the same list.
         /// </summary>
         public IDictionary<Guid, CaliContainerDetail> DetailList
@@ -60,9 +66,19 @@ namespace QUARORIO.CP.CaliContainers
             get { return _details.Values; }
         }
 
-        public IEnumerable<Binding> Bindings
+        public Binding[] Bindings
         {
-            get { return _bindings; }
+            get { return _bindings.ToArray(); }
+        }
+
+        public List<Guid> GetSupportedPrinterTypes()
+        {
+            return _bindings.Select(b => b.PrinterType).Distinct().ToList();
+        }
+
+        public List<Guid> GetSupportedPaperTypes()
+        {
+            return _bindings.Select(b => b.PaperType).Distinct().ToList();
         }
 
         public bool ContainsPaperType(Guid paperTypeID)
@@ -95,12 +111,15 @@ namespace QUARORIO.CP.CaliContainers
             Name = XmlTool.ReadXmlNode(node, "Name");
             ActivationStatus = (ActivationStatus)Enum.Parse(typeof(ActivationStatus), XmlTool.ReadXmlNode(node, "ActivationStatus"));
             IsQUARORIOCaliContainer = XmlTool.ReadXmlNode(node, "IsQUARORIO") == "true";
+            PrinterICC = XmlTool.ReadXmlNode(node, "PrinterICC");
 
             _details.Clear();
             foreach (XmlNode d in node.SelectNodes("Details/Detail"))
             {
-                CaliContainerDetail detail = new CaliContainerDetail { ID = new Guid(XmlTool.ReadXmlNode(d, "ID")) };
+                CaliContainerDetail detail = new CaliContainerDetail { ID = new Guid(XmlTool.ReadXmlNode(d, "ID")), InitialCalibration = XmlTool.ReadXmlNode(d, "InitialCalibration") };
                 _details.Add(detail.ID, detail);
+                detail.GamutFile = XmlTool.ReadXmlNode(d, "GamutFile");
+                detail.ParentCaliContainer = this;
             }
 
             _bindings.Clear();
@@ -130,11 +149,15 @@ namespace QUARORIO.CP.CaliContainers
             Add(node, "Name", Name);
             Add(node, "ActivationStatus", ActivationStatus.ToString());
             Add(node, "IsQUARORIO", IsQUARORIOCaliContainer ? "true" : "false");
+            Add(node, "PrinterICC", PrinterICC);
 
             XmlElement details = Add(node, "Details", null);
             foreach (CaliContainerDetail detail in Details)
             {
-                Add(Add(details, "Detail", null), "ID", detail.ID.ToString());
+                XmlElement detailNode = Add(details, "Detail", null);
+                Add(detailNode, "ID", detail.ID.ToString());
+                Add(detailNode, "InitialCalibration", detail.InitialCalibration);
+                Add(detailNode, "GamutFile", detail.GamutFile);
             }
 
             XmlElement bindings = Add(node, "Bindings", null);

@@ -8,5 +8,17 @@ namespace QUARORIO.CP.CaliContainers
     public class CaliContainerDetail
     {
         public Guid ID { get; set; }
+
+        /// <summary>
+        /// The calibration file the set ships for this detail; a printer starts from it.
+        /// </summary>
+        public string InitialCalibration { get; set; }
+
+        /// <summary>
+        /// The gamut file of the calibration; empty for none.
+        /// </summary>
+        public string GamutFile { get; set; }
+
+        public CaliContainer ParentCaliContainer { get; set; }
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using QUARORIO.CPTypes;
+using QUARORIO.CPTypes.SpotColors;
 using QUARORIO.CPTypes.System;
 
 namespace QUARORIO.CP.SpotColors
@@ -112,7 +113,10 @@ namespace QUARORIO.CP.SpotColors
                     new XElement("ID", d.ID),
                     new XElement("Creator", d.Creator),
                     new XElement("ActivationStatus", d.ActivationStatus),
-                    new XElement("CaliContainerID", d.CaliContainerID))))).ToString();
+                    new XElement("CaliContainerID", d.CaliContainerID),
+                    new XElement("Version", d.Version),
+                    new XElement("SpotSetType", d.SpotSetType),
+                    new XElement("InputPath", d.InputPath))))).ToString();
         }
 
         /// <summary>
@@ -129,6 +133,9 @@ namespace QUARORIO.CP.SpotColors
                     Creator = (Guid)d.Element("Creator"),
                     ActivationStatus = (ActivationStatus)Enum.Parse(typeof(ActivationStatus), (string)d.Element("ActivationStatus")),
                     CaliContainerID = (Guid)d.Element("CaliContainerID"),
+                    Version = (string)d.Element("Version"),
+                    SpotSetType = d.Element("SpotSetType") == null ? default(SpotDbType) : (SpotDbType)Enum.Parse(typeof(SpotDbType), (string)d.Element("SpotSetType")),
+                    InputPath = (string)d.Element("InputPath"),
                     ParentSpotColor = this,
                 }).ToList();
                 ID = (Guid)spotColor.Element("ID");

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using QUARORIO.CP.CaliContainers;
 using QUARORIO.CP.CaliContainers.Interfaces;
 using QUARORIO.CPTypes;
+using QUARORIO.CPTypes.SpotColors;
 using QUARORIO.CPTypes.System;
 
 namespace QUARORIO.CP.SpotColors
@@ -11,7 +12,7 @@ namespace QUARORIO.CP.SpotColors
     /// A spot colour as made for one calibration set. It keeps the calibration sets it last read
     /// from the pool.
     /// </summary>
-    public class SpotColorDetail
+    public class SpotColorDetail : IEntity
     {
         public SpotColorDetail()
         {
@@ -26,6 +27,9 @@ namespace QUARORIO.CP.SpotColors
             Creator = other.Creator;
             ActivationStatus = other.ActivationStatus;
             CaliContainerID = other.CaliContainerID;
+            Version = other.Version;
+            SpotSetType = other.SpotSetType;
+            InputPath = other.InputPath;
         }
 
         public Guid ID { get; set; }
@@ -37,6 +41,31 @@ namespace QUARORIO.CP.SpotColors
         public ActivationStatus ActivationStatus { get; set; }
 
         public Guid CaliContainerID { get; set; }
+
+        /// <summary>
+        /// The calibration set of the detail as a list: empty when it has none.
+        /// </summary>
+        public List<Guid> CaliContainerIDs
+        {
+            get { return CaliContainerID == Guid.Empty ? new List<Guid>() : new List<Guid> { CaliContainerID }; }
+        }
+
+        public string Version { get; set; }
+
+        /// <summary>
+        /// Where the spot colours of the detail are kept.
+        /// </summary>
+        public SpotDbType SpotSetType { get; set; }
+
+        /// <summary>
+        /// The file of the spot colours (a GMX file).
+        /// </summary>
+        public string InputPath { get; set; }
+
+        public string ParentName
+        {
+            get { return ParentSpotColor == null ? string.Empty : ParentSpotColor.Name; }
+        }
 
         public bool IsQUARORIO
         {

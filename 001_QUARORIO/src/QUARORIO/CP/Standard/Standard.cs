@@ -32,6 +32,16 @@ namespace QUARORIO.CP.Standard
         /// </summary>
         public Guid ContextID { get; set; }
 
+        private Dictionary<string, StandardProofControl> _stdProofControl = new Dictionary<string, StandardProofControl>();
+
+        /// <summary>
+        /// The proof controls of the standard by their file.
+        /// </summary>
+        public Dictionary<string, StandardProofControl> StdProofControl
+        {
+            get { return _stdProofControl; }
+        }
+
         /// <summary>
         /// Adds a detail with a new ID. A detail made by the user is activated at once.
         /// </summary>
@@ -57,6 +67,7 @@ namespace QUARORIO.CP.Standard
             ID = source.ID;
             Name = source.Name;
             ContextID = source.ContextID;
+            _stdProofControl = new Dictionary<string, StandardProofControl>(source._stdProofControl);
             _details.Clear();
             _printerPaperTypes.Clear();
             foreach (StandardDetail detail in source._details.Where(d => onlyDetailIds == null || onlyDetailIds.Contains(d.ID)))

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
+using QUARORIO.CP.CaliContainers;
+using QUARORIO.CP.CaliContainers.Interfaces;
 using QUARORIO.CPTypes;
+using QUARORIO.CPTypes.System;
 
 namespace QUARORIO.CP.Standard
 {
@@ -7,7 +11,7 @@ namespace QUARORIO.CP.Standard
     /// One version of a proof standard for one calibration set, with its profiles as XML (MX,
     /// ICC, MXN profile) and its proof style.
     /// </summary>
-    public class StandardDetail
+    public class StandardDetail : IEntity
     {
         public StandardDetail()
         {
@@ -55,6 +59,29 @@ namespace QUARORIO.CP.Standard
         public Guid Creator { get; set; }
 
         public Guid DefaultCaliContainerID { get; set; }
+
+        /// <summary>
+        /// The calibration set of the detail as a list: empty when it has none.
+        /// </summary>
+        public List<Guid> CaliContainerIDs
+        {
+            get { return DefaultCaliContainerID == Guid.Empty ? new List<Guid>() : new List<Guid> { DefaultCaliContainerID }; }
+        }
+
+        /// <summary>
+        /// The detail's calibration set as the pool has it (none when the pool has not).
+        /// </summary>
+        public ICaliContainerCollection GetCaliContainerCollection(ICaliContainerPool caliContainerPool)
+        {
+            List<CaliContainer> caliContainers = new List<CaliContainer>();
+            CaliContainer caliContainer = caliContainerPool == null || DefaultCaliContainerID == Guid.Empty ? null : caliContainerPool.Get(DefaultCaliContainerID);
+            if (caliContainer != null)
+            {
+                caliContainers.Add(caliContainer);
+            }
+
+            return new CaliContainerCollection(caliContainers);
+        }
 
         public bool IsQUARORIO
         {

@@ -13,12 +13,16 @@ using QUARORIO.CP.Printer;
 using QUARORIO.CP.Remote;
 using QUARORIO.CP.SpotColors;
 using QUARORIO.CP.Standard;
+using QUARORIO.CPInterop;
+using QUARORIO.CPTypes.Activation;
+using QUARORIO.CPTypes.FileLoadService;
 using QUARORIO.CPTypes.Interfaces.ConversionRules;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.JobTemplate;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
 using QUARORIO.Db;
+using QUARORIO.BasicTools;
 using QUARORIO.Util;
 using QUARORIO.Util.Interfaces;
 
@@ -28,7 +32,7 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools
+    public class CPSystem : ICPSystem, IVisitorSystem, ISystemPools, IWorkflowPools
     {
         /// <summary>
         /// The database exists from the start, so that rows can be put in before the pools load.
@@ -43,6 +47,25 @@ namespace QUARORIO.CP.SystemImpl
         public ISystemPools SystemPools => this;
 
         public IWorkflowPools WorkflowPools => this;
+
+        public IVisitorSystem VisitorSystem => this;
+
+        /// <summary>
+        /// The colour engine the standards' and calibration sets' profiles are read with.
+        /// </summary>
+        public IInterop Interop { get; private set; }
+
+        public IPrinterCalibrationPool PrinterCalibrationPool { get; private set; }
+
+        /// <summary>
+        /// Puts in place the missing files of the entities being activated.
+        /// </summary>
+        public IFileLoadService FileLoadService { get; private set; }
+
+        /// <summary>
+        /// Activates, deactivates and checks the entities of every pool.
+        /// </summary>
+        public IEntityActivation EntityActivation { get; private set; }
 
         public IInfoTablePool InfoTablePool { get; private set; }
 
@@ -108,6 +131,7 @@ namespace QUARORIO.CP.SystemImpl
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
+            Interop = new ColorEngineInterop();
             PathTranslator = new PathTranslator(SystemDB.DBCommon);
             InfoTablePool = new InfoTablePool(SystemDB.DBCommon);
             ImagePlacement = new ImagePlacement();
@@ -135,6 +159,7 @@ namespace QUARORIO.CP.SystemImpl
             printerTypes.PaperPool = PaperPool;
             printerTypes.PrinterPaperPool = printerPaperPool;
             printerTypes.CaliContainerPool = CaliContainers;
+            printerTypes.Interop = Interop;
             PrinterTypePool = new PrinterTypePool(printerTypes, _printerTypePoolInitializer);
             printerPaperPool.Init(PaperPool, PrinterTypePool);
             PrinterPaperPool = printerPaperPool;
@@ -168,6 +193,10 @@ namespace QUARORIO.CP.SystemImpl
             JobTemplatePool = new JobTemplatePool(SystemDB, SystemDefaults, PathTranslator);
             RuleSetTemplatePool = new RuleSetTemplatePool();
             EntityConversionPool = new EntityConversionPool(SystemDB);
+
+            PrinterCalibrationPool = new PrinterCalibrationPool(SystemDB);
+            FileLoadService = new FileLoadService(SoftwareSuiteEnvironment.GetAppDataPathForSuite());
+            EntityActivation = new EntityActivation(VisitorSystem, FileLoadService);
         }
 
         /// <summary>

@@ -3,12 +3,19 @@ using System.Xml.Linq;
 namespace QUARORIO.CPTypes.ColorProcessing
 {
     /// <summary>
-    /// The checksums of a standard detail's MX profiles, read from its MX XML
-    /// (&lt;CheckSumContone/&gt;, &lt;CheckSumDotProof/&gt;).
+    /// The MX profiles of a standard detail and their checksums, read from its MX XML
+    /// (&lt;ContoneProfile/&gt;, &lt;DotProofProfile/&gt;, &lt;ICCCharacterizationProfile/&gt;,
+    /// &lt;CheckSumContone/&gt;, &lt;CheckSumDotProof/&gt;).
     /// </summary>
-    public class MxProperties
+    public class MxProperties : IProfileBase
     {
         public bool InUse { get; private set; }
+
+        public string ContoneProfile { get; private set; }
+
+        public string DotProofProfile { get; private set; }
+
+        public string ICCCharacterizationProfile { get; private set; }
 
         public uint CheckSumContone { get; private set; }
 
@@ -18,6 +25,9 @@ namespace QUARORIO.CPTypes.ColorProcessing
         {
             XElement mx = string.IsNullOrEmpty(xml) ? new XElement("MX") : XElement.Parse(xml);
             InUse = (bool?)mx.Element("InUse") ?? false;
+            ContoneProfile = (string)mx.Element("ContoneProfile");
+            DotProofProfile = (string)mx.Element("DotProofProfile");
+            ICCCharacterizationProfile = (string)mx.Element("ICCCharacterizationProfile");
             CheckSumContone = (uint?)mx.Element("CheckSumContone") ?? 0;
             CheckSumDotProof = (uint?)mx.Element("CheckSumDotProof") ?? 0;
         }

@@ -5,13 +5,17 @@ namespace QUARORIO.CPTypes.ColorProcessing
     /// <summary>
     /// The MXN profiles of a standard detail with their checksums, read from its MXN profile XML.
     /// </summary>
-    public class MxnProperties
+    public class MxnProperties : IProfileBase
     {
         public bool InUse { get; set; }
 
         public string ContoneProfile { get; set; }
 
         public string OutputProfile { get; set; }
+
+        public string DotProofProfile { get; private set; }
+
+        public string ICCCharacterizationProfile { get; private set; }
 
         public uint CheckSumContone { get; private set; }
 
@@ -23,6 +27,8 @@ namespace QUARORIO.CPTypes.ColorProcessing
             InUse = (bool?)mxn.Element("InUse") ?? false;
             ContoneProfile = (string)mxn.Element("ContoneProfile");
             OutputProfile = (string)mxn.Element("OutputProfile");
+            DotProofProfile = (string)mxn.Element("DotProofProfile");
+            ICCCharacterizationProfile = (string)mxn.Element("ICCCharacterizationProfile");
             CheckSumContone = (uint?)mxn.Element("CheckSumContone") ?? 0;
             CheckSumDotProof = (uint?)mxn.Element("CheckSumDotProof") ?? 0;
         }

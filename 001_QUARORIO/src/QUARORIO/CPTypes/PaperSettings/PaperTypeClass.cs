@@ -7,7 +7,7 @@ namespace QUARORIO.CPTypes.PaperSettings
     /// A paper (media) type: its names, who made it, its activation state and the sizes it comes
     /// in. The shown name is the new name the user gave it, or else its original name.
     /// </summary>
-    public class PaperTypeClass
+    public class PaperTypeClass : IEntity
     {
         /// <summary>
         /// Creator of the paper types that ship with the product.

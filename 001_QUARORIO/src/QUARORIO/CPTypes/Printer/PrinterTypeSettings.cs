@@ -7,7 +7,7 @@ namespace QUARORIO.CPTypes.Printer
     /// The database row of a printer type (an OutputType): its ID, name and activation state.
     /// </summary>
     [XmlRoot("OutputType")]
-    public class PrinterTypeSettings
+    public class PrinterTypeSettings : IEntity
     {
         public Guid ID { get; set; }
 

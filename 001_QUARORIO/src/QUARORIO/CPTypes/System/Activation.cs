@@ -103,13 +103,13 @@ namespace QUARORIO.CPTypes.System
 		{
 			// Active is the target state, so asking to activate from Active has nothing to do and
 			// succeeds.
-			if (fromState == ActivationStatus.Active) return QuarorioResultFactory.GetSuccess();
+			if (fromState == ActivationStatus.Activated) return QuarorioResultFactory.GetSuccess();
 
 			List<T> ents = Get();
 
 			// The Active exclusion is redundant after the early return above but keeps the filter
 			// correct on its own.
-			ents = ents.FindAll(e => e != null && e.ActivationStatus == fromState && e.ActivationStatus != ActivationStatus.Active);
+			ents = ents.FindAll(e => e != null && e.ActivationStatus == fromState && e.ActivationStatus != ActivationStatus.Activated);
 
 			return TryActivate(ents, false, null);
 		}
@@ -166,7 +166,7 @@ namespace QUARORIO.CPTypes.System
 		{
 			// Only fully active entities are rechecked; those in any other state are left
 			// untouched.
-			List<T> entities = Get().FindAll(e => e != null && e.ActivationStatus == ActivationStatus.Active);
+			List<T> entities = Get().FindAll(e => e != null && e.ActivationStatus == ActivationStatus.Activated);
 
 			List<T> toSetErrorState = new List<T>();
 
@@ -193,7 +193,7 @@ namespace QUARORIO.CPTypes.System
 		{
 			// Entities already active are filtered out here, so activating an active id is a
 			// silent no-op.
-			List<T> copies = entityIds.ConvertAll(id => this.Get(id)).FindAll(e => e != null && e.ActivationStatus != ActivationStatus.Active);
+			List<T> copies = entityIds.ConvertAll(id => this.Get(id)).FindAll(e => e != null && e.ActivationStatus != ActivationStatus.Activated);
 
 			return TryActivate(copies, passive, eventHandler);
 		}
@@ -238,7 +238,7 @@ namespace QUARORIO.CPTypes.System
 			{
 				// Active and NotDownloaded entities need no transition; only other states are
 				// checked and moved.
-				if (entity.ActivationStatus == ActivationStatus.Active) continue;
+				if (entity.ActivationStatus == ActivationStatus.Activated) continue;
 				if (entity.ActivationStatus == ActivationStatus.NotDownloaded) continue;
 
 				IQuarorioResult check = CheckConsistency(entity);
@@ -331,6 +331,7 @@ namespace QUARORIO.CPTypes.System
 				toResolve.ForEach(e => message += e.ID.ToString() + " " + e.GetType().Name + " " + e.ToString() + Environment.NewLine);
 
 				Trace(TraceLevels.Critical, message);
+				result.NestedResults.Add(QuarorioResultFactory.GetCustomError(message));
 			}
 
 			
@@ -339,13 +340,12 @@ namespace QUARORIO.CPTypes.System
 
 			// Only entities whose files were already present are activated here; resolved entities
 			// stay NotDownloaded until a later activation pass rechecks them.
-			SetActivationState(toActivate, ActivationStatus.Active);
+			SetActivationState(toActivate, ActivationStatus.Activated);
 
 			SendProgressEvent(eventHandler, 100);
 
-			// Always succeeds; per-entity problems are only traced or added to nested results that
-			// are not returned here.
-			return QuarorioResultFactory.GetSuccess();
+			// Fails when an entity had the wrong state or its files could not be resolved.
+			return QuarorioResultFactory.CorrectResult(result);
 		}
 
 		private void SendProgressEvent(EventHandler<ActivationProgressChangedEventArgs> eventHandler, int i)

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using QUARORIO.CP.CaliContainers;
-using QUARORIO.CP.CaliSetSettings;
 using QUARORIO.CP.ConsistencyCheck;
 using QUARORIO.CPTypes.QuarorioResult;
 using QUARORIO.CPTypes.Printer;
@@ -110,7 +109,7 @@ namespace QUARORIO.CPTypes.System
 		{
 			// Non-active containers pass without checks; file references are only enforced once a
 			// container is active.
-			if (entity.ActivationStatus != ActivationStatus.Active) return QuarorioResultFactory.GetSuccess();
+			if (entity.ActivationStatus != ActivationStatus.Activated) return QuarorioResultFactory.GetSuccess();
 
 			IQuarorioResult result = this.CheckActiveEntityReferences(entity);
 
@@ -128,7 +127,7 @@ namespace QUARORIO.CPTypes.System
 		{
 			// Active containers need their files to exist; inactive ones only need the paths to be
 			// set.
-			if (det.ParentCaliContainer.ActivationStatus == ActivationStatus.Active)
+			if (det.ParentCaliContainer.ActivationStatus == ActivationStatus.Activated)
 			{
 				return CheckActiveContainerDetails(det);
 			}
@@ -212,7 +211,7 @@ namespace QUARORIO.CPTypes.System
 			// concurrent calls.
 			Parallel.ForEach(entities, entiy => _db.SetPrinterCaliContainerActivationStatus(entiy.ID, state));
 
-			if (state == ActivationStatus.Active)
+			if (state == ActivationStatus.Activated)
 			{
 				// Every newly activated container gets a default printer calibration if it has
 				// none. This also runs in parallel.
@@ -351,16 +350,16 @@ namespace QUARORIO.CPTypes.System
 
 			// At least one supported paper type must exist and be active; unknown ids map to null
 			// and are ignored.
-			if (!paperTypes.Exists(pt => pt != null && pt.ActivationStatus == ActivationStatus.Active)) return QuarorioResultFactory.GetCustomError(QUARORIO.Localized.Resources.Properties.Resources.ConsistencyCheck_PaperNotFound);
+			if (!paperTypes.Exists(pt => pt != null && pt.ActivationStatus == ActivationStatus.Activated)) return QuarorioResultFactory.GetCustomError(QUARORIO.Localized.Resources.Properties.Resources.ConsistencyCheck_PaperNotFound);
 
 			List<PrinterTypeSettings> printerTypes = entity.GetSupportedPrinterTypes().ConvertAll(id => _printerTypePool.GetTypeSettingsForPrinter(id));
 
-			if (!printerTypes.Exists(pt => pt != null && pt.ActivationStatus == ActivationStatus.Active))
+			if (!printerTypes.Exists(pt => pt != null && pt.ActivationStatus == ActivationStatus.Activated))
 			{
 				string message = QUARORIO.Localized.Resources.Properties.Resources.ConsistencyCheck_PrinterNotFound;
 				// The message lists only printer types that were found but are inactive; unknown
 				// ids are left out.
-				printerTypes.FindAll(pt => pt != null && pt.ActivationStatus != ActivationStatus.Active).ConvertAll(pt => pt.Name).ForEach(s => message += " " + s);
+				printerTypes.FindAll(pt => pt != null && pt.ActivationStatus != ActivationStatus.Activated).ConvertAll(pt => pt.Name).ForEach(s => message += " " + s);
 
 				return QuarorioResultFactory.GetCustomError(message);
 			}

@@ -133,10 +133,7 @@ namespace QUARORIO.CPTypes.System
 
             foreach (Guid caliId in notDownloadedDetail.CaliContainerIDs)
             {
-                // The ref arguments are passed in a different order than the parameter names
-                // suggest, so the cali and printer texts swap places; the final concatenation
-                // relies on this order.
-                SetCaliPart(references, ref tooltipCali, ref tooltipMedia, ref tooltipPrinter, ref isDependenciesAwailable, printerNames, paperNames, references.Find(c => c.ID == caliId) as CaliContainer);
+                SetCaliPart(references, ref tooltipPrinter, ref tooltipMedia, ref tooltipCali, ref isDependenciesAwailable, printerNames, paperNames, references.Find(c => c.ID == caliId) as CaliContainer);
             }
 
 
@@ -172,9 +169,7 @@ namespace QUARORIO.CPTypes.System
 
             foreach (Guid caliId in notDownloadedDetail.CaliContainerIDs)
             {
-                // Same argument order as for spot colours, so cali text lands in the printer
-                // variable and the other way round.
-                SetCaliPart(references, ref tooltipCali, ref tooltipMedia, ref tooltipPrinter, ref isDependenciesAwailable, printerNames, paperNames, references.Find(c => c.ID == caliId) as CaliContainer);
+                SetCaliPart(references, ref tooltipPrinter, ref tooltipMedia, ref tooltipCali, ref isDependenciesAwailable, printerNames, paperNames, references.Find(c => c.ID == caliId) as CaliContainer);
             }
 
             tooltipStandard = Resources.Standard + ": " + notDownloadedDetail.ParentStandard.Name;

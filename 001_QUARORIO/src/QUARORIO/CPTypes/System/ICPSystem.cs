@@ -16,5 +16,7 @@ namespace QUARORIO.CPTypes.System
         ImagePlacement ImagePlacement { get; }
 
         IJobAccessor JobAccessor { get; }
+
+        IVisitorSystem VisitorSystem { get; }
     }
 }

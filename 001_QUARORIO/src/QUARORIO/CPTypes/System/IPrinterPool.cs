@@ -1,4 +1,5 @@
 using System;
+using QUARORIO.CP.CaliContainers;
 
 namespace QUARORIO.CPTypes.System
 {
@@ -21,5 +22,10 @@ namespace QUARORIO.CPTypes.System
         /// True when an installed printer is of that printer type.
         /// </summary>
         bool IsPrinterTypeInUse(Guid printerTypeID);
+
+        /// <summary>
+        /// Gives each printer of a type the set is bound to a printer calibration with the set.
+        /// </summary>
+        void CreateDefaultPrinterCali(CaliContainer newCaliCont);
     }
 }

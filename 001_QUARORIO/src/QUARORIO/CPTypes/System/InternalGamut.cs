@@ -6,7 +6,6 @@ using BasicTools.Logging;
 using QUARORIO.CP;
 using QUARORIO.CPTypes.QuarorioResult;
 using QUARORIO.Localized.Resources.Properties;
-using QUARORIO.McpProxy;
 using QUARORIO.Tools.QuarorioResult;
 using QUARORIO.Util.Interfaces;
 using QUARORIO.BasicTools;

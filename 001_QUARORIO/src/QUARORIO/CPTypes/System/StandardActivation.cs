@@ -346,10 +346,10 @@ namespace QUARORIO.CPTypes.System
             }
             else
             {
-                bool isCorrect;
+                bool missingGamutFile;
                 // The gamut check's result is kept only when it reports the profile as incorrect.
-                IQuarorioResult singleResult = this._checkInternalGamut.Check(profile, out isCorrect);
-                if (!isCorrect)
+                IQuarorioResult singleResult = this._checkInternalGamut.Check(profile, out missingGamutFile);
+                if (!singleResult.Succeeded)
                 {
                     result.NestedResults.Add(singleResult);
                 }
@@ -428,9 +428,9 @@ namespace QUARORIO.CPTypes.System
             }
             else
             {
-                bool isCorrect;
-                IQuarorioResult singleResult = this._checkInternalGamut.Check(profile, out isCorrect);
-                if (!isCorrect)
+                bool missingGamutFile;
+                IQuarorioResult singleResult = this._checkInternalGamut.Check(profile, out missingGamutFile);
+                if (!singleResult.Succeeded)
                 {
                     result.NestedResults.Add(singleResult);
                 }
@@ -526,9 +526,7 @@ namespace QUARORIO.CPTypes.System
                 result.NestedResults.Add(part);
             }
 
-            // Returned without CorrectResult. Callers only copy its nested results, and
-            // CheckConsistency returns it as is.
-            return result;
+            return QuarorioResultFactory.CorrectResult(result);
         }
 
 

@@ -18,13 +18,13 @@ namespace QUARORIO.CPTypes.System
 		}
 
 		/// <summary>
-		/// Standards that are already activated get only the consistency check. Otherwise the
-		/// pre-activation check must pass, and its failure is returned unchanged before the active
-		/// entity is checked.
+		/// Standards that are not activated get only the consistency check. Activated ones must pass
+		/// the pre-activation check, and its failure is returned unchanged before the active entity
+		/// is checked.
 		/// </summary>
 		public IQuarorioResult CheckStandardDetail(QUARORIO.CP.Standard.StandardDetail det)
 		{
-			if (det.ActivationStatus != QUARORIO.CPTypes.ActivationStatus.NotActivated)
+			if (det.ActivationStatus != QUARORIO.CPTypes.ActivationStatus.Activated)
 			{
 				var result = CheckConsistency(det);
 				return result;

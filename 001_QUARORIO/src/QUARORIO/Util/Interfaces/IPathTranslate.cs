@@ -19,5 +19,11 @@ namespace QUARORIO.Util.Interfaces
         /// outside it.
         /// </summary>
         bool TranslateToRelativePath(string path, ref string relativePath, ref PathType type);
+
+        /// <summary>
+        /// The absolute path of a stored path that begins with a path variable; any other path
+        /// comes back unchanged.
+        /// </summary>
+        string CombineSystemPath(string path);
     }
 }

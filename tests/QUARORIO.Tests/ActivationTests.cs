@@ -1,0 +1,211 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using CPTools.Pools.Pools;
+using QUARORIO.CP.CaliContainers;
+using QUARORIO.CP.SpotColors;
+using QUARORIO.CP.Standard;
+using QUARORIO.CPTypes;
+using QUARORIO.CPTypes.Activation;
+using QUARORIO.CPTypes.PaperSettings;
+using QUARORIO.CPTypes.Printer;
+using QUARORIO.CPTypes.QuarorioResult;
+using QUARORIO.CPTypes.System;
+using QUARORIO.Tools.QuarorioResult;
+using Xunit;
+
+namespace QUARORIO.Tests
+{
+    public class ActivationTests
+    {
+        /// <summary>
+        /// An ICC-format file (an MX profile when named so) with that checksum byte; with a gamut
+        /// name it carries the tag 'mxgf' naming its gamut file.
+        /// </summary>
+        private static string Profile(TestSystem test, string name, byte checksum, string gamut = null)
+        {
+            byte[] text = gamut == null ? new byte[0] : Encoding.ASCII.GetBytes("text\0\0\0\0" + gamut);
+            byte[] data = new byte[144 + text.Length];
+            Put(data, 0, data.Length);
+            Encoding.ASCII.GetBytes("CMYK").CopyTo(data, 16);
+            Encoding.ASCII.GetBytes("acsp").CopyTo(data, 36);
+            data[84] = checksum;
+            if (gamut != null)
+            {
+                Put(data, 128, 1);
+                Encoding.ASCII.GetBytes("mxgf").CopyTo(data, 132);
+                Put(data, 136, 144);
+                Put(data, 140, text.Length);
+                text.CopyTo(data, 144);
+            }
+            string path = Path.Combine(test.AppData, name);
+            File.WriteAllBytes(path, data);
+            return path;
+        }
+
+        private static void Put(byte[] data, int offset, int value)
+        {
+            data[offset] = (byte)(value >> 24);
+            data[offset + 1] = (byte)(value >> 16);
+            data[offset + 2] = (byte)(value >> 8);
+            data[offset + 3] = (byte)value;
+        }
+
+        private static CaliContainer ActivatedSet(TestSystem test)
+        {
+            CaliContainer cali = CaliContainerTests.Set(Guid.NewGuid(), "Activated", "", "");
+            Assert.True(test.System.SystemPools.CaliContainers.Set(cali).Succeeded);
+            return cali;
+        }
+
+        /// <summary>
+        /// A library standard with one detail of the calibration set, in the given state, whose MX
+        /// contone profile is the file given with that checksum.
+        /// </summary>
+        private static StandardDetail Standard(TestSystem test, CaliContainer cali, ActivationStatus status, string contone, uint checksum)
+        {
+            StandardPool pool = (StandardPool)test.System.SystemPools.StdPool;
+            Standard std = pool.CreateStandard();
+            std.Name = "ISO Coated";
+            StandardDetail detail = std.GetDetails()[0];
+            detail.DefaultCaliContainerID = cali.ID;
+            detail.ActivationStatus = status;
+            detail.MX = "<MX><InUse>true</InUse><ContoneProfile>" + contone + "</ContoneProfile><CheckSumContone>" + checksum + "</CheckSumContone></MX>";
+            Assert.True(pool.UpdateStandardPool(std));
+            return pool.GetStandardDetail(detail.ID);
+        }
+
+        private static SpotColorDetail Spot(TestSystem test, CaliContainer cali, ActivationStatus status, string file)
+        {
+            SpotColorPool pool = (SpotColorPool)test.System.SystemPools.SpotColorPool;
+            SpotColor red = pool.CreateSpotColor();
+            red.Name = "Red " + file;
+            SpotColorDetail detail = red.GetFirstDetail();
+            detail.CaliContainerID = cali.ID;
+            detail.ActivationStatus = status;
+            detail.InputPath = file;
+            Assert.True(pool.UpdateSpotColorPool(red));
+            return pool.GetDetail(detail.ID);
+        }
+
+        /// <summary>
+        /// A new activated paper type in the paper pool.
+        /// </summary>
+        private static Guid Paper(TestSystem test)
+        {
+            PaperTypeClass paper = new PaperTypeClass { ID = Guid.NewGuid(), OrgPaperName = "Gloss 250" };
+            Assert.True(test.System.SystemPools.PaperPool.UpdatePapers(new List<PaperTypeClass> { paper }));
+            return paper.ID;
+        }
+
+        private static List<Guid> Ids(params Guid[] ids)
+        {
+            return ids.ToList();
+        }
+
+        [Fact]
+        public void PaperAndPrinterTypes_AreDeactivated_AndActivatedAgain()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IEntityActivation activation = test.System.EntityActivation;
+                IPaperPool papers = test.System.SystemPools.PaperPool;
+                IPrinterTypePool printerTypes = test.System.SystemPools.PrinterTypePool;
+                Guid paper = Paper(test);
+                Guid printer = PrinterTypeTests.Z9;
+
+                activation.Deactivate<PaperTypeClass>(Ids(paper));
+                activation.Deactivate<PrinterTypeSettings>(Ids(printer));
+
+                Assert.DoesNotContain(paper, papers.GetAllActivatedPaperIDs());
+                Assert.Equal(ActivationStatus.Deactivated, printerTypes.GetTypeSettingsForPrinter(printer).ActivationStatus);
+                Assert.True(activation.Activate<PaperTypeClass>(paper).Succeeded);
+                Assert.True(activation.Activate(printerTypes.GetTypeSettingsForPrinter(printer)).Succeeded);
+                Assert.Contains(paper, papers.GetAllActivatedPaperIDs());
+                Assert.Equal(ActivationStatus.Activated, printerTypes.GetTypeSettingsForPrinter(printer).ActivationStatus);
+            }
+        }
+
+        [Fact]
+        public void SpotColours_WithTheirFileActivate_AFileFoundInAppDataIsFetched_AndAMissingOneIsReported()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IEntityActivation activation = test.System.EntityActivation;
+                CaliContainer cali = ActivatedSet(test);
+                SpotColorDetail present = Spot(test, cali, ActivationStatus.NotActivated, test.WriteFile("red.gmx", "gmx"));
+                test.WriteFile("Updates/blue.gmx", "gmx");
+                SpotColorDetail fetched = Spot(test, cali, ActivationStatus.NotActivated, Path.Combine(test.AppData, "Spots", "blue.gmx"));
+                SpotColorDetail missing = Spot(test, cali, ActivationStatus.NotActivated, Path.Combine(test.AppData, "green.gmx"));
+                List<int> progress = new List<int>();
+
+                Assert.True(activation.Activate<SpotColorDetail>(present.ID).Succeeded);
+                Assert.True(activation.Activate<SpotColorDetail>(Ids(fetched.ID), (s, e) => progress.Add(e.ProgressPercent)).Succeeded);
+                IQuarorioResult failed = activation.Activate<SpotColorDetail>(missing.ID);
+
+                ISpotColorPool pool = test.System.SystemPools.SpotColorPool;
+                Assert.Equal(ActivationStatus.Activated, pool.GetDetail(present.ID).ActivationStatus);
+                Assert.True(File.Exists(fetched.InputPath));
+                Assert.Equal(ActivationStatus.NotDownloaded, pool.GetDetail(fetched.ID).ActivationStatus);
+                Assert.Equal(100, progress.Last());
+                Assert.True(failed.IsError);
+                Assert.Contains(missing.ID.ToString(), failed.UserMessage);
+                Assert.Equal(ActivationStatus.NotDownloaded, pool.GetDetail(missing.ID).ActivationStatus);
+
+                Assert.True(activation.ActivateNotDownloaded<SpotColorDetail>().IsError);
+                Assert.Equal(ActivationStatus.Activated, pool.GetDetail(fetched.ID).ActivationStatus);
+                activation.Deactivate<SpotColorDetail>(Ids(present.ID));
+                Assert.Equal(ActivationStatus.Deactivated, pool.GetDetail(present.ID).ActivationStatus);
+            }
+        }
+
+        [Fact]
+        public void Standards_WithTheirProfilesActivate_AndAreDeactivated_APassiveActivationReportsTheMissingProfile()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IEntityActivation activation = test.System.EntityActivation;
+                CaliContainer cali = ActivatedSet(test);
+                StandardDetail good = Standard(test, cali, ActivationStatus.NotActivated, Profile(test, "coated.icc", 7), 7u << 24);
+                string lost = Path.Combine(test.AppData, "lost.icc");
+                StandardDetail bad = Standard(test, cali, ActivationStatus.NotActivated, lost, 1);
+
+                Assert.True(activation.Activate<StandardDetail>(good.ID).Succeeded);
+                IQuarorioResult failed = activation.ActivatePassive<StandardDetail>(bad.ID);
+                activation.Deactivate<StandardDetail>(Ids(good.ID));
+
+                Assert.True(failed.IsError);
+                Assert.Contains(lost, failed.UserMessage);
+                StandardPool pool = (StandardPool)test.System.SystemPools.StdPool;
+                Assert.Equal(ActivationStatus.NotDownloaded, pool.GetStandardDetail(bad.ID).ActivationStatus);
+                Assert.Equal(good.ID, pool.GetDeactivatedDetailIDs().Single());
+            }
+        }
+
+        [Fact]
+        public void ACalibrationSetWithAMissingInitialCalibration_IsNotActivated_AndASetIsDeactivated()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IEntityActivation activation = test.System.EntityActivation;
+                ICaliContainerPool pool = test.System.SystemPools.CaliContainers;
+                CaliContainer cali = CaliContainerTests.Set(Guid.NewGuid(), "NotActivated", "", "", null, Paper(test));
+                cali.Bindings[0].PrinterType = PrinterTypeTests.P9500;
+                string initial = Path.Combine(test.AppData, "initial.cal");
+                cali.Details.Single().InitialCalibration = initial;
+                Assert.True(pool.Set(cali).Succeeded);
+
+                IQuarorioResult failed = activation.ActivatePassive<CaliContainer>(cali.ID);
+                activation.Deactivate<CaliContainer>(Ids(cali.ID));
+
+                Assert.True(failed.IsError);
+                Assert.Contains(initial, failed.UserMessage);
+                Assert.Equal(cali.ID, pool.GetDeactivatedCaliContainerIDs().Single());
+                Assert.True(pool.UpdateCaliContainerPool().Succeeded);
+                Assert.Equal(ActivationStatus.Deactivated, pool.Get(cali.ID).ActivationStatus);
+            }
+        }
+    }
+}
