@@ -207,5 +207,87 @@ namespace QUARORIO.Tests
                 Assert.Equal(ActivationStatus.Deactivated, pool.Get(cali.ID).ActivationStatus);
             }
         }
+        /// <summary>
+        /// The files the failed checks of the result name for fetching.
+        /// </summary>
+        private static IEnumerable<string> InvalidFiles(QUARORIO.Interfaces.QuarorioResult.IQuarorioResult result)
+        {
+            return result.NestedResults.SelectMany(InvalidFiles).Concat(result.Result is InvalidFileResultArg ? new[] { ((InvalidFileResultArg)result.Result).Path } : new string[0]);
+        }
+
+        [Fact]
+        public void ConsistencyChecks_PassConsistentEntities_AndNameWhatIsWrongWithBrokenOnes()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IEntityActivation activation = test.System.EntityActivation;
+                CaliContainer cali = ActivatedSet(test);
+                string lost = Path.Combine(test.AppData, "lost.icc");
+
+                StandardDetail good = Standard(test, cali, ActivationStatus.Activated, Profile(test, "coated.icc", 7), 7u << 24);
+                Assert.True(activation.StandardActivation.CheckStandardDetail(good).Succeeded);
+                Assert.Equal(lost, InvalidFiles(activation.StandardActivation.CheckStandardDetail(
+                    Standard(test, cali, ActivationStatus.Activated, lost, 1))).Single());
+                Assert.True(activation.StandardActivation.CheckStandardDetail(Standard(test, cali, ActivationStatus.NotActivated, "", 5)).IsError);
+
+                QUARORIO.CP.Standard.Standard std = good.ParentStandard;
+                string control = test.WriteFile("control.xml", "<ProofControl><Patch Name=\"Paper\">95 0 -2</Patch></ProofControl>");
+                std.StdProofControl[control] = new StandardProofControl { FilePathName = control };
+                Assert.True(activation.StandardActivation.CheckProofControl(std).Succeeded);
+                std.StdProofControl[lost] = new StandardProofControl { FilePathName = lost };
+                Assert.Equal(lost, InvalidFiles(activation.StandardActivation.CheckProofControl(std)).Single());
+
+                Assert.True(activation.SpotActivation.CheckInputFile(Spot(test, cali, ActivationStatus.Activated, test.WriteFile("red.gmx", "gmx"))).Succeeded);
+                Assert.True(activation.SpotActivation.CheckInputFile(Spot(test, cali, ActivationStatus.Activated, lost)).IsError);
+                Assert.True(activation.SpotActivation.CheckCaliContainers(Spot(test, cali, ActivationStatus.Activated, lost)).Succeeded);
+                Assert.True(activation.SpotActivation.CheckCaliContainers(Spot(test, CaliContainerTests.Set(Guid.NewGuid(), "Activated", "", ""), ActivationStatus.Activated, lost)).IsError);
+
+                CaliContainerDetail detail = cali.Details.Single();
+                Assert.True(activation.CalibrationActivation.CheckCaliContainer(cali).Succeeded);
+                Assert.True(activation.CalibrationActivation.CheckContainerDetails(detail).IsError);
+                detail.InitialCalibration = test.WriteFile("initial.cal", "calibration");
+                Assert.True(activation.CalibrationActivation.CheckContainerDetails(detail).Succeeded);
+                cali.DetailList.Clear();
+                Assert.NotNull(activation.CalibrationActivation.CheckCaliContainer(cali).Tag);
+            }
+        }
+
+        [Fact]
+        public void AnMxProfile_PassesWithItsGamutFile_AndWithoutItTheMissingGamutFileIsReported()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                IStandardActivation check = test.System.EntityActivation.StandardActivation;
+                string gamut = Profile(test, "proof.gam", 0);
+                StandardDetail detail = Standard(test, ActivatedSet(test), ActivationStatus.Activated, Profile(test, "proof.mx4", 9, "proof.gam"), 9u << 24);
+
+                Assert.True(check.CheckStandardDetail(detail).Succeeded);
+                File.Delete(gamut);
+                IQuarorioResult result = check.CheckStandardDetail(detail);
+
+                Assert.True(result.IsError);
+                Assert.Contains("The gamut file proof.gam of the profile", result.UserMessage);
+                Assert.Equal("proof.gam", InvalidFiles(result).Single());
+            }
+        }
+
+        [Fact]
+        public void TheDependencyTooltip_ListsTheCalibrationSetMediaAndPrinterUnderTheirHeadings()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                CaliContainer cali = ActivatedSet(test);
+                cali.Name = "Proof set";
+                StandardDetail detail = Standard(test, cali, ActivationStatus.Activated, "", 0);
+                PaperTypeClass paper = test.System.SystemPools.PaperPool.GetPaperType(Paper(test));
+                PrinterTypeSettings printer = test.System.SystemPools.PrinterTypePool.GetTypeSettingsForPrinter(PrinterTypeTests.P9500);
+                List<IEntity> references = new List<IEntity> { printer, paper, cali };
+                string nl = Environment.NewLine;
+
+                Assert.Equal("Calibration set: Proof set" + nl + "Media: Gloss 250" + nl + "Printer: Epson SC-P9500" + nl + "Standard: ISO Coated",
+                    EntityUtils.GetStandardDetailDependenciesString(detail, references));
+                Assert.Equal("Printer: Epson SC-P9500" + nl + "Media: Gloss 250" + nl, EntityUtils.GetCaliDependenciesString(cali, references));
+            }
+        }
     }
 }

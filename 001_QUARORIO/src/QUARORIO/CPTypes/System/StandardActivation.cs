@@ -135,7 +135,7 @@ namespace QUARORIO.CPTypes.System
             {
                 foreach (StandardProofControl proofControl in std.StdProofControl.Values)
                 {
-                    if (StandardProofControl.AreSame(standardPigmentControl, proofControl))
+                    if (!ReferenceEquals(standardPigmentControl, proofControl) && StandardProofControl.AreSame(standardPigmentControl, proofControl))
                     {
                         var errorMessage = string.Format(Properties.Resources.
                             Dialogs_Standard_ProofControlStandardDuplicatedConfigurations, "ProofControl");
