@@ -13,6 +13,9 @@ using QUARORIO.CP.Printer;
 using QUARORIO.CP.Remote;
 using QUARORIO.CP.SpotColors;
 using QUARORIO.CP.Standard;
+using QUARORIO.CPInterop;
+using QUARORIO.CPTypes.Activation;
+using QUARORIO.CPTypes.FileLoadService;
 using QUARORIO.CPTypes.Interfaces;
 using QUARORIO.CPTypes.Interfaces.ConversionRules;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
@@ -20,6 +23,7 @@ using QUARORIO.CPTypes.JobTemplate;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
 using QUARORIO.Db;
+using QUARORIO.BasicTools;
 using QUARORIO.Util;
 using QUARORIO.Util.Interfaces;
 
@@ -29,7 +33,7 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem, ISystemPools, IWorkflowPools, IWorkflowSystem
+    public class CPSystem : ICPSystem, IVisitorSystem, ISystemPools, IWorkflowPools, IWorkflowSystem
     {
         /// <summary>
         /// The database exists from the start, so that rows can be put in before the pools load.
@@ -44,6 +48,25 @@ namespace QUARORIO.CP.SystemImpl
         public ISystemPools SystemPools => this;
 
         public IWorkflowPools WorkflowPools => this;
+
+        public IVisitorSystem VisitorSystem => this;
+
+        /// <summary>
+        /// The colour engine the standards' and calibration sets' profiles are read with.
+        /// </summary>
+        public IInterop Interop { get; private set; }
+
+        public IPrinterCalibrationPool PrinterCalibrationPool { get; private set; }
+
+        /// <summary>
+        /// Puts in place the missing files of the entities being activated.
+        /// </summary>
+        public IFileLoadService FileLoadService { get; private set; }
+
+        /// <summary>
+        /// Activates, deactivates and checks the entities of every pool.
+        /// </summary>
+        public IEntityActivation EntityActivation { get; private set; }
 
         public IInfoTablePool InfoTablePool { get; private set; }
 
@@ -124,6 +147,7 @@ namespace QUARORIO.CP.SystemImpl
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
+            Interop = new ColorEngineInterop();
             PathTranslator = new PathTranslator(SystemDB.DBCommon);
             InfoTablePool = new InfoTablePool(SystemDB.DBCommon);
             ImagePlacement = new ImagePlacement();
@@ -151,6 +175,7 @@ namespace QUARORIO.CP.SystemImpl
             printerTypes.PaperPool = PaperPool;
             printerTypes.PrinterPaperPool = printerPaperPool;
             printerTypes.CaliContainerPool = CaliContainers;
+            printerTypes.Interop = Interop;
             PrinterTypePool = new PrinterTypePool(printerTypes, _printerTypePoolInitializer);
             printerPaperPool.Init(PaperPool, PrinterTypePool);
             PrinterPaperPool = printerPaperPool;
@@ -184,6 +209,10 @@ namespace QUARORIO.CP.SystemImpl
             JobTemplatePool = new JobTemplatePool(SystemDB, SystemDefaults, PathTranslator);
             RuleSetTemplatePool = new RuleSetTemplatePool();
             EntityConversionPool = new EntityConversionPool(SystemDB);
+
+            PrinterCalibrationPool = new PrinterCalibrationPool(SystemDB);
+            FileLoadService = new FileLoadService(SoftwareSuiteEnvironment.GetAppDataPathForSuite());
+            EntityActivation = new EntityActivation(VisitorSystem, FileLoadService);
 
             OpenColorService = new OpenColorService(SystemDefaults, ProductInfo.UintSerNumber, SystemDB.DBCommon);
             JobOpenColorService = new OpenColorJobManagerService(this, SystemDefaults);
