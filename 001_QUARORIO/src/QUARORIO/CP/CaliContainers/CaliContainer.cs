@@ -99,7 +99,7 @@ namespace QUARORIO.CP.CaliContainers
             _details.Clear();
             foreach (XmlNode d in node.SelectNodes("Details/Detail"))
             {
-                CaliContainerDetail detail = new CaliContainerDetail { ID = new Guid(XmlTool.ReadXmlNode(d, "ID")) };
+                CaliContainerDetail detail = new CaliContainerDetail { ID = new Guid(XmlTool.ReadXmlNode(d, "ID")), InitialCalibration = XmlTool.ReadXmlNode(d, "InitialCalibration") };
                 _details.Add(detail.ID, detail);
             }
 
@@ -134,7 +134,9 @@ namespace QUARORIO.CP.CaliContainers
             XmlElement details = Add(node, "Details", null);
             foreach (CaliContainerDetail detail in Details)
             {
-                Add(Add(details, "Detail", null), "ID", detail.ID.ToString());
+                XmlElement detailNode = Add(details, "Detail", null);
+                Add(detailNode, "ID", detail.ID.ToString());
+                Add(detailNode, "InitialCalibration", detail.InitialCalibration);
             }
 
             XmlElement bindings = Add(node, "Bindings", null);

@@ -8,5 +8,10 @@ namespace QUARORIO.CP.CaliContainers
     public class CaliContainerDetail
     {
         public Guid ID { get; set; }
+
+        /// <summary>
+        /// The calibration file the set ships for this detail; a printer starts from it.
+        /// </summary>
+        public string InitialCalibration { get; set; }
     }
 }

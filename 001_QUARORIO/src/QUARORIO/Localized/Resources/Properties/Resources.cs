@@ -130,6 +130,8 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string Multiple => ResourceManager.GetString("Multiple", Culture);
         public static string Pools_NoObjectToInsert => ResourceManager.GetString("Pools_NoObjectToInsert", Culture);
         public static string Pools_NoObjectToRemove => ResourceManager.GetString("Pools_NoObjectToRemove", Culture);
+        public static string PrinterCalibrationPool_PrinterCaliNotFound => ResourceManager.GetString("PrinterCalibrationPool_PrinterCaliNotFound", Culture);
+        public static string PrinterCalibrationPool_WriteFailed => ResourceManager.GetString("PrinterCalibrationPool_WriteFailed", Culture);
         public static string PrinterPool_NoLicenseToAddPrinter => ResourceManager.GetString("PrinterPool_NoLicenseToAddPrinter", Culture);
         public static string QuarorioResultType_CorruptedJob => ResourceManager.GetString("QuarorioResultType_CorruptedJob", Culture);
         public static string QuarorioResultType_RuntimeError => ResourceManager.GetString("QuarorioResultType_RuntimeError", Culture);
