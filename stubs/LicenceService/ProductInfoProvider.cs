@@ -11,6 +11,15 @@ namespace CPTools.ProductInfo
     /// </summary>
     public class ProductInfoProvider : IProductInfo
     {
+        /// <summary>
+        /// The granted licences never change, so this is never raised.
+        /// </summary>
+        public event EventHandler LicenseUpdate
+        {
+            add { }
+            remove { }
+        }
+
         public string ProductCaption
         {
             get { return "QUARORIO"; }
@@ -27,6 +36,11 @@ namespace CPTools.ProductInfo
         }
 
         public bool TryIsLicenseAvailable(Licenses license)
+        {
+            return false;
+        }
+
+        public bool ReservePrinterCookie(uint license, Guid printerId)
         {
             return false;
         }

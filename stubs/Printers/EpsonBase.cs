@@ -5,12 +5,14 @@ using System;
 using QUARORIO.CP.Printer;
 using QUARORIO.CPTypes.Printer;
 using QUARORIO.CPTypes.ProductInfo;
+using QUARORIO.Tools.Attributes;
 
 namespace QUARORIO.Printers
 {
     /// <summary>
     /// The base of the Epson models.
     /// </summary>
+    [FactoryProductVariant(typeof(EpsonAdvancedPaper))]
     public abstract class EpsonBase : PrinterBase
     {
         public override Licenses License

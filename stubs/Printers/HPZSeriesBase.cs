@@ -5,12 +5,14 @@ using System;
 using QUARORIO.CP.Printer;
 using QUARORIO.CPTypes.Printer;
 using QUARORIO.CPTypes.ProductInfo;
+using QUARORIO.Tools.Attributes;
 
 namespace QUARORIO.Printers
 {
     /// <summary>
     /// The base of the HP DesignJet Z models.
     /// </summary>
+    [FactoryProductVariant(typeof(HPZ_AdvancedPaper))]
     public abstract class HPZSeriesBase : PrinterBase
     {
         public override Licenses License

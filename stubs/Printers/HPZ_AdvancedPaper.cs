@@ -1,6 +1,8 @@
 // Stand-in for the printer-model library (see HPZSeriesBase.cs): the HP DesignJet Z models'
 // advanced paper settings.
 using QUARORIO.CPTypes.Printer;
+using QUARORIO.Tools.Attributes;
+using QUARORIO.Tools.XML;
 
 namespace QUARORIO.Printers
 {
@@ -8,7 +10,7 @@ namespace QUARORIO.Printers
     /// How an HP DesignJet Z model prints on a paper: its print mode and the colour resource the
     /// printer keeps for the paper.
     /// </summary>
-    public class HPZ_AdvancedPaper : IAdvancedPaper
+    public class HPZ_AdvancedPaper : AdvancedPaperBase
     {
         public HPZ_AdvancedPaper()
         {
@@ -16,13 +18,12 @@ namespace QUARORIO.Printers
             ColorResource = string.Empty;
         }
 
+        [QUARORIODisplay("Print mode", "Printing", "The print mode the paper is printed with.")]
+        [QUARORIOXmlSerializeProperty("AdvancedPaper", "PrintMode")]
         public string PrintMode { get; set; }
 
+        [QUARORIODisplay("Colour resource", "Colour", "The printer's colour resource for the paper.")]
+        [QUARORIOXmlSerializeProperty("AdvancedPaper", "ColorResource")]
         public string ColorResource { get; set; }
-
-        public object Clone()
-        {
-            return MemberwiseClone();
-        }
     }
 }

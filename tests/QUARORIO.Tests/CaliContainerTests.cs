@@ -9,7 +9,7 @@ namespace QUARORIO.Tests
 {
     public class CaliContainerTests
     {
-        public static readonly Guid Printer = Guid.NewGuid(), Paper = Guid.NewGuid();
+        public static readonly Guid Printer = PrinterTypeTests.P9500, Paper = Guid.NewGuid();
 
         /// <summary>
         /// A set with one detail and one binding to Printer and Paper (or the paper given).

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
+using QUARORIO.Caching;
 using QUARORIO.Caching.Interfaces;
 using QUARORIO.CPTypes.Image;
 using QUARORIO.CPTypes.JobTemplate;
@@ -12,18 +13,6 @@ namespace QUARORIO.Tests
 {
     public class JobTemplateTests
     {
-        public class Label : ILabel
-        {
-            public Guid ID { get; set; }
-
-            public List<LabelElement> LabelElements { get; set; } = new List<LabelElement>();
-        }
-
-        public class LabelElement
-        {
-            public string ImagePathName { get; set; }
-        }
-
         private class Image : IImage
         {
             public string Name => "page.pdf";
@@ -67,7 +56,7 @@ namespace QUARORIO.Tests
                 test.System.SystemDB.DBCommon.WriteDbInfo("CPPathVariable", "*FileSystem*", fileSystem);
                 test.System.Start();
                 IJobTemplatePool pool = test.System.SystemPools.JobTemplatePool;
-                Label label = new Label { ID = Guid.NewGuid() };
+                Label label = new Label { LabelTemplateId = Guid.NewGuid() };
                 label.LabelElements.Add(new LabelElement { ImagePathName = Path.Combine(fileSystem, "logo.png") });
 
                 Assert.True(pool.SetJobLabelDefaults(test.System, label));
@@ -75,7 +64,7 @@ namespace QUARORIO.Tests
                 pool.UpdateTemplatePool();
 
                 string elements = pool.GetJobElementDefaults(JobTemplateIDs.DefaultJobTID);
-                Assert.Equal(label.ID.ToString(), Node(elements, "/JobElementDefaults/Job/Label/ID").InnerText);
+                Assert.Equal(label.LabelTemplateId.ToString(), Node(elements, "/JobElementDefaults/Job/Label/ID").InnerText);
                 Assert.Equal("*FileSystem*" + Path.DirectorySeparatorChar + "logo.png",
                              Node(elements, "/JobElementDefaults/Job/Label/LabelElements/LabelElement/ImagePathName").InnerText);
                 Assert.NotNull(Node(pool.GetJobTemplateParams(JobTemplateIDs.DefaultJobTID), "/JobTemplateParams/CleanupBackupParams"));

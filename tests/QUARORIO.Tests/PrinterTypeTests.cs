@@ -51,6 +51,10 @@ namespace QUARORIO.Tests
             public bool TryIsLicenseAvailable(Licenses license) { return _service.TryIsLicenseAvailable(license); }
 
             public void FreePrinterCookie(uint license, Guid printerId) { _service.FreePrinterCookie(license, printerId); }
+
+            public bool ReservePrinterCookie(uint license, Guid printerId) { return _service.ReservePrinterCookie(license, printerId); }
+
+            public event EventHandler LicenseUpdate { add { _service.LicenseUpdate += value; } remove { _service.LicenseUpdate -= value; } }
         }
 
         public static PaperTypeClass Paper(string name)

@@ -15,13 +15,12 @@ namespace QUARORIO.Tests
     public class StandardTests
     {
         /// <summary>
-        /// The printer pool of a server with one printer of CaliContainerTests.Printer.
+        /// A colour process printing on CaliContainerTests.Printer and Paper.
         /// </summary>
-        private class OnePrinter : IPrinterPool, IColorProcessCalibration
+        private class Process : IColorProcessCalibration
         {
-            public Guid GetPrinterTypeID(Guid printerID) { return CaliContainerTests.Printer; }
-            public Guid[] GetAllActivatedPrinterTypeIDs(PrinterTypeFilter filter) { return new[] { CaliContainerTests.Printer }; }
-            public bool IsPrinterTypeInUse(Guid printerTypeID) { return printerTypeID == CaliContainerTests.Printer; }
+            public bool IsCustom { get { return false; } }
+            public string Hardware { get { return string.Empty; } }
             public Guid CaliContainerID { get; set; }
             public Guid PrinterTypeID { get { return CaliContainerTests.Printer; } }
             public Guid PaperTypeID { get { return CaliContainerTests.Paper; } }
@@ -82,9 +81,11 @@ namespace QUARORIO.Tests
         [Fact]
         public void AStandardWithAVersionInUse_IsNotRemoved_AndTheSelectionListsNameItsPrinterAndPaper()
         {
-            using (TestSystem test = new TestSystem())
+            using (TestSystem test = new TestSystem(false))
             {
-                StandardPool pool = new StandardPool(new StandardPoolEnvironment(test.System.SystemDB, test.System.SystemPools.CaliContainers, new OnePrinter()));
+                PrinterTests.Install(test, Guid.NewGuid(), "Proofer", CaliContainerTests.Printer, CaliContainerTests.Paper);
+                test.System.Start();
+                StandardPool pool = (StandardPool)test.System.SystemPools.StdPool;
                 CaliContainer cali;
                 Standard std = Add(test, pool, "ISO Coated", Guid.Empty, out cali);
                 ((CPDatabase)test.System.SystemDB).AddWorkflowDef(new WorkflowLight { Name = "Proof", ProofStandardID = std.ID,
@@ -94,8 +95,8 @@ namespace QUARORIO.Tests
                 Assert.True(pool.GetStandard(std.ID).HasDetail(Guid.Empty, Guid.Empty));
 
                 GUIControlingElementCheck(pool.GetStandardsForInstalledPrinters(CaliContainerTests.Printer).Single(), std);
-                GUIControlingElementCheck(pool.GetStandardsForCalibration(new OnePrinter { CaliContainerID = cali.ID }).Single(), std);
-                Assert.Empty(pool.GetStandardsForCalibration(new OnePrinter { CaliContainerID = Guid.NewGuid() }));
+                GUIControlingElementCheck(pool.GetStandardsForCalibration(new Process { CaliContainerID = cali.ID }).Single(), std);
+                Assert.Empty(pool.GetStandardsForCalibration(new Process { CaliContainerID = Guid.NewGuid() }));
 
                 Guid otherPaper = Guid.NewGuid();
                 Assert.True(test.System.SystemPools.CaliContainers.Set(CaliContainerTests.Set(cali.ID, "Activated", "", "", null, otherPaper)).Succeeded);

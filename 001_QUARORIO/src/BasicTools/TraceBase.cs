@@ -34,6 +34,15 @@ namespace BasicTools
         }
 
         /// <summary>
+        /// Traces the result's message as an error when the condition holds.
+        /// </summary>
+        protected void TraceIf(bool condition, QUARORIO.Interfaces.QuarorioResult.IQuarorioResult result)
+        {
+            if (condition)
+                Trace(TraceLevels.Error, result.UserMessage);
+        }
+
+        /// <summary>
         /// The threshold of the log file, as a framework trace level.
         /// </summary>
         protected System.Diagnostics.TraceLevel GetTraceLevel()

@@ -29,5 +29,13 @@ namespace QUARORIO.BasicTools
             }
             return path;
         }
+
+        /// <summary>
+        /// The folder the program and the files shipped with it are in.
+        /// </summary>
+        public static string GetRootBinPathForSuite()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory;
+        }
     }
 }

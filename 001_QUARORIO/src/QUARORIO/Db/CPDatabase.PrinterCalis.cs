@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QUARORIO.CP.CaliContainers;
+using QUARORIO.CPTypes.System;
 
 namespace QUARORIO.Db
 {
     /// <summary>
-    /// The printer calibrations by their ID.
+    /// The printer calibrations by their ID; a change is notified.
     /// </summary>
     public partial class CPDatabase : IDbPrinterCali
     {
@@ -27,10 +28,13 @@ namespace QUARORIO.Db
 
         bool IDbPrinterCali.Set(PrinterCali printerCali)
         {
+            bool inserted;
             lock (_lock)
             {
+                inserted = !_printerCalis.ContainsKey(printerCali.ID);
                 _printerCalis[printerCali.ID] = Copy(printerCali);
             }
+            _updates.OnPrinterCali(new UpdateItem(printerCali.ID, inserted ? UpdateItem.ActionFlags.Insert : UpdateItem.ActionFlags.Update));
             return true;
         }
 
@@ -38,8 +42,11 @@ namespace QUARORIO.Db
         {
             lock (_lock)
             {
-                return _printerCalis.Remove(printerCaliId);
+                if (!_printerCalis.Remove(printerCaliId))
+                    return false;
             }
+            _updates.OnPrinterCali(new UpdateItem(printerCaliId, UpdateItem.ActionFlags.Delete));
+            return true;
         }
 
         private static PrinterCali Copy(PrinterCali row)

@@ -71,11 +71,11 @@ namespace CPTools.Pools.Pools
             // while the handlers are subscribed on every call.
             if (!_isActionPoolRunning)
 			{
-                _isActionPoolRunning = true;
                 if (CpActionPoolSingleton.Pool == null)
                 {
                     throw new InvalidOperationException("Action pool isn't created jet. Call CreateActionPool before.");
                 }
+                _isActionPoolRunning = true;
                 CpActionPoolSingleton.PoolThread.Start();
             }
 

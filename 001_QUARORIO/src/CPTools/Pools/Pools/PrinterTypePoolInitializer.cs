@@ -347,6 +347,18 @@ namespace CPTools.Pools.Pools
 
     private void DumpProperties(IEnumerable<Type> allPrinterTypes)
     {
+      // The property CSV is a diagnostic: when it cannot be written, the printer types still load.
+      try
+      {
+        System.IO.Directory.CreateDirectory(QUARORIO.BasicTools.SoftwareSuiteEnvironment.GetAppDataPathForSuite() + "PrinterTypePoolInitializer");
+        PropertyEvaluator evaluator = new PropertyEvaluator();
+        evaluator.Evaluate(allPrinterTypes);
+        evaluator.Dump();
+      }
+      catch (Exception ex)
+      {
+        Logging.LogException(ex);
+      }
     }
     #endregion
 

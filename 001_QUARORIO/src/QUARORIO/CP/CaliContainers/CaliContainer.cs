@@ -48,6 +48,11 @@ namespace QUARORIO.CP.CaliContainers
         public bool IsQUARORIOCaliContainer { get; set; }
 
         /// <summary>
+        /// The printer profile made with the set.
+        /// </summary>
+        public string PrinterICC { get; set; }
+
+        /// <summary>
         /// The details by their ID; Details is the same list.
         /// </summary>
         public IDictionary<Guid, CaliContainerDetail> DetailList
@@ -55,9 +60,9 @@ namespace QUARORIO.CP.CaliContainers
             get { return _details; }
         }
 
-        public IEnumerable<CaliContainerDetail> Details
+        public CaliContainerDetail[] Details
         {
-            get { return _details.Values; }
+            get { return _details.Values.ToArray(); }
         }
 
         public IEnumerable<Binding> Bindings
@@ -86,6 +91,28 @@ namespace QUARORIO.CP.CaliContainers
         }
 
         /// <summary>
+        /// The master binding of the printer type and paper type, or null.
+        /// </summary>
+        public Binding GetMasterBinding(Guid printerType, Guid paperType)
+        {
+            return _bindings.Find(b => b.PrinterType == printerType && b.PaperType == paperType && b.IsMaster);
+        }
+
+        /// <summary>
+        /// The binding of the printer type and paper type made for the hardware XML, or for any
+        /// hardware (empty); null when there is none.
+        /// </summary>
+        public Binding GetBinding(Guid printerType, Guid paperType, string hardware)
+        {
+            return _bindings.Find(b => b.PrinterType == printerType && b.PaperType == paperType && (string.IsNullOrEmpty(b.Hardware) || b.Hardware == hardware));
+        }
+
+        public IEnumerable<Guid> GetSupportedPrinterTypes()
+        {
+            return _bindings.Select(b => b.PrinterType).Distinct().ToList();
+        }
+
+        /// <summary>
         /// Reads the first CaliContainer element under the given node.
         /// </summary>
         public void SetXml(XmlNode caliContainersNode)
@@ -95,6 +122,7 @@ namespace QUARORIO.CP.CaliContainers
             Name = XmlTool.ReadXmlNode(node, "Name");
             ActivationStatus = (ActivationStatus)Enum.Parse(typeof(ActivationStatus), XmlTool.ReadXmlNode(node, "ActivationStatus"));
             IsQUARORIOCaliContainer = XmlTool.ReadXmlNode(node, "IsQUARORIO") == "true";
+            PrinterICC = XmlTool.ReadXmlNode(node, "PrinterICC");
 
             _details.Clear();
             foreach (XmlNode d in node.SelectNodes("Details/Detail"))
@@ -130,6 +158,7 @@ namespace QUARORIO.CP.CaliContainers
             Add(node, "Name", Name);
             Add(node, "ActivationStatus", ActivationStatus.ToString());
             Add(node, "IsQUARORIO", IsQUARORIOCaliContainer ? "true" : "false");
+            Add(node, "PrinterICC", PrinterICC);
 
             XmlElement details = Add(node, "Details", null);
             foreach (CaliContainerDetail detail in Details)

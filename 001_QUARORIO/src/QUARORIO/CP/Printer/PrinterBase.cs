@@ -1,9 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Xml;
+using QUARORIO.BasicTypes;
+using QUARORIO.BasicTypes.Interfaces;
+using QUARORIO.BasicTypes.States;
 using QUARORIO.CPTypes.PaperSettings;
 using QUARORIO.CPTypes.Printer;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
+using QUARORIO.PrnShared.LocalPrinterPools;
 using QUARORIO.Printers.PrinterUtilities;
 using QUARORIO.Tools.Attributes;
 using QUARORIO.Tools.XML;
@@ -14,9 +21,11 @@ namespace QUARORIO.CP.Printer
     /// An installed printer: its printer type, the paper loaded and its current configuration.
     /// Each printer model derives from it (with a public parameterless constructor, its
     /// QUARORIOId and QUARORIOLabel) and says what it is: its licence, inks, native papers and
-    /// advanced paper settings.
+    /// advanced paper settings. An installed printer is stored as a Printer element (GetXML,
+    /// SetXML) and keeps its queue status and errors while the server runs.
     /// </summary>
-    public abstract class PrinterBase
+    [FactoryProductVariant(typeof(AdvancedPaperBase))]
+    public abstract class PrinterBase : IInstalledPrinterContainer, IInstalledPrinter
     {
         /// <summary>
         /// The paper loaded in a printer, and the model's media as it is kept in the database.
@@ -24,6 +33,13 @@ namespace QUARORIO.CP.Printer
         public class MediaConfiguration
         {
             public Guid PaperType { get; set; }
+
+            public Guid PaperSize { get; set; }
+
+            /// <summary>
+            /// The paper (the paper type in the paper size).
+            /// </summary>
+            public Guid PaperID { get; set; }
 
             internal PrinterModelCapabilities Model { get; set; }
 
@@ -123,6 +139,232 @@ namespace QUARORIO.CP.Printer
             PrinterTypeID = QUARORIOIdAttribute.GetIdForType(GetType());
             Parts = new PrinterModelCapabilities(this);
             Media = new MediaConfiguration { Model = Parts };
+            CurrentJobSettings = new PrinterJobSettings(Parts);
+            CurrentPrintmodeConfigurationForCaliset = new PrintmodeConfigurationForCaliset { CurrentChoosenInkColorDomain = InkColorDomain };
+            CurrentInstanceConfigurationForCaliset = new InstanceConfigurationForCaliset { Inks = InkColorDomain.Inks };
+            PrinterStatus = QueueStatus.Running;
+            PrinterErrorMessagesString = string.Empty;
+        }
+
+        private readonly List<KeyValuePair<ErrorType, string>> _errors = new List<KeyValuePair<ErrorType, string>>();
+
+        /// <summary>
+        /// The printer measured the width of its paper.
+        /// </summary>
+        public event EventHandler<PritnerPaperSizeEventArgs> PrinterPaperSizeChanged;
+
+        /// <summary>
+        /// The last error of a kind was cleared.
+        /// </summary>
+        public event EventHandler<ErrorMsgEventArgs> ErrorSetCleared;
+
+        public event EventHandler<PrinterErrorMessageEventArgs> ErrorStateChanged;
+
+        public event EventHandler NetworkQualityChanged;
+
+        public string PrinterName { get; set; }
+
+        public string PrinterTypeName
+        {
+            get { return QUARORIOLabelAttribute.GetLabelForType(GetType()); }
+        }
+
+        /// <summary>
+        /// The printer's label, a Label element.
+        /// </summary>
+        public string LabelXml { get; set; }
+
+        /// <summary>
+        /// The printer's job strips, a DefaultJobStripList element.
+        /// </summary>
+        public string StripXml { get; set; }
+
+        public QueueStatus PrinterStatus { get; set; }
+
+        /// <summary>
+        /// The printer's errors, one a line; the queue's status message as the database keeps it.
+        /// </summary>
+        public string PrinterErrorMessagesString { get; set; }
+
+        public PrinterInitStatus InitStatus { get; set; }
+
+        public bool IsDuplicate { get; set; }
+
+        public NetworkQuality NetworkQualityState { get; protected set; }
+
+        public PrinterJobSettings CurrentJobSettings { get; private set; }
+
+        public PrintmodeConfigurationForCaliset CurrentPrintmodeConfigurationForCaliset { get; private set; }
+
+        /// <summary>
+        /// The timer with which a model polls its device's status and inks.
+        /// </summary>
+        protected Timer StatusAndInkUpdateTimer { get; set; }
+
+        IInstalledPrinter IInstalledPrinterContainer.InstalledPrinter
+        {
+            get { return this; }
+        }
+
+        /// <summary>
+        /// The printer as a Printer element: ID, name, printer type, paper, job settings, whether
+        /// it needs calibrating, label and strips.
+        /// </summary>
+        public string GetXML()
+        {
+            XmlDocument doc = new XmlDocument();
+            XmlElement printer = doc.CreateElement("Printer");
+            Add(printer, "ID", PrinterID.ToString());
+            Add(printer, "Name", PrinterName);
+            XmlElement type = Add(printer, "Type", null);
+            Add(type, "ID", PrinterTypeID.ToString());
+            Add(type, "Name", PrinterTypeName);
+            XmlElement media = Add(printer, "Media", null);
+            Add(media, "PaperType", Media.PaperType.ToString());
+            Add(media, "PaperSize", Media.PaperSize.ToString());
+            Add(media, "PaperID", Media.PaperID.ToString());
+            XmlElement jobSettings = Add(printer, "JobSettings", null);
+            Add(jobSettings, "HorizontalBorderless", XmlConvert.ToString(CurrentJobSettings.HorizontalBorderless));
+            Add(jobSettings, "VerticalBorderless", XmlConvert.ToString(CurrentJobSettings.VerticalBorderless));
+            Add(printer, "NeedsCalibration", XmlConvert.ToString(CurrentPrintmodeConfigurationForCaliset.NeedsCalibration));
+            Add(printer, "LabelXml", null).InnerXml = LabelXml ?? string.Empty;
+            Add(printer, "StripXml", null).InnerXml = StripXml ?? string.Empty;
+            return printer.OuterXml;
+        }
+
+        /// <summary>
+        /// Takes the settings of a Printer element; the printer keeps its own ID and type. False
+        /// when the XML cannot be read.
+        /// </summary>
+        public bool SetXML(string xml)
+        {
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xml);
+                XmlNode printer = doc.DocumentElement;
+                PrinterName = printer.ReadXmlNode("Name");
+                Media.PaperType = ReadGuid(printer, "Media|PaperType");
+                Media.PaperSize = ReadGuid(printer, "Media|PaperSize");
+                Media.PaperID = ReadGuid(printer, "Media|PaperID");
+                CurrentJobSettings.HorizontalBorderless = printer.ReadXmlNode("JobSettings|HorizontalBorderless") == "true";
+                CurrentJobSettings.VerticalBorderless = printer.ReadXmlNode("JobSettings|VerticalBorderless") == "true";
+                CurrentPrintmodeConfigurationForCaliset.NeedsCalibration = printer.ReadXmlNode("NeedsCalibration") == "true";
+                XmlNode label = printer.GetXmlNode("LabelXml");
+                LabelXml = label != null ? label.InnerXml : string.Empty;
+                XmlNode strip = printer.GetXmlNode("StripXml");
+                StripXml = strip != null ? strip.InnerXml : string.Empty;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                global::BasicTools.Logging.Logging.LogException(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Takes what the XML does not hold: the queue status and its message.
+        /// </summary>
+        public void CopyData(PrinterBase source)
+        {
+            PrinterStatus = source.PrinterStatus;
+            PrinterErrorMessagesString = source.PrinterErrorMessagesString;
+        }
+
+        /// <summary>
+        /// Asks the licence service for the printer's licence: without one the printer has the
+        /// run-time error message.
+        /// </summary>
+        public void CheckLicense(string message)
+        {
+            if (License == Licenses.NoLicenseCheck)
+                return;
+
+            if (Environment.ProductInfo.IsPrinterLicenseAvailable((uint)License))
+                ClearError(ErrorType.Runtime, message);
+            else
+                SetError(ErrorType.Runtime, message);
+        }
+
+        public void SetError(ErrorType type, string message)
+        {
+            KeyValuePair<ErrorType, string> error = new KeyValuePair<ErrorType, string>(type, message);
+            lock (_errors)
+            {
+                if (_errors.Contains(error))
+                    return;
+                _errors.Add(error);
+                PrinterErrorMessagesString = ErrorMessages();
+            }
+            OnErrorStateChanged();
+        }
+
+        /// <summary>
+        /// Clears an error; when it was the last of its kind, ErrorSetCleared tells of it.
+        /// </summary>
+        public void ClearError(ErrorType type, string message)
+        {
+            bool lastOfType;
+            lock (_errors)
+            {
+                if (!_errors.Remove(new KeyValuePair<ErrorType, string>(type, message)))
+                    return;
+                PrinterErrorMessagesString = ErrorMessages();
+                lastOfType = !_errors.Exists(e => e.Key == type);
+            }
+            OnErrorStateChanged();
+            EventHandler<ErrorMsgEventArgs> cleared = ErrorSetCleared;
+            if (lastOfType && cleared != null)
+                cleared(this, new ErrorMsgEventArgs(type, message));
+        }
+
+        /// <summary>
+        /// Drops the status errors the printer reported and the queue message of the last run;
+        /// run-time errors (a missing licence) stay.
+        /// </summary>
+        public void CleanUpErrors()
+        {
+            lock (_errors)
+            {
+                _errors.RemoveAll(e => e.Key == ErrorType.Status);
+                PrinterErrorMessagesString = ErrorMessages();
+            }
+        }
+
+        public void DisposeStatusAndInkUpdateTimer()
+        {
+            if (StatusAndInkUpdateTimer != null)
+            {
+                StatusAndInkUpdateTimer.Dispose();
+                StatusAndInkUpdateTimer = null;
+            }
+        }
+
+        private string ErrorMessages()
+        {
+            return string.Join(global::System.Environment.NewLine, _errors.Select(e => e.Value));
+        }
+
+        private void OnErrorStateChanged()
+        {
+            EventHandler<PrinterErrorMessageEventArgs> changed = ErrorStateChanged;
+            if (changed != null)
+                changed(this, new PrinterErrorMessageEventArgs(PrinterID));
+        }
+
+        private static Guid ReadGuid(XmlNode node, string path)
+        {
+            string text = node.ReadXmlNode(path);
+            return string.IsNullOrEmpty(text) ? Guid.Empty : new Guid(text);
+        }
+
+        private static XmlElement Add(XmlElement parent, string name, string text)
+        {
+            XmlElement child = (XmlElement)parent.AppendChild(parent.OwnerDocument.CreateElement(name));
+            if (text != null)
+                child.InnerText = text;
+            return child;
         }
 
         public Guid PrinterTypeID { get; set; }
@@ -132,7 +374,7 @@ namespace QUARORIO.CP.Printer
         /// <summary>
         /// The printer's current hardware configuration, as calibration sets are bound to it.
         /// </summary>
-        public object CurrentInstanceConfigurationForCaliset { get; set; }
+        public InstanceConfigurationForCaliset CurrentInstanceConfigurationForCaliset { get; set; }
 
         public Guid PrinterID { get; set; }
 

@@ -1260,7 +1260,7 @@ namespace QUARORIO.CP.Printer
         }
 
         /// <summary>
-        /// All four known filters return the same list, the distinct type names of the pooled
+        /// All known filters return the same list, the distinct type names of the pooled
         /// printers sorted by name. The first printer seen with a name sets that name's ID. Any
         /// other filter returns null.
         /// </summary>
@@ -1269,9 +1269,11 @@ namespace QUARORIO.CP.Printer
             switch (printerTypeFilter)
             {
                 case PrinterTypeFilter.NoNetworkPrinter:
-                case PrinterTypeFilter.All:
+                case PrinterTypeFilter.ALL:
                 case PrinterTypeFilter.Local:
                 case PrinterTypeFilter.Virtual:
+                case PrinterTypeFilter.SupportedByActivePrinters:
+                case PrinterTypeFilter.HasNoVirtualPrinter:
                     {
                         SortedList<string, Guid> sortedList = new SortedList<string, Guid>();
                         lock (_printers)

@@ -61,6 +61,9 @@ namespace QUARORIO.CP.Printer
             // FreePrinterTypes repeat only the license step.
             LoadLicensedPrinterTypes();
             LoadNonDevPrinterTypes();
+
+            _searchManager = new PrinterSearcherManager();
+            _searchManager.PrinterSearchListChanged += PrinterSearchCompleteEvent;
         }
 
         /// <summary>
@@ -69,8 +72,6 @@ namespace QUARORIO.CP.Printer
         /// <returns></returns>
         public bool StartPrinterSearch()
         {
-            // No code shown assigns _searchManager, so these search calls return false unless it
-            // is set elsewhere.
             if (_searchManager == null)
                 return false;
 

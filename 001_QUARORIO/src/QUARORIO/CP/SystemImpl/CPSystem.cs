@@ -35,10 +35,21 @@ namespace QUARORIO.CP.SystemImpl
         /// </summary>
         public CPSystem()
         {
-            SystemDB = new CPDatabase();
+            _database = new CPDatabase();
+            SystemDB = _database;
+            UpdatesCollector = _database.UpdatesCollector;
         }
 
+        private readonly CPDatabase _database;
+
         public ICPDatabase SystemDB { get; private set; }
+
+        /// <summary>
+        /// The database's change notifications.
+        /// </summary>
+        public IUpdatesCollector UpdatesCollector { get; private set; }
+
+        public IPrinterCalibrationPool PrinterCalibrationPool { get; private set; }
 
         public ISystemPools SystemPools => this;
 
@@ -150,14 +161,28 @@ namespace QUARORIO.CP.SystemImpl
             ReceivingProofJobsSettings = new CP05ReceivingProofJobsSettings(SystemDB.DBCommon);
             ReceivingProofJobsSettings.Init();
 
-            // No printer pool yet: the standards' environment is then not valid, so the pool
-            // starts empty and does not follow the calibration sets until it has one.
-            StdPool = new StandardPool(new StandardPoolEnvironment(SystemDB, CaliContainers, null));
-            // Without a printer pool the spot colours load on first use.
-            SpotColorPoolEnvironment spotColors = new SpotColorPoolEnvironment(SystemDB, ProductInfo, new UpdatesCollector());
+            // The printers load with licence checks on, their calibrations follow, and the
+            // print-action pool starts with the jobs that are ready.
+            PrinterCalibrationPool = new PrinterCalibrationPool(SystemDB);
+            CPPrinterPoolEnvironment printers = new CPPrinterPoolEnvironment(SystemDB, ProductInfo, SystemDefaults, Units);
+            printers.PaperPool = PaperPool;
+            printers.PrinterTypePool = PrinterTypePool;
+            printers.PrinterPaperPool = PrinterPaperPool;
+            printers.CaliContainerPool = CaliContainers;
+            printers.PrinterCalibrationPool = PrinterCalibrationPool;
+            printers.UpdatesCollector = UpdatesCollector;
+            PrinterPool = new PrinterPool(printers, true, new LabelsTool(), true);
+            PrinterPool.InitPrinterConnections();
+            PrinterClientSubsystemComposer.InitPrinterDriverFactory();
+            PrinterClientSubsystemComposer.CreateActionPool(_database, _database);
+            PrinterClientSubsystemComposer.StartActionPool(PrinterPool, UpdatesCollector);
+
+            StdPool = new StandardPool(new StandardPoolEnvironment(SystemDB, CaliContainers, PrinterPool));
+            SpotColorPoolEnvironment spotColors = new SpotColorPoolEnvironment(SystemDB, ProductInfo, _database.UpdatesCollector);
             spotColors.CaliContainerPool = CaliContainers;
             spotColors.PaperPool = PaperPool;
             spotColors.PrinterTypePool = PrinterTypePool;
+            spotColors.PrinterPool = PrinterPool;
             SpotColorPool = new SpotColorPool(spotColors);
             Db3Connector = new Db3Connector();
             SpotColorCache = CPTools.Pools.Boundaries.SpotColorCache.Create();
@@ -201,6 +226,7 @@ namespace QUARORIO.CP.SystemImpl
                 + PrinterTypePool.GetActivatedFilteredPrinterTypeIds(PrinterTypeFilter.ALL).Count + " activated, "
                 + (PrinterTypePool.HasAvailablePrinterLicenses ? "licensed" : "no printer licence"));
             lines.Add("Printer papers: " + PrinterPaperPool.GetAllAdvancedPaperSettings().Length + " printer-type papers");
+            lines.Add("Printers: " + PrinterPool.GetAllPrinters().Length + " installed");
             lines.Add("Remote sites: " + RemoteSitePool.GetAllRemoteSites().Length);
             lines.Add("Measurement devices: " + MeasurementDevices.GetAllMeasurementDevices().Count);
             lines.Add("Proof-job mail: " + (EmailSettings.IsValidEmailSettings ? "SMTP server " + EmailSettings.SmtpServer : "not set up"));
@@ -215,6 +241,12 @@ namespace QUARORIO.CP.SystemImpl
 
         public void Shutdown()
         {
+            PrinterClientSubsystemComposer.Shutdown();
+            if (PrinterPool != null)
+            {
+                PrinterPool.Shutdown();
+                PrinterPool.StopNetworkDiscoveryService();
+            }
             if (_printerTypePaperUpdate != null)
                 _printerTypePaperUpdate.Dispose();
             if (_printerTypePoolInitializer != null)

@@ -10,6 +10,10 @@ namespace QUARORIO.CPTypes.Printer
     {
         public const string White = "White";
 
+        public const string Gloss = "Gloss";
+
+        private static readonly string[] Cmyk = { "Cyan", "Magenta", "Yellow", "Black" };
+
         public InkColorDomain(params string[] inks)
         {
             Inks = new List<string>(inks);
@@ -23,6 +27,16 @@ namespace QUARORIO.CPTypes.Printer
         public bool IsWhiteInInkColorDomain()
         {
             return Inks.Contains(White);
+        }
+
+        public bool IsGlossInInkColorDomain()
+        {
+            return Inks.Contains(Gloss);
+        }
+
+        public bool HasInkColorDomainCMYKMembers()
+        {
+            return Inks.Exists(ink => global::System.Array.IndexOf(Cmyk, ink) >= 0);
         }
     }
 }

@@ -7,6 +7,11 @@ namespace QUARORIO.CPTypes.ProductInfo
     /// </summary>
     public interface IProductInfo
     {
+        /// <summary>
+        /// The licences the licence service grants changed.
+        /// </summary>
+        event EventHandler LicenseUpdate;
+
         string ProductCaption { get; }
 
         /// <summary>
@@ -29,5 +34,10 @@ namespace QUARORIO.CPTypes.ProductInfo
         /// licence that no printer holds.
         /// </summary>
         void FreePrinterCookie(uint license, Guid printerId);
+
+        /// <summary>
+        /// Takes one cookie of a printer licence for the printer; false when none is left.
+        /// </summary>
+        bool ReservePrinterCookie(uint license, Guid printerId);
     }
 }

@@ -11,10 +11,16 @@ namespace QUARORIO.Printers.PrinterUtilities
         public PrinterCalisetBinding(Type printerClass)
         {
             Parts = PrinterFactoryUtil.CreatePrinterModelPart(printerClass);
+            CurrentPrintmodeConfigurationForCaliset = new PrintmodeConfigurationForCaliset { CurrentChoosenInkColorDomain = Parts.InkColorDomain };
         }
 
         public PrinterBase.PrinterModelCapabilities Parts { get; private set; }
 
         public PrinterEnvironment<PrinterCalisetBinding> Environment { get; internal set; }
+
+        /// <summary>
+        /// The print mode a calibration set of the model is bound to: the model's inks.
+        /// </summary>
+        public PrintmodeConfigurationForCaliset CurrentPrintmodeConfigurationForCaliset { get; private set; }
     }
 }

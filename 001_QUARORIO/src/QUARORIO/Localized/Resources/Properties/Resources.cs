@@ -81,6 +81,9 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string ContainerServerUploadCase_UriEmpty => ResourceManager.GetString("ContainerServerUploadCase_UriEmpty", Culture);
         public static string ContainerServerUploadCase_UriWrong => ResourceManager.GetString("ContainerServerUploadCase_UriWrong", Culture);
         public static string ContainerServerUploadCase_UsernameWrong => ResourceManager.GetString("ContainerServerUploadCase_UsernameWrong", Culture);
+        public static string CpResponsePhases_PRINT => ResourceManager.GetString("CpResponsePhases_PRINT", Culture);
+        public static string CpResponsePhases_RIP => ResourceManager.GetString("CpResponsePhases_RIP", Culture);
+        public static string CpResponsePhases_WAITING => ResourceManager.GetString("CpResponsePhases_WAITING", Culture);
         public static string Custom => ResourceManager.GetString("Custom", Culture);
         public static string CzUploadContainerController_ContentSameAsOnServer => ResourceManager.GetString("CzUploadContainerController_ContentSameAsOnServer", Culture);
         public static string CzUploadContainerController_SyncWithServersNeeded => ResourceManager.GetString("CzUploadContainerController_SyncWithServersNeeded", Culture);

@@ -1,0 +1,14 @@
+using System;
+
+namespace QUARORIO.PrnShared.LocalPrinterPools
+{
+    /// <summary>
+    /// A printer installed on this server, which print actions are run on.
+    /// </summary>
+    public interface IInstalledPrinter
+    {
+        Guid PrinterID { get; }
+
+        string PrinterName { get; }
+    }
+}
