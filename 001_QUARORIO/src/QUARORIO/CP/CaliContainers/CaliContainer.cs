@@ -48,7 +48,7 @@ namespace QUARORIO.CP.CaliContainers
         public bool IsQUARORIOCaliContainer { get; set; }
 
         /// <summary>
-        /// The printer profile made with the set.
+        /// The printer profile of the set; empty for none.
         /// </summary>
         public string PrinterICC { get; set; }
 
@@ -107,7 +107,7 @@ namespace QUARORIO.CP.CaliContainers
             return _bindings.Find(b => b.PrinterType == printerType && b.PaperType == paperType && (string.IsNullOrEmpty(b.Hardware) || b.Hardware == hardware));
         }
 
-        public IEnumerable<Guid> GetSupportedPrinterTypes()
+        public List<Guid> GetSupportedPrinterTypes()
         {
             return _bindings.Select(b => b.PrinterType).Distinct().ToList();
         }

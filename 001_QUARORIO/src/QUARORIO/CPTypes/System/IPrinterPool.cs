@@ -134,7 +134,7 @@ namespace QUARORIO.CPTypes.System
         void CreateDefaultPrinterCali(Guid printerID);
 
         /// <summary>
-        /// Creates the calibrations of a new calibration set for the printers of its types.
+        /// Gives each printer of a type the set is bound to a printer calibration with the set.
         /// </summary>
         void CreateDefaultPrinterCali(CaliContainer newCaliCont);
 
