@@ -70,6 +70,11 @@ namespace QUARORIO.CP.CaliContainers
             get { return _bindings; }
         }
 
+        public List<Guid> GetSupportedPrinterTypes()
+        {
+            return _bindings.Select(b => b.PrinterType).Distinct().ToList();
+        }
+
         public bool ContainsPaperType(Guid paperTypeID)
         {
             return _bindings.Exists(b => b.PaperType == paperTypeID);
@@ -105,11 +110,6 @@ namespace QUARORIO.CP.CaliContainers
         public Binding GetBinding(Guid printerType, Guid paperType, string hardware)
         {
             return _bindings.Find(b => b.PrinterType == printerType && b.PaperType == paperType && (string.IsNullOrEmpty(b.Hardware) || b.Hardware == hardware));
-        }
-
-        public List<Guid> GetSupportedPrinterTypes()
-        {
-            return _bindings.Select(b => b.PrinterType).Distinct().ToList();
         }
 
         /// <summary>
