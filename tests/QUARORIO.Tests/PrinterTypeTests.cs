@@ -53,6 +53,10 @@ namespace QUARORIO.Tests
             public void FreePrinterCookie(uint license, Guid printerId) { _service.FreePrinterCookie(license, printerId); }
 
             public uint UintSerNumber { get { return _service.UintSerNumber; } }
+
+            public bool ReservePrinterCookie(uint license, Guid printerId) { return _service.ReservePrinterCookie(license, printerId); }
+
+            public event EventHandler LicenseUpdate { add { _service.LicenseUpdate += value; } remove { _service.LicenseUpdate -= value; } }
         }
 
         public static PaperTypeClass Paper(string name)

@@ -61,9 +61,9 @@ namespace QUARORIO.CP.CaliContainers
             get { return _details; }
         }
 
-        public IEnumerable<CaliContainerDetail> Details
+        public CaliContainerDetail[] Details
         {
-            get { return _details.Values; }
+            get { return _details.Values.ToArray(); }
         }
 
         public Binding[] Bindings
@@ -99,6 +99,23 @@ namespace QUARORIO.CP.CaliContainers
         {
             List<Binding> pair = _bindings.FindAll(b => b.PrinterType == printerType && b.PaperType == paperType);
             return pair.Find(b => b.IsMaster) ?? pair.FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The master binding of the printer type and paper type, or null.
+        /// </summary>
+        public Binding GetMasterBinding(Guid printerType, Guid paperType)
+        {
+            return _bindings.Find(b => b.PrinterType == printerType && b.PaperType == paperType && b.IsMaster);
+        }
+
+        /// <summary>
+        /// The binding of the printer type and paper type made for the hardware XML, or for any
+        /// hardware (empty); null when there is none.
+        /// </summary>
+        public Binding GetBinding(Guid printerType, Guid paperType, string hardware)
+        {
+            return _bindings.Find(b => b.PrinterType == printerType && b.PaperType == paperType && (string.IsNullOrEmpty(b.Hardware) || b.Hardware == hardware));
         }
 
         /// <summary>

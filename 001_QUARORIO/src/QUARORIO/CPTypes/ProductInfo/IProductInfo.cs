@@ -7,6 +7,11 @@ namespace QUARORIO.CPTypes.ProductInfo
     /// </summary>
     public interface IProductInfo
     {
+        /// <summary>
+        /// The licences the licence service grants changed.
+        /// </summary>
+        event EventHandler LicenseUpdate;
+
         string ProductCaption { get; }
 
         /// <summary>
@@ -34,5 +39,10 @@ namespace QUARORIO.CPTypes.ProductInfo
         /// The serial number of the licence dongle; 0 when there is none.
         /// </summary>
         uint UintSerNumber { get; }
+
+        /// <summary>
+        /// Takes one cookie of a printer licence for the printer; false when none is left.
+        /// </summary>
+        bool ReservePrinterCookie(uint license, Guid printerId);
     }
 }
