@@ -185,7 +185,7 @@ namespace QUARORIO.Tests
         }
 
         [Fact]
-        public void ACalibrationSetWithAMissingInitialCalibration_IsNotActivated_AndASetIsDeactivated()
+        public void ACalibrationSetWithAMissingInitialCalibration_IsNotActivated_WithItIsActivated_AndIsDeactivated()
         {
             using (TestSystem test = new TestSystem())
             {
@@ -198,10 +198,15 @@ namespace QUARORIO.Tests
                 Assert.True(pool.Set(cali).Succeeded);
 
                 IQuarorioResult failed = activation.ActivatePassive<CaliContainer>(cali.ID);
-                activation.Deactivate<CaliContainer>(Ids(cali.ID));
-
                 Assert.True(failed.IsError);
                 Assert.Contains(initial, failed.UserMessage);
+
+                File.WriteAllText(initial, "calibration");
+                IQuarorioResult activated = activation.ActivatePassive<CaliContainer>(cali.ID);
+                Assert.True(activated.Succeeded, activated.UserMessage);
+                Assert.Equal(ActivationStatus.Activated, pool.Get(cali.ID).ActivationStatus);
+
+                activation.Deactivate<CaliContainer>(Ids(cali.ID));
                 Assert.Equal(cali.ID, pool.GetDeactivatedCaliContainerIDs().Single());
                 Assert.True(pool.UpdateCaliContainerPool().Succeeded);
                 Assert.Equal(ActivationStatus.Deactivated, pool.Get(cali.ID).ActivationStatus);
