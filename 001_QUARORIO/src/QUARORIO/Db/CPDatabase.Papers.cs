@@ -40,6 +40,8 @@ namespace QUARORIO.Db
             copy.Aliases = new List<string>(paperType.Aliases);
             copy.ReadOnly = paperType.ReadOnly;
             copy.Priority = paperType.Priority;
+            copy.InstallationVersion = paperType.InstallationVersion;
+            copy.AccountName = paperType.AccountName;
             return copy;
         }
 

@@ -319,7 +319,7 @@ namespace CPTools.Pools.Pools
         public SelectUpdatesDialogItem CreateEntityUpdateItem(Guid entityId, UpdateDataType updateType)
         {
             //check if there is already an update to handle for the entity
-            List<SelectUpdatesDialogItem> items = GetEntityUpdateItems(UpdateDataType.ColorSet, entityId);
+            List<SelectUpdatesDialogItem> items = GetEntityUpdateItems(updateType, entityId);
             if (items.Count > 0)
             {
                 Trace(TraceLevels.Verbose, "Get existing update item " + entityId.ToString() + " " + updateType.ToString());

@@ -61,7 +61,7 @@ namespace CPTools.Pools.Updates
             if (files.Count > 0)
             {
                 float relationProgress = 1;
-                List<SelectUpdatesDialogItem> entries = _importInstaller.CreateImportItems(progressHandler, files, ref relationProgress, files.Count, true);
+                List<SelectUpdatesDialogItem> entries = _importInstaller.CreateImportItems(progressHandler, files, ref relationProgress, files.Count);
 
                 if (entries.Count > 0)
                 {

@@ -58,30 +58,30 @@ namespace CPTools.Pools.Updates
                 data.Sort((a, b) =>
                 {
                     int aVal = 0, bVal = 0;
-                    if (a.EntityType == EntityType.Paper)
+                    if (a.EntityType == EntityType.Media)
                         aVal = 1;
-                    else if (a.EntityType == EntityType.CPColor)
+                    else if (a.EntityType == EntityType.CalibrationSet)
                         aVal = 2;
-                    else if (a.EntityType == EntityType.SpotColor || a.EntityType == EntityType.Standard)
+                    else if (a.EntityType == EntityType.SpotColorDetail || a.EntityType == EntityType.StandardDetail)
                         aVal = 3;
 
-                    if (b.EntityType == EntityType.Paper)
+                    if (b.EntityType == EntityType.Media)
                         bVal = 1;
-                    else if (b.EntityType == EntityType.CPColor)
+                    else if (b.EntityType == EntityType.CalibrationSet)
                         bVal = 2;
-                    else if (b.EntityType == EntityType.SpotColor || b.EntityType == EntityType.Standard)
+                    else if (b.EntityType == EntityType.SpotColorDetail || b.EntityType == EntityType.StandardDetail)
                         bVal = 3;
 
                     return aVal - bVal;
                 });
 
 
-                // Standard, CPColor and SpotColor are pre-seeded so the summary check below can
+                // StandardDetail, CalibrationSet and SpotColorDetail are pre-seeded so the summary check below can
                 // index them without a key lookup failing; other types are added on first success.
                 var log = new Dictionary<EntityType, int>();
-                log.Add(EntityType.Standard, 0);
-                log.Add(EntityType.CPColor, 0);
-                log.Add(EntityType.SpotColor, 0);
+                log.Add(EntityType.StandardDetail, 0);
+                log.Add(EntityType.CalibrationSet, 0);
+                log.Add(EntityType.SpotColorDetail, 0);
 
                 foreach (SelectUpdatesDialogItem item in data)
                 {
@@ -131,12 +131,12 @@ namespace CPTools.Pools.Updates
 
                 // The summary event is written only when at least one standard, calibration set or
                 // spot colour succeeded; paper successes alone write no event.
-                if (log[EntityType.Standard] != 0 || log[EntityType.CPColor] != 0 || log[EntityType.SpotColor] != 0)
+                if (log[EntityType.StandardDetail] != 0 || log[EntityType.CalibrationSet] != 0 || log[EntityType.SpotColorDetail] != 0)
                 {
                     _env.DbCommon.WriteApplicationEvent(
                         Properties.Resources.ApplicationEventSource_DownloadCenterFileLoadService,
-                        string.Format(Properties.Resources.ApplicationEvent_FileLoadServiceUpdatesSummary, log[EntityType.Standard],
-                                      log[EntityType.CPColor], log[EntityType.SpotColor]));
+                        string.Format(Properties.Resources.ApplicationEvent_FileLoadServiceUpdatesSummary, log[EntityType.StandardDetail],
+                                      log[EntityType.CalibrationSet], log[EntityType.SpotColorDetail]));
                 }
             }
             catch (Exception e)
@@ -182,18 +182,15 @@ namespace CPTools.Pools.Updates
                             Directory.CreateDirectory(Path.GetDirectoryName(fileDest));
                         }
 
-                        // An existing destination is not overwritten; its attributes are reset to
-                        // Normal, clearing read-only and similar flags.
+                        // An existing destination is overwritten; its attributes are reset to
+                        // Normal first, clearing read-only and similar flags.
                         if (File.Exists(fileDest))
                         {
                             Trace(BasicTools.Logging.TraceLevels.Info, item.EntityName + " update already exists in destination folder, file: " + fileDest);
                             File.SetAttributes(fileDest, FileAttributes.Normal);
                         }
-                        else
-                        {
-                            Trace(BasicTools.Logging.TraceLevels.Info, item.EntityName + " update copied to destination folder, file: " + fileDest);
-                            File.Copy(file, fileDest, true);
-                        }
+                        Trace(BasicTools.Logging.TraceLevels.Info, item.EntityName + " update copied to destination folder, file: " + fileDest);
+                        File.Copy(file, fileDest, true);
                     }
                 }
             }
@@ -208,13 +205,13 @@ namespace CPTools.Pools.Updates
             IQuarorioResult result = QuarorioResultFactory.GetSuccess();
             switch (item.EntityType)
             {
-                case EntityType.Standard:
+                case EntityType.StandardDetail:
                     result = _env.Activation.ActivatePassive<StandardDetail>(item.EntityId);
                     break;
-                case EntityType.CPColor:
+                case EntityType.CalibrationSet:
                     result = _env.Activation.ActivatePassive<CaliContainer>(item.EntityId);
                     break;
-                case EntityType.SpotColor:
+                case EntityType.SpotColorDetail:
                     result = _env.Activation.ActivatePassive<SpotColorDetail>(item.EntityId);
                     break;
                 default:
@@ -234,11 +231,11 @@ namespace CPTools.Pools.Updates
         {
             foreach (string folder in _searchFolders)
             {
-                file = file.Replace(folder + "\\" + id.ToString() + "\\", string.Empty);
-                file = file.Replace(folder + "\\", string.Empty);
+                file = file.Replace(folder + Path.DirectorySeparatorChar + id.ToString() + Path.DirectorySeparatorChar, string.Empty);
+                file = file.Replace(folder + Path.DirectorySeparatorChar, string.Empty);
             }
-            file = file.Replace(GetItemUpdateFolder(id) + "\\", string.Empty);
-            file = file.Replace(GetUpdateFolder() + "\\", string.Empty);
+            file = file.Replace(GetItemUpdateFolder(id) + Path.DirectorySeparatorChar, string.Empty);
+            file = file.Replace(GetUpdateFolder() + Path.DirectorySeparatorChar, string.Empty);
             file = file.Replace(_env.AppDataPath, string.Empty);
 
             return file;

@@ -43,7 +43,7 @@ namespace CPTools.Pools.Updates
                         // A pending calibration set is read from its first referenced file only.
                         if (i.EntityId == caliId)
                         {
-                            cali = Extract(i.ReferencedFiles[0], EntityType.CPColor, i) as CaliContainer;
+                            cali = Extract(i.ReferencedFiles[0], EntityType.CalibrationSet, i) as CaliContainer;
                             break;
                         }
                     }
@@ -100,7 +100,7 @@ namespace CPTools.Pools.Updates
                     {
                         if (i.EntityId == id)
                         {
-                            type = Extract(i.ReferencedFiles[0], EntityType.Paper, i) as PaperTypeClass;
+                            type = Extract(i.ReferencedFiles[0], EntityType.Media, i) as PaperTypeClass;
                             break;
                         }
                     }
@@ -125,13 +125,13 @@ namespace CPTools.Pools.Updates
         {
             switch (t)
             {
-                case EntityType.Standard:
+                case EntityType.StandardDetail:
                     return ExtractStandardDetailObject(path, item);
-                case EntityType.SpotColor:
+                case EntityType.SpotColorDetail:
                     return ExtractSpotColorDetailObject(path, item);
-                case EntityType.CPColor:
+                case EntityType.CalibrationSet:
                     return ExtractCaliObject(path, item);
-                case EntityType.Paper:
+                case EntityType.Media:
                     return ExtractPaperObject(path, item);
                 default:
                     return null;

@@ -71,7 +71,7 @@ namespace CPTools.Pools.Updates
                        a, SelectUpdatesDialogItem
                        b)
             {
-                // Types not listed here (Standard, SpotColors and any other) get priority 0 and
+                // Types not listed here (Standard, SpotColor and any other) get priority 0 and
                 // therefore sort before media.
                 int aPriority = 0;
                 int bPriority = 0;
@@ -79,7 +79,7 @@ namespace CPTools.Pools.Updates
                 {
                     aPriority = 1;
                 }
-                else if (a.EntityType == EntityType.Calibration)
+                else if (a.EntityType == EntityType.CalibrationSet)
                 {
                     aPriority = 2;
                 }
@@ -91,7 +91,7 @@ namespace CPTools.Pools.Updates
                 {
                     bPriority = 1;
                 }
-                else if (b.EntityType == EntityType.Calibration)
+                else if (b.EntityType == EntityType.CalibrationSet)
                 {
                     bPriority = 2;
                 }
@@ -154,9 +154,8 @@ namespace CPTools.Pools.Updates
 
                 SelectUpdatesDialogItem item = null;
 
-                // Extension checks ignore case here. The install step in
-                // DeserializeSaveInColorProof compares case-sensitively against ".caliSet" and the
-                // other extensions.
+                // Extension checks ignore case here, as in the install step in
+                // DeserializeSaveInColorProof.
                 if (fileToImport.ToLower().EndsWith(".media"))
                 {
                     item = CreateImportItemMedia(fileToImport);
@@ -268,7 +267,7 @@ namespace CPTools.Pools.Updates
                     }
                 }
 
-                importDialogItem.DependenciesTooltip = EntityUtils.GetMediaDependenciesString(mediaToImport.Media);
+                importDialogItem.DependenciesTooltip = EntityUtils.GetMediaDependenciesString(mediaToImport.Media, null);
             }
             else
             {
@@ -361,7 +360,7 @@ namespace CPTools.Pools.Updates
                 importDialogItem.UpdateType = EntityUpdateType.CannotBeImported;
             }
             importDialogItem.Date = DateTime.Now;
-            importDialogItem.EntityType = EntityType.Calibration;
+            importDialogItem.EntityType = EntityType.CalibrationSet;
             importDialogItem.ReferencedFiles.Add(caliFile);
             importDialogItem.InstallationState = InstallationState.NotInstalled;
             importDialogItem.Source = UpdateDataType.onlyImport;
@@ -527,7 +526,7 @@ namespace CPTools.Pools.Updates
                 }
                 else
                 {
-                    importDialogItem.EntityType = EntityType.SpotColors;
+                    importDialogItem.EntityType = EntityType.SpotColor;
                     importDialogItem.UpdateType = EntityUpdateType.Reinstall;
                     importDialogItem.EntityName = spotToImport.SpotColors[0].Name;
                     importDialogItem.EntityId = spotToImport.SpotColors[0].ID;
@@ -629,7 +628,7 @@ namespace CPTools.Pools.Updates
             IExportImportTask importItem = null;
             errorMessage = String.Empty;
 
-            if (path.EndsWith(".media"))
+            if (path.ToLower().EndsWith(".media"))
             {
                 PaperTypeClass pt = _env.PaperPool.GetPaperType(item.EntityId);
                 if (pt != null && pt.InstallationVersion == item.Version)
@@ -639,7 +638,7 @@ namespace CPTools.Pools.Updates
 
                 importItem = _env.ExportImportEngine.CreateExportImportMedia();
             }
-            else if (path.EndsWith(".caliSet"))
+            else if (path.ToLower().EndsWith(".caliset"))
             {
                 CaliContainer pt = _env.CaliPool.Get(item.EntityId);
                 if (pt != null && pt.InstallationVersion == item.Version)
@@ -649,11 +648,11 @@ namespace CPTools.Pools.Updates
 
                 importItem = _env.ExportImportEngine.CreateExportImportCaliSets();
             }
-            else if (path.EndsWith(".standard"))
+            else if (path.ToLower().EndsWith(".standard"))
             {
                 importItem = _env.ExportImportEngine.CreateExportImportStandard();
             }
-            else if (path.EndsWith(".spot"))
+            else if (path.ToLower().EndsWith(".spot"))
             {
                 importItem = _env.ExportImportEngine.CreateExportImportSpot();
             }

@@ -60,35 +60,35 @@ namespace CPTools.Pools.Updates
         {
             int aLevel = 0;
             int bLevel = 0;
-            if (a.EntityType == EntityType.QUARORIOColorMediaInfo)
+            if (a.EntityType == EntityType.Media)
             {
                 aLevel = 1;
             }
-            else if (a.EntityType == EntityType.QUARORIOColorCaliContainerInfo)
+            else if (a.EntityType == EntityType.CalibrationSet)
             {
                 aLevel = 2;
             }
-            else if (a.EntityType == EntityType.QUARORIOColorSpotColor)
+            else if (a.EntityType == EntityType.SpotColorDetail)
             {
                 aLevel = 3;
             }
-            else if (a.EntityType == EntityType.QUARORIOColorStandard)
+            else if (a.EntityType == EntityType.StandardDetail)
             {
                 aLevel = 3;
             }
-            if (b.EntityType == EntityType.QUARORIOColorMediaInfo)
+            if (b.EntityType == EntityType.Media)
             {
                 bLevel = 1;
             }
-            else if (b.EntityType == EntityType.QUARORIOColorCaliContainerInfo)
+            else if (b.EntityType == EntityType.CalibrationSet)
             {
                 bLevel = 2;
             }
-            else if (b.EntityType == EntityType.QUARORIOColorSpotColor)
+            else if (b.EntityType == EntityType.SpotColorDetail)
             {
                 bLevel = 3;
             }
-            else if (b.EntityType == EntityType.QUARORIOColorStandard)
+            else if (b.EntityType == EntityType.StandardDetail)
             {
                 bLevel = 3;
             }
@@ -104,8 +104,8 @@ namespace CPTools.Pools.Updates
             List<SelectUpdatesDialogItem> pendingUpdates = new List<SelectUpdatesDialogItem>();
             foreach (SelectUpdatesDialogItem item in allItems)
             {
-                // Only items in the installed state are passed on as candidate references.
-                if (item.InstallationState == InstallationState.installed)
+                // Only items not installed yet are passed on as candidate references.
+                if (item.InstallationState == InstallationState.NotInstalled)
                 {
                     pendingUpdates.Add(item);
                 }
@@ -123,13 +123,13 @@ namespace CPTools.Pools.Updates
         private void FillDependablePropertiesForImportSource(SelectUpdatesDialogItem updateItem,
                                                              List<SelectUpdatesDialogItem> allItems)
         {
-            // Candidate references must come from an update file, be in the installed state and
+            // Candidate references must come from an update file, not be installed yet and
             // not already be marked as Error.
             List<SelectUpdatesDialogItem> updateItemsForImport = new List<SelectUpdatesDialogItem>();
             foreach (SelectUpdatesDialogItem item in allItems)
             {
                 if (item.Source == UpdateDataType.updateFileSource
-                    && item.InstallationState == InstallationState.installed
+                    && item.InstallationState == InstallationState.NotInstalled
                     && item.UpdateType != EntityUpdateType.Error)
                 {
                     updateItemsForImport.Add(item);
@@ -140,7 +140,7 @@ namespace CPTools.Pools.Updates
         private void ProcessImportItem(SelectUpdatesDialogItem updateItem, List<SelectUpdatesDialogItem> pendingImports)
         {
             //ignore already processed items
-            if (updateItem.InstallationState != InstallationState.installed)
+            if (updateItem.InstallationState != InstallationState.NotInstalled)
             {
                 return;
             }
@@ -166,7 +166,7 @@ namespace CPTools.Pools.Updates
             // marks the item as faulty.
             switch (updateItem.EntityType)
             {
-                case EntityType.QUARORIOColorMediaInfo:
+                case EntityType.Media:
                     if (detail is PaperTypeClass)
                     {
                         FillDependentProperties((PaperTypeClass)detail, updateItem, pendingImports);
@@ -184,7 +184,7 @@ namespace CPTools.Pools.Updates
                     }
                     break;
 
-                case EntityType.QUARORIOColorCaliContainerInfo:
+                case EntityType.CalibrationSet:
                     if (detail is CaliContainer)
                     {
                         FillDependentProperties((CaliContainer)detail, updateItem, pendingImports);
@@ -199,7 +199,7 @@ namespace CPTools.Pools.Updates
                     }
                     break;
 
-                case EntityType.QUARORIOColorSpotColor:
+                case EntityType.SpotColorDetail:
 
                     if (detail is SpotColorDetail)
                     {
@@ -215,7 +215,7 @@ namespace CPTools.Pools.Updates
                     }
                     break;
 
-                case EntityType.QUARORIOColorStandard:
+                case EntityType.StandardDetail:
                     if (detail is StandardDetail)
                     {
                         FillDependentProperties((StandardDetail)detail, updateItem, pendingImports);
@@ -240,12 +240,12 @@ namespace CPTools.Pools.Updates
             List<SelectUpdatesDialogItem> pendingUpdates = new List<SelectUpdatesDialogItem>();
             foreach (SelectUpdatesDialogItem item in allItems)
             {
-                // Only calibration containers from the file system that are still in the installed
-                // state are offered as references. Media and other sources are never matched for
+                // Only calibration containers from the file system that are still not installed
+                // are offered as references. Media and other sources are never matched for
                 // file-system items.
-                if (item.InstallationState == InstallationState.installed
+                if (item.InstallationState == InstallationState.NotInstalled
                     && item.Source == UpdateDataType.fileSystemSource
-                    && item.EntityType == EntityType.QUARORIOColorCaliContainerInfo)
+                    && item.EntityType == EntityType.CalibrationSet)
                 {
                     pendingUpdates.Add(item);
                 }
@@ -253,17 +253,17 @@ namespace CPTools.Pools.Updates
             //populate available links for containers and standards
             switch (updateItem.EntityType)
             {
-                case EntityType.QUARORIOColorCaliContainerInfo:
+                case EntityType.CalibrationSet:
                     // Containers, spot colours and standards are read from the local pools by
                     // EntityId, not extracted from a file.
                     CaliContainer container = _env.CaliPool.Get(updateItem.EntityId);
                     FillDependentProperties(container, updateItem, pendingUpdates);
                     break;
-                case EntityType.QUARORIOColorSpotColor:
+                case EntityType.SpotColorDetail:
                     SpotColorDetail spotColor = _env.SpotPool.GetDetail(updateItem.EntityId);
                     FillDependentProperties(spotColor, updateItem, pendingUpdates);
                     break;
-                case EntityType.QUARORIOColorStandard:
+                case EntityType.StandardDetail:
                     StandardDetail standardItem = _env.StdPool.GetDetail(updateItem.EntityId);
                     FillDependentProperties(standardItem, updateItem, pendingUpdates);
                     break;

@@ -49,6 +49,15 @@ namespace QUARORIO.CP.CaliContainers
         public bool IsQUARORIOCaliContainer { get; set; }
 
         /// <summary>
+        /// The version of the package the set was installed from; empty when made here.
+        /// </summary>
+        public string InstallationVersion { get; set; }
+
+        public string AccountName { get; set; }
+
+        public Guid Creator { get; set; }
+
+        /// <summary>
         /// The printer profile of the set; empty for none.
         /// </summary>
         public string PrinterICC { get; set; }
@@ -109,6 +118,10 @@ namespace QUARORIO.CP.CaliContainers
             XmlNode node = XmlTool.GetXmlNode(caliContainersNode, "CaliContainer");
             ID = new Guid(XmlTool.ReadXmlNode(node, "ID"));
             Name = XmlTool.ReadXmlNode(node, "Name");
+            InstallationVersion = XmlTool.ReadXmlNode(node, "InstallationVersion");
+            AccountName = XmlTool.ReadXmlNode(node, "AccountName");
+            Guid creator;
+            Creator = Guid.TryParse(XmlTool.ReadXmlNode(node, "Creator"), out creator) ? creator : Guid.Empty;
             ActivationStatus = (ActivationStatus)Enum.Parse(typeof(ActivationStatus), XmlTool.ReadXmlNode(node, "ActivationStatus"));
             IsQUARORIOCaliContainer = XmlTool.ReadXmlNode(node, "IsQUARORIO") == "true";
             PrinterICC = XmlTool.ReadXmlNode(node, "PrinterICC");
@@ -147,6 +160,9 @@ namespace QUARORIO.CP.CaliContainers
             XmlElement node = (XmlElement)doc.AppendChild(doc.CreateElement("CaliContainers")).AppendChild(doc.CreateElement("CaliContainer"));
             Add(node, "ID", ID.ToString());
             Add(node, "Name", Name);
+            Add(node, "InstallationVersion", InstallationVersion);
+            Add(node, "AccountName", AccountName);
+            Add(node, "Creator", Creator.ToString());
             Add(node, "ActivationStatus", ActivationStatus.ToString());
             Add(node, "IsQUARORIO", IsQUARORIOCaliContainer ? "true" : "false");
             Add(node, "PrinterICC", PrinterICC);

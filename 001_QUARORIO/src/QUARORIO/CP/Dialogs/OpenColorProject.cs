@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;
@@ -28,6 +30,28 @@ namespace QUARORIO.CP.Dialogs
         public DateTime LastChange
         {
             get { return GetProjectDate(_lastChange); }
+        }
+
+        /// <summary>
+        /// The calibration sets of the files loaded into the project; null before any are loaded.
+        /// </summary>
+        [DataMember]
+        public List<OpenColorCaliSetFilter> CaliSetFilter { get; set; }
+
+        /// <summary>
+        /// The printer types the project's files are made for.
+        /// </summary>
+        [DataMember]
+        public List<Guid> PrinterTypesFilter { get; set; }
+
+        /// <summary>
+        /// True when the project's files hold one of the calibration sets: a set made for one of
+        /// the project's printer types and one of a filter's paper types.
+        /// </summary>
+        public bool ExistsCaliSet(List<QUARORIO.CP.CaliContainers.CaliContainer> caliSets)
+        {
+            return CaliSetFilter != null && PrinterTypesFilter != null && caliSets.Exists(c =>
+                PrinterTypesFilter.Any(c.ContainsPrinterType) && CaliSetFilter.Exists(f => f.PaperTypeIds.Any(c.ContainsPaperType)));
         }
 
         public static OpenColorProject Create(string json)

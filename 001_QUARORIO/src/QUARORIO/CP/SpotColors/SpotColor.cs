@@ -16,6 +16,11 @@ namespace QUARORIO.CP.SpotColors
     /// </summary>
     public class SpotColor
     {
+        /// <summary>
+        /// Creator of the spot colours that ship with the product.
+        /// </summary>
+        public static readonly Guid QUARORIOCreatorID = QUARORIO.CP.Standard.Standard.QUARORIOCreatorID;
+
         private readonly List<SpotColorDetail> _details = new List<SpotColorDetail>();
 
         public Guid ID { get; set; }
@@ -23,6 +28,15 @@ namespace QUARORIO.CP.SpotColors
         public string Name { get; set; }
 
         public Guid ContextID { get; set; }
+
+        /// <summary>
+        /// The version of the package the spot colour was installed from; empty when made here.
+        /// </summary>
+        public string InstallationVersion { get; set; }
+
+        public string AccountName { get; set; }
+
+        public Guid Creator { get; set; }
 
         /// <summary>
         /// Adds a detail with a new ID. A detail made by the user is activated at once.
@@ -109,6 +123,9 @@ namespace QUARORIO.CP.SpotColors
                 new XElement("ID", ID),
                 new XElement("Name", Name),
                 new XElement("ContextID", ContextID),
+                new XElement("InstallationVersion", InstallationVersion),
+                new XElement("AccountName", AccountName),
+                new XElement("Creator", Creator),
                 new XElement("Details", _details.Where(d => detailID == Guid.Empty || d.ID == detailID).Select(d => new XElement("Detail",
                     new XElement("ID", d.ID),
                     new XElement("Creator", d.Creator),
@@ -116,7 +133,9 @@ namespace QUARORIO.CP.SpotColors
                     new XElement("CaliContainerID", d.CaliContainerID),
                     new XElement("Version", d.Version),
                     new XElement("SpotSetType", d.SpotSetType),
-                    new XElement("InputPath", d.InputPath))))).ToString();
+                    new XElement("InputPath", d.InputPath),
+                    new XElement("InstallationVersion", d.InstallationVersion),
+                    new XElement("AccountName", d.AccountName))))).ToString();
         }
 
         /// <summary>
@@ -136,11 +155,16 @@ namespace QUARORIO.CP.SpotColors
                     Version = (string)d.Element("Version"),
                     SpotSetType = d.Element("SpotSetType") == null ? default(SpotDbType) : (SpotDbType)Enum.Parse(typeof(SpotDbType), (string)d.Element("SpotSetType")),
                     InputPath = (string)d.Element("InputPath"),
+                    InstallationVersion = (string)d.Element("InstallationVersion"),
+                    AccountName = (string)d.Element("AccountName"),
                     ParentSpotColor = this,
                 }).ToList();
                 ID = (Guid)spotColor.Element("ID");
                 Name = (string)spotColor.Element("Name");
                 ContextID = (Guid)spotColor.Element("ContextID");
+                InstallationVersion = (string)spotColor.Element("InstallationVersion");
+                AccountName = (string)spotColor.Element("AccountName");
+                Creator = (Guid?)spotColor.Element("Creator") ?? Guid.Empty;
                 _details.Clear();
                 _details.AddRange(details);
             }

@@ -30,6 +30,8 @@ namespace QUARORIO.CP.SpotColors
             Version = other.Version;
             SpotSetType = other.SpotSetType;
             InputPath = other.InputPath;
+            InstallationVersion = other.InstallationVersion;
+            AccountName = other.AccountName;
         }
 
         public Guid ID { get; set; }
@@ -51,6 +53,13 @@ namespace QUARORIO.CP.SpotColors
         }
 
         public string Version { get; set; }
+
+        /// <summary>
+        /// The version of the package the detail was installed from; empty when made here.
+        /// </summary>
+        public string InstallationVersion { get; set; }
+
+        public string AccountName { get; set; }
 
         /// <summary>
         /// Where the spot colours of the detail are kept.

@@ -28,6 +28,15 @@ namespace QUARORIO.CP.Standard
         public string Name { get; set; }
 
         /// <summary>
+        /// The version of the package the standard was installed from; empty when made here.
+        /// </summary>
+        public string InstallationVersion { get; set; }
+
+        public string AccountName { get; set; }
+
+        public Guid Creator { get; set; }
+
+        /// <summary>
         /// The job a job-bound standard belongs to; Guid.Empty for the standards of the library.
         /// </summary>
         public Guid ContextID { get; set; }
@@ -66,6 +75,9 @@ namespace QUARORIO.CP.Standard
 
             ID = source.ID;
             Name = source.Name;
+            InstallationVersion = source.InstallationVersion;
+            AccountName = source.AccountName;
+            Creator = source.Creator;
             ContextID = source.ContextID;
             _stdProofControl = new Dictionary<string, StandardProofControl>(source._stdProofControl);
             _details.Clear();

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Xml;
 using QUARORIO.CP.CaliContainers;
 using QUARORIO.CP.CaliContainers.Interfaces;
 using QUARORIO.CPTypes;
 using QUARORIO.CPTypes.ColorProcessing;
 using QUARORIO.CPTypes.System;
+using QUARORIO.Tools.XML;
 
 namespace QUARORIO.CP.Standard
 {
@@ -34,6 +36,8 @@ namespace QUARORIO.CP.Standard
             ProofStyle = other.ProofStyle;
             Creator = other.Creator;
             DefaultCaliContainerID = other.DefaultCaliContainerID;
+            InstallationVersion = other.InstallationVersion;
+            AccountName = other.AccountName;
         }
 
         public Guid ID { get; set; }
@@ -41,6 +45,13 @@ namespace QUARORIO.CP.Standard
         public Standard ParentStandard { get; set; }
 
         public string Version { get; set; }
+
+        /// <summary>
+        /// The version of the package the detail was installed from; empty when made here.
+        /// </summary>
+        public string InstallationVersion { get; set; }
+
+        public string AccountName { get; set; }
 
         public ActivationStatus ActivationStatus { get; set; }
 
@@ -95,6 +106,27 @@ namespace QUARORIO.CP.Standard
             }
 
             return new CaliContainerCollection(caliContainers);
+        }
+
+        /// <summary>
+        /// Reads the detail from a StandardDetail element (ID, Version, InstallationVersion,
+        /// AccountName, Creator, ActivationStatus, MX, ICC, MXNProfile, MXN, ProofStyle,
+        /// DefaultCaliContainerID), as the standards' export packages hold it.
+        /// </summary>
+        public void SetXml(XmlElement detail)
+        {
+            ID = new Guid(XmlTool.ReadXmlNode(detail, "ID"));
+            Version = XmlTool.ReadXmlNode(detail, "Version");
+            InstallationVersion = XmlTool.ReadXmlNode(detail, "InstallationVersion");
+            AccountName = XmlTool.ReadXmlNode(detail, "AccountName");
+            Creator = new Guid(XmlTool.ReadXmlNode(detail, "Creator"));
+            ActivationStatus = (ActivationStatus)Enum.Parse(typeof(ActivationStatus), XmlTool.ReadXmlNode(detail, "ActivationStatus"));
+            MX = XmlTool.ReadXmlNode(detail, "MX");
+            ICC = XmlTool.ReadXmlNode(detail, "ICC");
+            MXNProfile = XmlTool.ReadXmlNode(detail, "MXNProfile");
+            MXN = XmlTool.ReadXmlNode(detail, "MXN");
+            ProofStyle = int.Parse(XmlTool.ReadXmlNode(detail, "ProofStyle"));
+            DefaultCaliContainerID = new Guid(XmlTool.ReadXmlNode(detail, "DefaultCaliContainerID"));
         }
 
         public bool IsQUARORIO

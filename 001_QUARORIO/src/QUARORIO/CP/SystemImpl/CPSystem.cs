@@ -18,11 +18,14 @@ using QUARORIO.CPTypes.Activation;
 using QUARORIO.CPTypes.FileLoadService;
 using QUARORIO.CPTypes.Interfaces;
 using QUARORIO.CPTypes.Interfaces.ConversionRules;
+using QUARORIO.CPTypes.Interfaces.ExportImport;
+using QUARORIO.CPTypes.Interfaces.FileLoadService;
 using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.JobTemplate;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
 using QUARORIO.Db;
+using QUARORIO.Shared.Tools.ExportImportTool;
 using QUARORIO.BasicTools;
 using QUARORIO.Util;
 using QUARORIO.Util.Interfaces;
@@ -67,6 +70,21 @@ namespace QUARORIO.CP.SystemImpl
         /// Activates, deactivates and checks the entities of every pool.
         /// </summary>
         public IEntityActivation EntityActivation { get; private set; }
+
+        /// <summary>
+        /// The update entries: found, pending, installed and history.
+        /// </summary>
+        public IEntityUpdateItemPool EntityUpdateItemPool { get; private set; }
+
+        /// <summary>
+        /// Writes entities into export packages and reads them back.
+        /// </summary>
+        public IExportImportEngine ExportImportEngine { get; private set; }
+
+        /// <summary>
+        /// What the update searches, imports and installs work with.
+        /// </summary>
+        public IFileLoadServiceEnv FileLoadServiceEnv { get; private set; }
 
         public IInfoTablePool InfoTablePool { get; private set; }
 
@@ -213,6 +231,10 @@ namespace QUARORIO.CP.SystemImpl
             PrinterCalibrationPool = new PrinterCalibrationPool(SystemDB);
             FileLoadService = new FileLoadService(SoftwareSuiteEnvironment.GetAppDataPathForSuite());
             EntityActivation = new EntityActivation(VisitorSystem, FileLoadService);
+            EntityUpdateItemPool = new EntityUpdateItemPool(SystemDB.Entities.EntityUpdateItem);
+            ExportImportEngine = new ExportImportEngine(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools);
+            FileLoadServiceEnv = new FileLoadServiceEnv(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools, SystemDB.DBCommon,
+                EntityActivation, EntityUpdateItemPool, ExportImportEngine);
 
             OpenColorService = new OpenColorService(SystemDefaults, ProductInfo.UintSerNumber, SystemDB.DBCommon);
             JobOpenColorService = new OpenColorJobManagerService(this, SystemDefaults);
@@ -259,6 +281,8 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Calibration sets: " + CaliContainers.Get().Count + ", " + CaliContainers.GetActivatedCalisets().Count + " activated");
             lines.Add("Proof standards: " + StdPool.GetDetail().Count + " details");
             lines.Add("Spot colours: " + SpotColorPool.GetDetail().Count + " details");
+            lines.Add("Update entries: " + EntityUpdateItemPool.GetAllEntityUpdateItems().Count + ", "
+                + EntityUpdateItemPool.GetPendingEntityUpdateItems(true).Count + " pending");
             lines.Add("OpenColor server: " + (string.IsNullOrEmpty(SystemDefaults.SyncOpenColorServer) ? "not set" : SystemDefaults.SyncOpenColorServer));
             return lines;
         }

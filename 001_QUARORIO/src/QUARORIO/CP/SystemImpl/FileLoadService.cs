@@ -60,7 +60,7 @@ namespace QUARORIO.CP.SystemImpl
         /// The files of a calibration set, standard detail (of the profiles in use and of the
         /// standard's proof controls) or spot-colour detail; none for other entities.
         /// </summary>
-        private static IEnumerable<string> GetFileReferences(IEntity entity)
+        internal static IEnumerable<string> GetFileReferences(IEntity entity)
         {
             CaliContainer cali = entity as CaliContainer;
             if (cali != null)

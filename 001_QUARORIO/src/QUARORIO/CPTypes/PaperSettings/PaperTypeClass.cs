@@ -53,5 +53,12 @@ namespace QUARORIO.CPTypes.PaperSettings
         public bool ReadOnly { get; set; }
 
         public int Priority { get; set; }
+
+        /// <summary>
+        /// The version of the package the type was installed from; empty when made here.
+        /// </summary>
+        public string InstallationVersion { get; set; }
+
+        public string AccountName { get; set; }
     }
 }

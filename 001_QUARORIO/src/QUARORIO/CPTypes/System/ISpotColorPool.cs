@@ -18,6 +18,11 @@ namespace QUARORIO.CPTypes.System
 
         bool UpdateSpotColorDetail(SpotColorDetail spotColorDetail, bool updateCalibrations = true);
 
+        /// <summary>
+        /// Adds the spot colour or takes it over into the one of its ID, and saves it.
+        /// </summary>
+        bool UpdateSpotColorPool(SpotColor newSpotColor);
+
         Guid[] GetAllNonDevelopmentPrinterTypeIDs();
 
         ICaliContainerCollection GetCaliContainerCollection(SpotColorDetail detail);

@@ -21,5 +21,10 @@ namespace QUARORIO.CPTypes.System
         StandardDetail GetStandardDetail(Guid standardDetailID);
 
         bool UpdateStandardDetail(StandardDetail standardDetail, bool updateCalibrations = true);
+
+        /// <summary>
+        /// Adds the standard or takes it over into the one of its ID, and saves it.
+        /// </summary>
+        bool UpdateStandardPool(QUARORIO.CP.Standard.Standard newStandard);
     }
 }

@@ -101,6 +101,9 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string ErrMsg_TechnicalErrorWithRelatedTechnicalLog => ResourceManager.GetString("ErrMsg_TechnicalErrorWithRelatedTechnicalLog", Culture);
         public static string ErrorMsg_PrinterLic => ResourceManager.GetString("ErrorMsg_PrinterLic", Culture);
         public static string ErrorMsg_SpotColorTypeNotSupported => ResourceManager.GetString("ErrorMsg_SpotColorTypeNotSupported", Culture);
+        public static string ExportImport_IdenticalItem => ResourceManager.GetString("ExportImport_IdenticalItem", Culture);
+        public static string ExportImport_InvalidPackage => ResourceManager.GetString("ExportImport_InvalidPackage", Culture);
+        public static string ExportImport_NotSaved => ResourceManager.GetString("ExportImport_NotSaved", Culture);
         public static string FileLoadServiceCoZone_DownloadFailed => ResourceManager.GetString("FileLoadServiceCoZone_DownloadFailed", Culture);
         public static string FileLoadServiceCoZone_DownloadMissingReference => ResourceManager.GetString("FileLoadServiceCoZone_DownloadMissingReference", Culture);
         public static string FileLoadServiceCoZone_DownloadNoUpdates => ResourceManager.GetString("FileLoadServiceCoZone_DownloadNoUpdates", Culture);

@@ -1,0 +1,11 @@
+namespace QUARORIO.CPTypes.CoZone
+{
+    /// <summary>
+    /// The state of a CoZone container ticket.
+    /// </summary>
+    public enum JobTicketState
+    {
+        Created,
+        ReferenceNotFound,
+    }
+}

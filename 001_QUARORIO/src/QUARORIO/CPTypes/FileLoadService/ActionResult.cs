@@ -1,0 +1,11 @@
+namespace QUARORIO.CPTypes.FileLoadService
+{
+    /// <summary>
+    /// The outcome of a search for updates.
+    /// </summary>
+    public enum ActionResult
+    {
+        NoDataFound,
+        Succeeded,
+    }
+}

@@ -1,0 +1,7 @@
+namespace QUARORIO.Db
+{
+    public partial interface IDbEntities
+    {
+        IDbEntityUpdateItem EntityUpdateItem { get; }
+    }
+}
