@@ -68,8 +68,8 @@ namespace QUARORIO.Cz.ContainerServer
 
             // Only the first item of the search result is looked at, and the result is assumed to
             // hold at least one item; an empty list throws and becomes a preprocessing error.
-            if (checkResult.Items[0].UpdateType == EntityUpdateType.Create ||
-                checkResult.Items[0].UpdateType == EntityUpdateType.Update)
+            if (checkResult.Items[0].UpdateType == EntityUpdateType.InstallNew ||
+                checkResult.Items[0].UpdateType == EntityUpdateType.Reinstall)
             {               
                 return true;
             }
