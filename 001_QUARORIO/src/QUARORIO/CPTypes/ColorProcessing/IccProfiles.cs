@@ -1,25 +1,10 @@
-using System.Xml.Linq;
-
 namespace QUARORIO.CPTypes.ColorProcessing
 {
     /// <summary>
-    /// The ICC profiles of a standard detail, read from its ICC XML:
-    /// &lt;ICC&gt;&lt;InUse/&gt;&lt;InputProfile/&gt;&lt;OutputProfile/&gt;&lt;/ICC&gt;.
+    /// The ICC profiles of a standard detail, under the name the standard pool reads them by; the
+    /// same as IccProperties.
     /// </summary>
-    public class IccProfiles
+    public class IccProfiles : IccProperties
     {
-        public bool InUse { get; private set; }
-
-        public string InputProfile { get; private set; }
-
-        public string OutputProfile { get; private set; }
-
-        public void SetXml(string xml)
-        {
-            XElement icc = string.IsNullOrEmpty(xml) ? new XElement("ICC") : XElement.Parse(xml);
-            InUse = (bool?)icc.Element("InUse") ?? false;
-            InputProfile = (string)icc.Element("InputProfile");
-            OutputProfile = (string)icc.Element("OutputProfile");
-        }
     }
 }
