@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using QUARORIO.Caching;
 using QUARORIO.CP.Dialogs;
 using QUARORIO.CP.Standard;
 using QUARORIO.CPTypes.Classes;
@@ -273,7 +274,7 @@ namespace QUARORIO.Tests
                 TestImage image = CxfImage();
                 image.ColorProcess.TypeOfStandardDefinition = StandardType.OpenColor;
                 image.ColorProcess.StandardDetailID = OpenColorStandard(test, project).ID;
-                TestImage.Job job = new TestImage.Job { VerificationReport = "<Report/>" };
+                Job job = new Job { VerificationReport = "<Report/>" };
                 job.Images.Add(image);
 
                 test.System.JobOpenColorService.StartProfileCreatorsForImage(job, image, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
@@ -297,7 +298,7 @@ namespace QUARORIO.Tests
                 TestImage image = new TestImage().Add("Cyan", colorType.cmyk);
                 image.ColorProcess.TypeOfStandardDefinition = StandardType.OpenColor;
                 image.ColorProcess.StandardDetailID = OpenColorStandard(test, project).ID;
-                TestImage.Job job = new TestImage.Job();
+                Job job = new Job();
                 test.System.WFMultiOpenColorService.StartProfileCreatorsForImage(job, image, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
                 string error;
 

@@ -6,6 +6,7 @@ using System.Threading;
 using CPTools.Pools.Pools;
 using QUARORIO.BasicTypes;
 using QUARORIO.BasicTypes.States;
+using QUARORIO.Types;
 using QUARORIO.Caching;
 using QUARORIO.Caching.JobListView;
 using QUARORIO.CP.CaliContainers;
@@ -277,8 +278,8 @@ namespace QUARORIO.Tests
                 Guid a = Guid.NewGuid();
                 Install(test, a, "Proofer A", P9500, Guid.NewGuid());
                 CPDatabase db = (CPDatabase)test.System.SystemDB;
-                db.SetJob(elsewhere, Guid.NewGuid(), JobStatus.Ready);
-                db.SetJob(job, a, JobStatus.Ready);
+                db.SetJob(elsewhere, Guid.NewGuid(), PrintStatus.Ready, "Job");
+                db.SetJob(job, a, PrintStatus.Ready, "Job");
                 test.System.Start();
                 IActiveJobPool jobs = ActiveJobPoolFrontend.Create();
 

@@ -57,6 +57,7 @@ namespace QUARORIO.Tests
         {
             public IDictionary<string, string> CxFColorDefinitions { get; } = new Dictionary<string, string>();
             public string cxfData { get; set; } = string.Empty;
+            public IProcessDefinition ProcessDefinition { get; set; }
         }
 
         public class Process : IColorProcess
@@ -67,13 +68,6 @@ namespace QUARORIO.Tests
             public Guid StandardDetailID { get; set; }
             public bool PaperTintSimulation { get; set; }
             public object UsedProfile { get; set; }
-        }
-
-        public class Job : IJob
-        {
-            public Guid ID { get; } = Guid.NewGuid();
-            public IList<IImage> Images { get; } = new List<IImage>();
-            public string VerificationReport { get; set; }
         }
     }
 }

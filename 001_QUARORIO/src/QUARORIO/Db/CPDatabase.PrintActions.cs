@@ -1,20 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QUARORIO.BasicTypes.States;
+using QUARORIO.Types;
 using QUARORIO.CPTypes.System;
 using QUARORIO.PrnShared.Api.CpAction;
 
 namespace QUARORIO.Db
 {
     /// <summary>
-    /// The proof jobs (printer and status by job ID) and the client/server actions: the print
+    /// The proof jobs (printer, status and name by job ID) and the client/server actions: the print
     /// actions this server asks the print service for, which the print service updates as it runs
     /// them.
     /// </summary>
     public partial class CPDatabase : IDbJobAccessManaged, IDbClientServerActions
     {
-        private readonly Dictionary<Guid, Tuple<Guid, JobStatus>> _jobs = new Dictionary<Guid, Tuple<Guid, JobStatus>>();
+        private readonly Dictionary<Guid, Tuple<Guid, PrintStatus, string>> _jobs = new Dictionary<Guid, Tuple<Guid, PrintStatus, string>>();
 
         private readonly Dictionary<Guid, ClientServerAction> _cpActions = new Dictionary<Guid, ClientServerAction>();
 
@@ -22,17 +22,17 @@ namespace QUARORIO.Db
         {
             lock (_lock)
             {
-                return _jobs.Where(j => j.Value.Item2 == JobStatus.Ready).Select(j => j.Key).ToList();
+                return _jobs.Where(j => j.Value.Item2 == PrintStatus.Ready).Select(j => j.Key).ToList();
             }
         }
 
-        public bool SetJob(Guid jobId, Guid printerId, JobStatus status)
+        public bool SetJob(Guid jobId, Guid printerId, PrintStatus status, string name)
         {
-            Tuple<Guid, JobStatus> old;
+            Tuple<Guid, PrintStatus, string> old;
             lock (_lock)
             {
                 _jobs.TryGetValue(jobId, out old);
-                _jobs[jobId] = Tuple.Create(printerId, status);
+                _jobs[jobId] = Tuple.Create(printerId, status, name);
             }
             if (old == null)
                 _updates.OnJob(new UpdateItem(jobId, UpdateItem.ActionFlags.Insert));
@@ -65,8 +65,8 @@ namespace QUARORIO.Db
             ClientServerAction action;
             lock (_lock)
             {
-                Tuple<Guid, JobStatus> job;
-                if (!_jobs.TryGetValue(jobId, out job) || job.Item2 != JobStatus.Ready || _cpActions.Values.Any(a => a.JobId == jobId))
+                Tuple<Guid, PrintStatus, string> job;
+                if (!_jobs.TryGetValue(jobId, out job) || job.Item2 != PrintStatus.Ready || _cpActions.Values.Any(a => a.JobId == jobId))
                     return false;
                 action = new ClientServerAction { ID = Guid.NewGuid(), JobId = jobId, PrinterId = job.Item1, State = CpActionState.Requested, Phase = CpResponsePhases.WAITING, PhasenMessage = string.Empty };
                 _cpActions.Add(action.ID, action);

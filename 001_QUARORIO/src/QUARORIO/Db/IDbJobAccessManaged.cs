@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using QUARORIO.BasicTypes.States;
+using QUARORIO.Types;
 
 namespace QUARORIO.Db
 {
     /// <summary>
-    /// The job table: each proof job with its printer and status.
+    /// The job table: each proof job with its printer, status and name.
     /// </summary>
     public interface IDbJobAccessManaged
     {
@@ -15,8 +15,8 @@ namespace QUARORIO.Db
         List<Guid> GetAllReadyJobIds();
 
         /// <summary>
-        /// Inserts the job or changes its printer and status.
+        /// Inserts the job or changes its printer, status and name.
         /// </summary>
-        bool SetJob(Guid jobId, Guid printerId, JobStatus status);
+        bool SetJob(Guid jobId, Guid printerId, PrintStatus status, string name);
     }
 }

@@ -14,6 +14,7 @@ using QUARORIO.Db;
 using QUARORIO.Interfaces.QuarorioResult;
 using QUARORIO.Nesting;
 using QUARORIO.Types;
+using IQuarorioResult = QUARORIO.Interfaces.QuarorioResult.IQuarorioResult;
 
 namespace QUARORIO.CP.Remote
 {

@@ -13,6 +13,8 @@ using QUARORIO.CP.Printer;
 using QUARORIO.CP.Remote;
 using QUARORIO.CP.SpotColors;
 using QUARORIO.CP.Standard;
+using QUARORIO.CP.Validation;
+using QUARORIO.CP.Validation.Interfaces;
 using QUARORIO.CPInterop;
 using QUARORIO.CPTypes.Activation;
 using QUARORIO.CPTypes.FileLoadService;
@@ -36,7 +38,7 @@ namespace QUARORIO.CP.SystemImpl
     /// The system object: creates the database and the pools in the order their dependencies
     /// need, and hands them to the code under the names it reads.
     /// </summary>
-    public class CPSystem : ICPSystem, IVisitorSystem, ISystemPools, IWorkflowPools, IWorkflowSystem
+    public class CPSystem : ICPSystem, IVisitorSystem, ISystemPools, IWorkflowPools, IWorkflowSystem, IExportImportSystem
     {
         /// <summary>
         /// The database exists from the start, so that rows can be put in before the pools load.
@@ -94,6 +96,16 @@ namespace QUARORIO.CP.SystemImpl
         /// What the update searches, imports and installs work with.
         /// </summary>
         public IFileLoadServiceEnv FileLoadServiceEnv { get; private set; }
+
+        /// <summary>
+        /// Checks jobs before they are sent.
+        /// </summary>
+        public IValidationSystem ValidationSystem { get; private set; }
+
+        /// <summary>
+        /// Sends the jobs of remote proofing to their remote sites.
+        /// </summary>
+        public IRemoteService RemoteService { get; private set; }
 
         public IInfoTablePool InfoTablePool { get; private set; }
 
@@ -257,6 +269,8 @@ namespace QUARORIO.CP.SystemImpl
             ExportImportEngine = new ExportImportEngine(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools);
             FileLoadServiceEnv = new FileLoadServiceEnv(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools, SystemDB.DBCommon,
                 EntityActivation, EntityUpdateItemPool, ExportImportEngine);
+            ValidationSystem = new ValidationSystem();
+            RemoteService = new ColorProofRemoteService(this);
 
             OpenColorService = new OpenColorService(SystemDefaults, ProductInfo.UintSerNumber, SystemDB.DBCommon);
             JobOpenColorService = new OpenColorJobManagerService(this, SystemDefaults);

@@ -29,5 +29,7 @@ namespace QUARORIO.CPTypes.System
         ISpotColorPool SpotColorPool { get; }
 
         IPrinterTypePool PrinterTypePool { get; }
+
+        IRemoteSitePool RemoteSitePool { get; }
     }
 }

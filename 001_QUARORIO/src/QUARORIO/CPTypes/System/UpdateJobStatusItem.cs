@@ -1,5 +1,5 @@
 using System;
-using QUARORIO.BasicTypes.States;
+using QUARORIO.Types;
 
 namespace QUARORIO.CPTypes.System
 {
@@ -8,12 +8,12 @@ namespace QUARORIO.CPTypes.System
     /// </summary>
     public class UpdateJobStatusItem : UpdateItem
     {
-        public UpdateJobStatusItem(Guid jobId, JobStatus jobStatus)
+        public UpdateJobStatusItem(Guid jobId, PrintStatus jobStatus)
             : base(jobId, ActionFlags.JobStatusChange)
         {
             JobStatus = jobStatus;
         }
 
-        public JobStatus JobStatus { get; private set; }
+        public PrintStatus JobStatus { get; private set; }
     }
 }

@@ -7,7 +7,7 @@ namespace QUARORIO.Caching.Interfaces
     /// <summary>
     /// An image of a job.
     /// </summary>
-    public interface IImage
+    public interface IImage : IJobElement
     {
         Guid ID { get; }
 

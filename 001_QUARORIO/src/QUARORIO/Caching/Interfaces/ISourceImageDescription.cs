@@ -16,5 +16,10 @@ namespace QUARORIO.Caching.Interfaces
         /// The image's CxF document; empty when it has none.
         /// </summary>
         string cxfData { get; }
+
+        /// <summary>
+        /// How the image is processed; null when the image has no definition of its own.
+        /// </summary>
+        IProcessDefinition ProcessDefinition { get; }
     }
 }

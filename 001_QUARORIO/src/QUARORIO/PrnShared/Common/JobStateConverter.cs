@@ -1,4 +1,4 @@
-using QUARORIO.BasicTypes.States;
+using QUARORIO.Types;
 
 namespace QUARORIO.PrnShared.Common
 {
@@ -7,19 +7,19 @@ namespace QUARORIO.PrnShared.Common
     /// </summary>
     public static class JobStateConverter
     {
-        public static EssentialJobInfo.States Convert(JobStatus status)
+        public static EssentialJobInfo.States Convert(PrintStatus status)
         {
             switch (status)
             {
-                case JobStatus.New:
+                case PrintStatus.New:
                     return EssentialJobInfo.States.JOB_NEW;
-                case JobStatus.Ready:
+                case PrintStatus.Ready:
                     return EssentialJobInfo.States.JOB_READY;
-                case JobStatus.Printing:
+                case PrintStatus.Printing:
                     return EssentialJobInfo.States.JOB_PRINTING;
-                case JobStatus.Printed:
+                case PrintStatus.Printed:
                     return EssentialJobInfo.States.JOB_PRINTED;
-                case JobStatus.Error:
+                case PrintStatus.Error:
                     return EssentialJobInfo.States.JOB_ERROR;
                 default:
                     return EssentialJobInfo.States.JOB_UNKNOWN;

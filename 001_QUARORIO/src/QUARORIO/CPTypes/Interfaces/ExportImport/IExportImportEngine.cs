@@ -3,7 +3,7 @@ using System;
 namespace QUARORIO.CPTypes.Interfaces.ExportImport
 {
     /// <summary>
-    /// Makes the export/import tasks of the entity kinds.
+    /// Makes the export/import tasks of the entity kinds, and sends jobs to remote proofing sites.
     /// </summary>
     public interface IExportImportEngine
     {
@@ -19,5 +19,12 @@ namespace QUARORIO.CPTypes.Interfaces.ExportImport
         IExportImportStandard CreateExportImportStandard();
 
         IExportImportSpot CreateExportImportSpot();
+
+        IExportImportJob CreateExportImportJob();
+
+        /// <summary>
+        /// Sends the job's package to its remote site; throws when it cannot.
+        /// </summary>
+        void UploadTask(IExportImportJob job);
     }
 }

@@ -5,11 +5,25 @@ namespace QUARORIO.CPTypes.Interfaces.RemoteProofing
     /// <summary>
     /// A remote proofing site that jobs can be sent to, stored in the database as XML.
     /// </summary>
-    public interface IGMGRemoteSite : ICloneable
+    public interface IGMGRemoteSite : ICloneable, IRemoteSiteLocation
     {
         Guid ID { get; }
 
         string Name { get; }
+
+        /// <summary>
+        /// Whether jobs sent to the site are protected by the site's password.
+        /// </summary>
+        bool PasswordProtection { get; }
+
+        string Password { get; }
+
+        /// <summary>
+        /// Whether the site may not change the settings of the jobs and images it receives.
+        /// </summary>
+        bool ReadOnlyJobAndImageSettings { get; }
+
+        ColorManagementType ColorManagement { get; }
 
         string GetXml();
 

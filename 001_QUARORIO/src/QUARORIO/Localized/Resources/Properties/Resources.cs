@@ -106,6 +106,7 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string ErrorMsg_SpotColorTypeNotSupported => ResourceManager.GetString("ErrorMsg_SpotColorTypeNotSupported", Culture);
         public static string ExportImport_IdenticalItem => ResourceManager.GetString("ExportImport_IdenticalItem", Culture);
         public static string ExportImport_InvalidPackage => ResourceManager.GetString("ExportImport_InvalidPackage", Culture);
+        public static string ExportImport_NoRemoteSiteLocation => ResourceManager.GetString("ExportImport_NoRemoteSiteLocation", Culture);
         public static string ExportImport_NotSaved => ResourceManager.GetString("ExportImport_NotSaved", Culture);
         public static string FileLoadServiceCoZone_DownloadFailed => ResourceManager.GetString("FileLoadServiceCoZone_DownloadFailed", Culture);
         public static string FileLoadServiceCoZone_DownloadMissingReference => ResourceManager.GetString("FileLoadServiceCoZone_DownloadMissingReference", Culture);
@@ -150,5 +151,7 @@ namespace QUARORIO.Localized.Resources.Properties
         public static string Standard => ResourceManager.GetString("Standard", Culture);
         public static string SystemDiverse_EnterValidEmailAddressMessageBoxFrom => ResourceManager.GetString("SystemDiverse_EnterValidEmailAddressMessageBoxFrom", Culture);
         public static string SystemGeneral_CentralizedColorManagementSettings_InvalidOpenColorServerAddressError => ResourceManager.GetString("SystemGeneral_CentralizedColorManagementSettings_InvalidOpenColorServerAddressError", Culture);
+        public static string Validation_ImageHasNoFile => ResourceManager.GetString("Validation_ImageHasNoFile", Culture);
+        public static string Validation_JobHasNoImages => ResourceManager.GetString("Validation_JobHasNoImages", Culture);
     }
 }

@@ -11,6 +11,7 @@ namespace QUARORIO.Shared.Tools.ExportImportTool
     /// one &lt;File Path="" Entry=""/&gt; a file) and the files under Files/&lt;n&gt;/. A file
     /// goes back to the path the entity names it by; a relative path lies in the app data folder.
     /// Packages are unpacked into folders of their own under &lt;app data&gt;/ExportImport.
+    /// Jobs go to remote proofing sites as packages of their own (ExportImportJob).
     /// </summary>
     public class ExportImportEngine : IExportImportEngine
     {
@@ -47,6 +48,16 @@ namespace QUARORIO.Shared.Tools.ExportImportTool
         public IExportImportSpot CreateExportImportSpot()
         {
             return new ExportImportSpot(this);
+        }
+
+        public IExportImportJob CreateExportImportJob()
+        {
+            return new ExportImportJob(this);
+        }
+
+        public void UploadTask(IExportImportJob job)
+        {
+            ((ExportImportJob)job).Upload();
         }
     }
 }

@@ -71,23 +71,7 @@ namespace QUARORIO.Shared.Tools.ExportImportTool
         {
             try
             {
-                Directory.CreateDirectory(FileName.DirectoryName);
-                File.Delete(FileName.FullName);
-                using (ZipArchive zip = ZipFile.Open(FileName.FullName, ZipArchiveMode.Create))
-                {
-                    XElement files = new XElement("Files");
-                    foreach (string path in GetFiles().Where(f => !string.IsNullOrEmpty(f)).Distinct().Where(f => File.Exists(FullPath(f))))
-                    {
-                        string entry = "Files/" + files.Elements().Count() + "/" + Path.GetFileName(FullPath(path));
-                        zip.CreateEntryFromFile(FullPath(path), entry);
-                        files.Add(new XElement("File", new XAttribute("Path", path), new XAttribute("Entry", entry)));
-                    }
-
-                    using (Stream entity = zip.CreateEntry(EntityEntry).Open())
-                    {
-                        new XElement("Export", new XAttribute("Version", CP05Version), WriteEntity(), files).Save(entity);
-                    }
-                }
+                WritePackage(_engine, FileName.FullName, CP05Version, WriteEntity(), GetFiles());
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
@@ -96,6 +80,30 @@ namespace QUARORIO.Shared.Tools.ExportImportTool
             }
 
             Finish(ExportImportError.None, string.Empty);
+        }
+
+        /// <summary>
+        /// Writes the package: the entity and those of the files it names that exist.
+        /// </summary>
+        internal static void WritePackage(ExportImportEngine engine, string package, Version version, XElement entity, IEnumerable<string> paths)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(package));
+            File.Delete(package);
+            using (ZipArchive zip = ZipFile.Open(package, ZipArchiveMode.Create))
+            {
+                XElement files = new XElement("Files");
+                foreach (string path in paths.Where(f => !string.IsNullOrEmpty(f)).Distinct().Where(f => File.Exists(Path.Combine(engine.AppDataPath, f))))
+                {
+                    string entry = "Files/" + files.Elements().Count() + "/" + Path.GetFileName(path);
+                    zip.CreateEntryFromFile(Path.Combine(engine.AppDataPath, path), entry);
+                    files.Add(new XElement("File", new XAttribute("Path", path), new XAttribute("Entry", entry)));
+                }
+
+                using (Stream stream = zip.CreateEntry(EntityEntry).Open())
+                {
+                    new XElement("Export", new XAttribute("Version", version), entity, files).Save(stream);
+                }
+            }
         }
 
         public void Import()
