@@ -28,7 +28,7 @@ namespace QUARORIO.Tests
         public void Download_FetchesChunksIntoTheHotfolder_AndACorruptFileFails()
         {
             using (TestSystem test = new TestSystem())
-            using (CoZoneCloudServer server = new CoZoneCloudServer(Path.Combine(test.AppData, "server"), 1000))
+            using (CoZoneCloudServer server = new CoZoneCloudServer(Path.Combine(test.AppData, "server"), 1000, "user", "password"))
             {
                 string address = FreeAddress();
                 server.Start(address);
@@ -56,7 +56,7 @@ namespace QUARORIO.Tests
         public void Upload_SendsTheExportFileInChunks_AndTheServerHoldsIt()
         {
             using (TestSystem test = new TestSystem())
-            using (CoZoneCloudServer server = new CoZoneCloudServer(Path.Combine(test.AppData, "server"), 1000))
+            using (CoZoneCloudServer server = new CoZoneCloudServer(Path.Combine(test.AppData, "server"), 1000, "user", "password"))
             {
                 string address = FreeAddress();
                 server.Start(address);
@@ -139,14 +139,14 @@ namespace QUARORIO.Tests
             return file;
         }
 
-        private static byte[] Content(int size, int seed = 1)
+        internal static byte[] Content(int size, int seed = 1)
         {
             byte[] content = new byte[size];
             new Random(seed).NextBytes(content);
             return content;
         }
 
-        private static string FreeAddress()
+        internal static string FreeAddress()
         {
             TcpListener listener = new TcpListener(IPAddress.Any, 0);
             listener.Start();
@@ -155,7 +155,7 @@ namespace QUARORIO.Tests
             return "http://localhost:" + port + "/CoZone";
         }
 
-        private static bool Wait(Func<bool> condition)
+        internal static bool Wait(Func<bool> condition)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition() && watch.ElapsedMilliseconds < 10000)

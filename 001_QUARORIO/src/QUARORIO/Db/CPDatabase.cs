@@ -43,8 +43,9 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _info[InfoKey(section, key)] = value;
-                return true;
             }
+            _updates.OnInfoDetails(new UpdateItem(Guid.Empty, UpdateItem.ActionFlags.Update));
+            return true;
         }
     }
 }

@@ -4,8 +4,8 @@ namespace QUARORIO.Db
 {
     /// <summary>
     /// The database's change notifications. The database raises them for the rows of its
-    /// printers, printer statuses, printer calibrations, label templates, jobs and print actions
-    /// when it has changed them, on the writer's thread once its tables are unlocked. The
+    /// printers, printer statuses, printer calibrations, label templates, jobs, print actions and
+    /// info rows when it has changed them, on the writer's thread once its tables are unlocked. The
     /// spot-colour pool changes its own contents as it writes, so no spot-colour notification
     /// comes.
     /// </summary>
@@ -26,6 +26,8 @@ namespace QUARORIO.Db
         public event UpdatesDelegate UpdatesJobsEvent;
 
         public event UpdatesDelegate UpdatesCpActionsEvent;
+
+        public event UpdatesDelegate UpdatesInfoDetailsEvent;
 
         internal void OnPrinter(UpdateItem item)
         {
@@ -55,6 +57,11 @@ namespace QUARORIO.Db
         internal void OnCpAction(UpdateItem item)
         {
             Raise(UpdatesCpActionsEvent, item);
+        }
+
+        internal void OnInfoDetails(UpdateItem item)
+        {
+            Raise(UpdatesInfoDetailsEvent, item);
         }
 
         private static void Raise(UpdatesDelegate handlers, UpdateItem item)

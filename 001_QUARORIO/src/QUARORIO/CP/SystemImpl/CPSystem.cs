@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using CPTools.Pools.Base;
 using CPTools.Pools.Boundaries;
+using CPTools.Pools.ContainerServer.System;
 using CPTools.Pools.Pools;
 using CPTools.ProductInfo;
 using QUARORIO.CP.CaliContainers;
@@ -24,6 +25,8 @@ using QUARORIO.CPTypes.Interfaces.RemoteProofing;
 using QUARORIO.CPTypes.JobTemplate;
 using QUARORIO.CPTypes.ProductInfo;
 using QUARORIO.CPTypes.System;
+using QUARORIO.Cz.ContainerServer;
+using QUARORIO.Cz.Publisher.Communicator;
 using QUARORIO.Db;
 using QUARORIO.Shared.Tools.ExportImportTool;
 using QUARORIO.BasicTools;
@@ -171,6 +174,11 @@ namespace QUARORIO.CP.SystemImpl
         /// </summary>
         public IJobOpenColorService WFMultiOpenColorService { get; private set; }
 
+        /// <summary>
+        /// The client of the CoZone container server, at the address of the CoZone settings.
+        /// </summary>
+        public ICzContainerServerSystem ContainerServerSystem { get; private set; }
+
         public void Start()
         {
             ProductInfo = new ProductInfoProvider();
@@ -257,6 +265,8 @@ namespace QUARORIO.CP.SystemImpl
             ExportImportEngine = new ExportImportEngine(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools);
             FileLoadServiceEnv = new FileLoadServiceEnv(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools, SystemDB.DBCommon,
                 EntityActivation, EntityUpdateItemPool, ExportImportEngine);
+            ContainerServerSystem = new CzContainerServerSystem(_database);
+            ContainerServerSystem.Init(new CzCommunicator(new CzChannelFactory()), ProductInfo, SystemDefaults, UpdatesCollector);
 
             OpenColorService = new OpenColorService(SystemDefaults, ProductInfo.UintSerNumber, SystemDB.DBCommon);
             JobOpenColorService = new OpenColorJobManagerService(this, SystemDefaults);
@@ -306,12 +316,16 @@ namespace QUARORIO.CP.SystemImpl
             lines.Add("Spot colours: " + SpotColorPool.GetDetail().Count + " details");
             lines.Add("Update entries: " + EntityUpdateItemPool.GetAllEntityUpdateItems().Count + ", "
                 + EntityUpdateItemPool.GetPendingEntityUpdateItems(true).Count + " pending");
+            string containerServer = ContainerServerSystem.GetCoZoneSettings().CoZoneContainerServerName;
+            lines.Add("CoZone container server: " + (string.IsNullOrEmpty(containerServer) ? "not set" : containerServer));
             lines.Add("OpenColor server: " + (string.IsNullOrEmpty(SystemDefaults.SyncOpenColorServer) ? "not set" : SystemDefaults.SyncOpenColorServer));
             return lines;
         }
 
         public void Shutdown()
         {
+            if (ContainerServerSystem != null)
+                ContainerServerSystem.Dispose();
             PrinterClientSubsystemComposer.Shutdown();
             if (PrinterPool != null)
             {

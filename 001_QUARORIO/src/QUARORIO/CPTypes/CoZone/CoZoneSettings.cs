@@ -1,3 +1,5 @@
+using System;
+
 namespace QUARORIO.CPTypes.CoZone
 {
     /// <summary>
@@ -6,6 +8,10 @@ namespace QUARORIO.CPTypes.CoZone
     public class CoZoneSettings
     {
         public string CoZoneServerName { get; set; }
+        /// <summary>
+        /// The container server, which keeps the containers shared through CoZone.
+        /// </summary>
+        public string CoZoneContainerServerName { get; set; }
         public bool CoZoneConnectionEnabled { get; set; }
         public string CoZoneServerUserName { get; set; }
         public string CoZoneServerPassword { get; set; }
@@ -14,5 +20,9 @@ namespace QUARORIO.CPTypes.CoZone
         public int CoZoneProxyServerPort { get; set; }
         public string CoZoneProxyServerUserName { get; set; }
         public string CoZoneProxyServerPassword { get; set; }
+        /// <summary>
+        /// Saves changed settings back where they came from; null when they are not to be saved.
+        /// </summary>
+        public Action<CoZoneSettings> CoZoneSettingsSaver { get; set; }
     }
 }

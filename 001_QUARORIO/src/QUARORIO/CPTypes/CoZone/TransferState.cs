@@ -6,6 +6,7 @@ namespace QUARORIO.CPTypes.CoZone
     public enum TransferState
     {
         NotRunning,
+        Waiting,
         Running,
         Completed,
         Failed,

@@ -16,5 +16,10 @@ namespace QUARORIO.CPTypes.System
         event UpdatesDelegate UpdatesJobsEvent;
 
         event UpdatesDelegate UpdatesCpActionsEvent;
+
+        /// <summary>
+        /// The info rows (the settings stored in the database) changed.
+        /// </summary>
+        event UpdatesDelegate UpdatesInfoDetailsEvent;
     }
 }

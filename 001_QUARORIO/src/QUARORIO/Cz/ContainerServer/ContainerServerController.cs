@@ -311,8 +311,8 @@ namespace QUARORIO.Cz.ContainerServer
 
                 CpContainerUploadRequest dataObject = new CpContainerUploadRequest();
 
-                dataObject.ColorProofSerialNumber = System.ProductInfo.SerialNumber;
-                dataObject.ColorProofVersion = new BasicTools.Version.VersionReader().ProductVersionStr;
+                dataObject.ColorProofSerialNumber = System.ProductInfo.UintSerNumber.ToString();
+                dataObject.ColorProofVersion = new global::BasicTools.Version.VersionReader().ProductVersionStr;
 
                 dataObject.UploadUsername = currentTask.UploadUserName;
                 dataObject.UploadPassword = currentTask.UploadPassword;
@@ -346,10 +346,10 @@ namespace QUARORIO.Cz.ContainerServer
                     switch (currentTask.Context)
                     {
                         case CredentialCheckContext.EntityChange:
-                            _system.OnEntityChangeOwnerIdConfirmed(res.OwnerId, res.AccountName);
+                            System.OnEntityChangeOwnerIdConfirmed(res.OwnerId, res.AccountName);
                             break;
                         case CredentialCheckContext.EntityUpload:
-                            _system.OnUploadOwnerIdConfirmed(res.OwnerId, res.AccountName);
+                            System.OnUploadOwnerIdConfirmed(res.OwnerId, res.AccountName);
                             break;
                     }
                 }
@@ -448,6 +448,7 @@ namespace QUARORIO.Cz.ContainerServer
                     outState = ContainerStatusEnum.New;
                     break;
                 case QUARORIO.CPTypes.CoZone.JobTicketState.Downloading:
+                case QUARORIO.CPTypes.CoZone.JobTicketState.Ready:
                     outState = ContainerStatusEnum.Downloading;
                     break;
                 case QUARORIO.CPTypes.CoZone.JobTicketState.Downloaded:
@@ -459,12 +460,15 @@ namespace QUARORIO.Cz.ContainerServer
                 case QUARORIO.CPTypes.CoZone.JobTicketState.Imported:
                     outState = ContainerStatusEnum.Imported;
                     break;
-                // Installed is reported to the server as Finished and Failed as Error; Removed and
-                // any unlisted state both go out as InActive.
+                // Ready (queued for download) is reported to the server as Downloading, Installing
+                // and Installed as Finished, Failed and Error as Error; Removed and any unlisted
+                // state both go out as InActive.
                 case QUARORIO.CPTypes.CoZone.JobTicketState.Installed:
+                case QUARORIO.CPTypes.CoZone.JobTicketState.Installing:
                     outState = ContainerStatusEnum.Finished;
                     break;
                 case QUARORIO.CPTypes.CoZone.JobTicketState.Failed:
+                case QUARORIO.CPTypes.CoZone.JobTicketState.Error:
                     outState = ContainerStatusEnum.Error;
                     break;
                 case QUARORIO.CPTypes.CoZone.JobTicketState.Removed:

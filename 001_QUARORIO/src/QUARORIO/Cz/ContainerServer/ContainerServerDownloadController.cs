@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QUARORIO.Cz.Publisher.Dispatcher;
 using QUARORIO.Cz.Publisher.Interfaces;
 using QUARORIO.Cz.ContainerServer;
-using QUARORIO.Cz.ContainerServer.Network.Utility;
 using System.Net.Sockets;
 using QUARORIO.Cz.Network.Data;
 using QUARORIO.Db;

@@ -77,7 +77,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 // If the ticket had reached Downloaded, the content is judged invalid; in any
                 // earlier state the download itself is taken to have failed.
-                if (importTask.ContainerTicket.State != JobTicketState.Downloaded)
+                if (importTask.ContainerTicket.State == JobTicketState.Downloaded)
                 {
                     importTask.ContainerTicket.Message = Resources.FileLoadServiceCoZone_ValidationFailed;
                     importTask.Message = Resources.FileLoadServiceCoZone_ValidationFailed;

@@ -64,7 +64,7 @@ namespace QUARORIO.Cz.ContainerServer
                 CpStartupDataObject dataObject = new CpStartupDataObject();
 
                 CpStartupDataObject cpStartupRequestData = dataObject;
-                cpStartupRequestData.ColorProofSerialNumber = System.ProductInfo.SerialNumber;
+                cpStartupRequestData.ColorProofSerialNumber = System.ProductInfo.UintSerNumber.ToString();
                 var versionReader = new VersionReader();
                 cpStartupRequestData.ColorProofVersion = versionReader.ProductVersionStr;
 

@@ -23,7 +23,7 @@ namespace QUARORIO.Cz.ContainerServer
                 dataObject.UploadUsername = task.UploadUserName;
                 dataObject.UploadPassword = task.UploadPassword;
                 
-                Trace(BasicTools.Logging.TraceLevels.TraceDetail, "User requested server containers.");
+                Trace(global::BasicTools.Logging.TraceLevels.TraceDetail, "User requested server containers.");
                 _dataObject = dataObject;
             }
             catch (Exception ex)
@@ -55,7 +55,7 @@ namespace QUARORIO.Cz.ContainerServer
                         containersFromServer.Add((CzContainerTicket)container);
                     }
 
-                    Trace(BasicTools.Logging.TraceLevels.TraceDetail, "Recived " + data.Commands.Count.ToString() + " container tickets from container server database.");
+                    Trace(global::BasicTools.Logging.TraceLevels.TraceDetail, "Recived " + data.Commands.Count.ToString() + " container tickets from container server database.");
 
                     List<DTOCoZoneContainer> markForUploadContainers = new List<DTOCoZoneContainer>();
                     bool isSyncWithServerNeeded = false;
@@ -94,7 +94,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 else
                 {
-                    Trace(BasicTools.Logging.TraceLevels.TraceError, "Wrong type returned by protocol");
+                    Trace(global::BasicTools.Logging.TraceLevels.TraceError, "Wrong type returned by protocol");
                 }
             }
             catch (Exception ex)

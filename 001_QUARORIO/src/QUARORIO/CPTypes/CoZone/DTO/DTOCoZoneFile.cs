@@ -12,5 +12,6 @@ namespace QUARORIO.CPTypes.CoZone.DTO
         public TransferState State { get; set; }
         public Guid CoZoneTicketId { get; set; }
         public long TotalSize { get; set; }
+        public string Checksum { get; set; }
     }
 }

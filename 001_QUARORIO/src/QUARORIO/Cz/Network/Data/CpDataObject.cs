@@ -9,6 +9,12 @@ namespace QUARORIO.Cz.Network.Data
     [DataContract]
     [KnownType(typeof(CpGetImageChunkDataObject))]
     [KnownType(typeof(CpContainerFileChunk))]
+    [KnownType(typeof(CpStartupDataObject))]
+    [KnownType(typeof(CpContainerUploadRequest))]
+    [KnownType(typeof(CpContainerUploadContainerRequest))]
+    [KnownType(typeof(CpItemCollection))]
+    [KnownType(typeof(CpContainerStatus))]
+    [KnownType(typeof(CpContainerItemCollection))]
     public class CpDataObject
     {
         [DataMember]

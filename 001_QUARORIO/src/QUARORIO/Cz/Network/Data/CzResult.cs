@@ -17,5 +17,8 @@ namespace QUARORIO.Cz.Network.Data
         UnspecifiedError,
         UriAddressEmpty,
         UriAddressWrong,
+        Unauthorized,
+        WrongUsername,
+        WrongPassword,
     }
 }

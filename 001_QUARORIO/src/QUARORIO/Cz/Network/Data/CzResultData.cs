@@ -9,6 +9,9 @@ namespace QUARORIO.Cz.Network.Data
     [DataContract]
     [KnownType(typeof(CzImageChunkResultData))]
     [KnownType(typeof(CzContainerFileChunk))]
+    [KnownType(typeof(CzUserVerification))]
+    [KnownType(typeof(CzDetailedResult))]
+    [KnownType(typeof(CzTicketsResultData))]
     public class CzResultData
     {
         [DataMember]
