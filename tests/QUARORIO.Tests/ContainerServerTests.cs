@@ -108,7 +108,7 @@ namespace QUARORIO.Tests
         }
 
         [Fact]
-        public void UploadCredentials_TheRightUserGivesItsOwner_AWrongPasswordIsReported()
+        public void UploadCredentials_TheRightUserGivesItsOwner_AWrongPasswordAndAnUnreachableServerAreReported()
         {
             using (TestSystem test = new TestSystem())
             using (CoZoneCloudServer server = Server(test))
@@ -123,6 +123,10 @@ namespace QUARORIO.Tests
                 UploadCredentialValidationEventArgs wrong = Next<UploadCredentialValidationEventArgs>(events);
                 Assert.True(wrong.IsUsernameValid);
                 Assert.False(wrong.IsPassValid);
+
+                server.Dispose();
+                test.System.ContainerServerSystem.CheckUploadCredentials("lab", "secret");
+                Assert.Equal(Resources.ContainerServerUploadCase_ConnectionFailed, Next<UploadErrorOccuredEventArgs>(events).Message);
             }
         }
 
