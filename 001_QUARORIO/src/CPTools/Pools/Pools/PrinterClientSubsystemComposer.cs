@@ -193,6 +193,7 @@ namespace CPTools.Pools.Pools
                 CpActionPoolSingleton.PoolThread.Stop();
 
                 CpActionPoolSingleton.Pool.Attached -= ActiveJobPoolFrontend.Pool_Attached;
+                CpActionPoolSingleton.PoolThread.DoRegularWork -= ((CpActionClientPool)CpActionPoolSingleton.Pool).DoRegularWork;
                 CpActionPoolSingleton.Pool = null;
                 _isActionPoolRunning = false;
             }

@@ -202,7 +202,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "TicketValidationProgressChanged";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "TicketValidationProgressChanged";
                     if (TicketValidationProgressChanged != null)
                     {
                         TicketValidationProgressChanged(this, new DownloadProgressChangedEventArgs(progress));
@@ -226,7 +226,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadMarkForUploadConfirmed";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadMarkForUploadConfirmed";
                     if (UploadMarkForUploadConfirmed != null)
                     {
                         UploadMarkForUploadConfirmed(this, new UploadMarkForUploadConfirmedEventArgs(markedForUpload));
@@ -247,7 +247,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadOwnerIdConfirmed";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadOwnerIdConfirmed";
                     if (UploadOwnerIdConfirmed != null)
                     {
                         UploadOwnerIdConfirmed(this, new UploadOwnerIdConfirmedEventArgs(newOwnerId, accountName));
@@ -272,7 +272,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "EntityChangeOwnerIdConfirmed";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "EntityChangeOwnerIdConfirmed";
                     if (EntityChangeOwnerIdConfirmed != null)
                     {
                         EntityChangeOwnerIdConfirmed(this, new UploadOwnerIdConfirmedEventArgs(newOwnerId, accountName));
@@ -293,7 +293,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadServerValidationErrors";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadServerValidationErrors";
                     if (UploadServerValidationErrors != null)
                     {
                         UploadServerValidationErrors(this, new UploadErrorOccuredEventArgs(errorMessage));
@@ -314,7 +314,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "DownloadErrorOccured";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "DownloadErrorOccured";
                     if (DownloadErrorOccured != null)
                     {
                         DownloadErrorOccured(this, new UploadErrorOccuredEventArgs(errorMessage));
@@ -336,7 +336,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadErrorOccured";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadErrorOccured";
                     if (UploadErrorOccured != null)
                     {
                         UploadErrorOccured(this, new UploadErrorOccuredEventArgs(errorMessage));
@@ -358,7 +358,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadProgressChanged";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadProgressChanged";
                     if (UploadProgressChanged != null)
                     {
                         UploadProgressChanged(this, new UploadProgressChangedEventArgs(progress, uploadingContainer));
@@ -379,7 +379,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadFailed";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadFailed";
                     if (UploadFailed != null)
                     {
                         UploadFailed(this, new UploadFailedEventArgs(dTOCoZoneContainer));
@@ -400,7 +400,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadFinished";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadFinished";
                     if (UploadFinished != null)
                     {
                         UploadFinished(this, new UploadFinishedEventArgs(dTOCoZoneContainer));
@@ -421,7 +421,7 @@ namespace QUARORIO.Cz.ContainerServer
             {
                 try
                 {
-                    Thread.CurrentThread.Name = "UploadCredentialWrong";
+                    if (Thread.CurrentThread.Name == null) Thread.CurrentThread.Name = "UploadCredentialWrong";
                     if (UploadCredentialWrong != null)
                     {
                         UploadCredentialWrong(this, new UploadCredentialValidationEventArgs(isUsernameValid, isPassValid));

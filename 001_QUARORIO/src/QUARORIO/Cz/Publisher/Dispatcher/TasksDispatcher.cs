@@ -25,6 +25,9 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
         private Thread _workingThread;
         private ManualResetEvent _stopThreadEvent = new ManualResetEvent(false);
         private bool _enabled;
+        // Set by the worker, under the queue lock, when it finds the queue empty and ends, so a
+        // task added while that thread is still alive starts a new worker.
+        private bool _workingThreadLeaving;
                
         private DispatcherTimer _timer;
        
@@ -179,11 +182,12 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
         {
             lock (_workingThreadLock)
             {
-                if (_workingThread != null && _workingThread.IsAlive)
+                if (_workingThread != null && _workingThread.IsAlive && !_workingThreadLeaving)
                 {
                     return;
                 }
                 _stopThreadEvent.Reset();
+                _workingThreadLeaving = false;
                 _workingThread = new Thread(RunWorkingThread);
                 _workingThread.CurrentCulture = Thread.CurrentThread.CurrentCulture; 
                 _workingThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
@@ -239,6 +243,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                         if (_workingQueue.Count == 0)
                         {
                             Trace(TraceLevels.Debug, "Queue empty");
+                            _workingThreadLeaving = true;
                             break;
                         }
                         task = _workingQueue.Peek();
@@ -267,6 +272,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                         if (_workingQueue.Count == 0)
                         {
                             Trace(TraceLevels.Debug, "Queue empty");
+                            _workingThreadLeaving = true;
                             break;
                         }
                         _workingQueue.Dequeue();

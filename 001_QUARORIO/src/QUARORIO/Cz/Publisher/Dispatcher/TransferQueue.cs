@@ -25,6 +25,9 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
         private int _waitingTime;
 
         private ManualResetEvent _stopThread = new ManualResetEvent(false);
+        // Set by the worker, under the queue lock, when it decides to end, so a transfer
+        // registered while that thread is still alive starts a new worker.
+        private bool _downloadThreadLeaving;
 
         #endregion
 
@@ -140,12 +143,13 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
         {
             lock (_downloadThreadLock)
             {
-                if (_downloadThread != null && _downloadThread.IsAlive)
+                if (_downloadThread != null && _downloadThread.IsAlive && !_downloadThreadLeaving)
                 {
                     return;
                 }
                 Trace(TraceLevels.Debug, "Start Download Thread");
                 _stopThread.Reset();
+                _downloadThreadLeaving = false;
                 _downloadThread = new Thread(RunDownloadThread);
                 // The worker takes the caller's culture so formatting and localized text match the
                 // calling thread.
@@ -188,6 +192,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                         if (_downloadQueue.Count == 0)
                         {
                             Trace(TraceLevels.Debug,"Queue empty");
+                            _downloadThreadLeaving = true;
                             break;
                         }
                         download = _downloadQueue.Peek();
@@ -206,6 +211,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                         if (result != TaskResult.Succeeded)
                         {
                             Clear();
+                            _downloadThreadLeaving = true;
                             break;
                         }
                         _downloadQueue.Dequeue();
