@@ -21,15 +21,15 @@ namespace QUARORIO.Tests
     public class ActivationTests
     {
         /// <summary>
-        /// An ICC-format file (an MX profile when named so) with that checksum byte; with a gamut
-        /// name it carries the tag 'mxgf' naming its gamut file.
+        /// An ICC-format file (an MX profile when named so) of that colour space with that checksum
+        /// byte; with a gamut name it carries the tag 'mxgf' naming its gamut file.
         /// </summary>
-        private static string Profile(TestSystem test, string name, byte checksum, string gamut = null)
+        internal static string Profile(TestSystem test, string name, byte checksum, string gamut = null, string colorSpace = "CMYK")
         {
             byte[] text = gamut == null ? new byte[0] : Encoding.ASCII.GetBytes("text\0\0\0\0" + gamut);
             byte[] data = new byte[144 + text.Length];
             Put(data, 0, data.Length);
-            Encoding.ASCII.GetBytes("CMYK").CopyTo(data, 16);
+            Encoding.ASCII.GetBytes(colorSpace).CopyTo(data, 16);
             Encoding.ASCII.GetBytes("acsp").CopyTo(data, 36);
             data[84] = checksum;
             if (gamut != null)

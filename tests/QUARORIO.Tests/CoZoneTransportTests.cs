@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -111,7 +110,7 @@ namespace QUARORIO.Tests
                     dispatcher.AddTask(new CountTask());
                     dispatcher.AddTask(new CountTask());
                     gate.Open.Set();
-                    Assert.True(Wait(() => !dispatcher.IsProcessing));
+                    Assert.True(TestSystem.Wait(() => !dispatcher.IsProcessing));
                     Assert.Equal(1, CountTask.Runs);
                     Assert.True(timer.Ran.WaitOne(10000));
                 }
@@ -153,14 +152,6 @@ namespace QUARORIO.Tests
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return "http://localhost:" + port + "/CoZone";
-        }
-
-        internal static bool Wait(Func<bool> condition)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.ElapsedMilliseconds < 10000)
-                Thread.Sleep(20);
-            return condition();
         }
 
         private class TestDownload : Download

@@ -65,13 +65,13 @@ namespace QUARORIO.Tests
                 tickets.ForEach(test.System.ContainerServerSystem.StartContainerDownload);
                 DTOCoZoneContainerTicket goodTicket = tickets.Single(t => t.ID == good);
                 DTOCoZoneContainerTicket badTicket = tickets.Single(t => t.ID == bad);
-                Assert.True(CoZoneTransportTests.Wait(() => goodTicket.State == JobTicketState.Downloaded && badTicket.State == JobTicketState.Error));
+                Assert.True(TestSystem.Wait(() => goodTicket.State == JobTicketState.Downloaded && badTicket.State == JobTicketState.Error));
 
                 Assert.Equal(content, File.ReadAllBytes(Path.Combine(test.AppData, CoZoneConstants.CoZoneHotfolderPath, good.ToString(), "good.media")));
                 Assert.Equal(Resources.DTOCoZoneContainerTicket_FileDonwloadFailedErrorMessage, badTicket.Message);
                 DTOCoZoneFile file;
                 Assert.False(((IDbCoZone)test.System.SystemDB).GetCoZoneFile(bad, out file));
-                Assert.True(CoZoneTransportTests.Wait(() => server.StatusUpdates.Count == 4));
+                Assert.True(TestSystem.Wait(() => server.StatusUpdates.Count == 4));
                 Assert.Equal(new[] { ContainerStatusEnum.Downloading, ContainerStatusEnum.Downloaded }, States(server, good));
                 Assert.Equal(new[] { ContainerStatusEnum.Downloading, ContainerStatusEnum.Error }, States(server, bad));
             }
@@ -92,16 +92,16 @@ namespace QUARORIO.Tests
                 DTOCoZoneContainerTicket ticket = tickets.Single(t => t.ID == media.ID);
                 DTOCoZoneContainerTicket notDownloaded = tickets.Single(t => t.ID == missing);
                 system.StartContainerDownload(ticket);
-                Assert.True(CoZoneTransportTests.Wait(() => ticket.State == JobTicketState.Downloaded));
+                Assert.True(TestSystem.Wait(() => ticket.State == JobTicketState.Downloaded));
 
                 system.StartContainerRegistration(ticket, test.System.FileLoadServiceEnv);
                 system.StartContainerRegistration(notDownloaded, test.System.FileLoadServiceEnv);
-                Assert.True(CoZoneTransportTests.Wait(() => ticket.State == JobTicketState.Imported && notDownloaded.State == JobTicketState.Failed));
+                Assert.True(TestSystem.Wait(() => ticket.State == JobTicketState.Imported && notDownloaded.State == JobTicketState.Failed));
                 Assert.Equal(media.ID, test.System.EntityUpdateItemPool.GetEntityUpdateItem(ticket.SelectUpdateDialogItem).EntityId);
                 Assert.Equal(Resources.FileLoadServiceCoZone_DownloadFailed, notDownloaded.Message);
 
                 system.FinishContainerInstallation(ticket);
-                Assert.True(CoZoneTransportTests.Wait(() => ticket.State == JobTicketState.Installing));
+                Assert.True(TestSystem.Wait(() => ticket.State == JobTicketState.Installing));
                 Assert.Equal(new[] { ContainerStatusEnum.Downloading, ContainerStatusEnum.Downloaded, ContainerStatusEnum.Imported, ContainerStatusEnum.Finished }, States(server, media.ID));
                 Assert.Equal(new[] { ContainerStatusEnum.Error }, States(server, missing));
             }
@@ -189,7 +189,7 @@ namespace QUARORIO.Tests
         {
             test.System.ContainerServerSystem.StartContainersDownload(downloadId, test.System.FileLoadServiceEnv);
             List<DTOCoZoneTicket> tickets = null;
-            Assert.True(CoZoneTransportTests.Wait(() => ((IDbCoZone)test.System.SystemDB).GetCoZoneContainerTickets(out tickets) && tickets.Count == count));
+            Assert.True(TestSystem.Wait(() => ((IDbCoZone)test.System.SystemDB).GetCoZoneContainerTickets(out tickets) && tickets.Count == count));
             return tickets.Cast<DTOCoZoneContainerTicket>().ToList();
         }
 

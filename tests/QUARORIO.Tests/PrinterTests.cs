@@ -42,8 +42,7 @@ namespace QUARORIO.Tests
 
         private static T WaitFor<T>(Func<T> get) where T : class
         {
-            for (int i = 0; i < 100 && get() == null; i++)
-                Thread.Sleep(50);
+            TestSystem.Wait(() => get() != null, 5000);
             return get();
         }
 

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Threading;
 using CPTools.Pools.Pools;
 using QUARORIO.CP.Printer;
 using QUARORIO.CPTypes;
@@ -210,9 +208,7 @@ namespace QUARORIO.Tests
                 Assert.True(db.UpdatePaperTypes(new[] { satin, semimatte }, out error));
                 test.System.Start();
 
-                Stopwatch waited = Stopwatch.StartNew();
-                while (AssignmentsOf(test, Z9).Count == 0 && waited.Elapsed < TimeSpan.FromSeconds(20))
-                    Thread.Sleep(50);
+                TestSystem.Wait(() => AssignmentsOf(test, Z9).Count > 0, 20000);
                 PrinterTypePaperAssignment printModes = AssignmentsOf(test, Z9).Single();
                 Assert.Equal(satin.ID, printModes.PaperType);
                 Assert.Contains("<PrintMode>Best</PrintMode>", printModes.AdvancedXml);

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading;
 using QUARORIO.BasicTypes.Types;
 using QUARORIO.CP.SystemImpl;
 using QUARORIO.CPTypes.RemoteProofing;
@@ -25,7 +24,7 @@ namespace QUARORIO.Tests
         /// </summary>
         private static void WaitForRow(TestSystem test, string section, string key, string expected)
         {
-            SpinWait.SpinUntil(() => Row(test, section, key) == expected, 5000);
+            TestSystem.Wait(() => Row(test, section, key) == expected, 5000);
             Assert.Equal(expected, Row(test, section, key));
         }
 

@@ -104,20 +104,6 @@ namespace QUARORIO.Tests
             }
         }
 
-        /// <summary>
-        /// A file with an ICC header of that colour space and a profile ID starting with id.
-        /// </summary>
-        private static string Icc(TestSystem test, string name, string colorSpace, byte id)
-        {
-            byte[] header = new byte[128];
-            System.Text.Encoding.ASCII.GetBytes(colorSpace).CopyTo(header, 16);
-            System.Text.Encoding.ASCII.GetBytes("acsp").CopyTo(header, 36);
-            header[84] = id;
-            string path = Path.Combine(test.AppData, name);
-            File.WriteAllBytes(path, header);
-            return path;
-        }
-
         [Fact]
         public void TheColourSpace_ComesFromTheProfileInUse_AndTheChecksumFromTheStandard()
         {
@@ -126,7 +112,7 @@ namespace QUARORIO.Tests
                 StandardPool pool = (StandardPool)test.System.SystemPools.StdPool;
                 CaliContainer cali;
                 StandardDetail[] details = Add(test, pool, "ISO Coated", Guid.Empty, out cali).GetDetails();
-                string cmyk = Icc(test, "cmyk.icc", "CMYK", 1), rgb = Icc(test, "rgb.icc", "RGB ", 2);
+                string cmyk = ActivationTests.Profile(test, "cmyk.icc", 1), rgb = ActivationTests.Profile(test, "rgb.icc", 2, colorSpace: "RGB ");
                 details[0].MX = "<MX><InUse>true</InUse><ContoneProfile>" + rgb + "</ContoneProfile><DotProofProfile>" + cmyk
                     + "</DotProofProfile><CheckSumContone>11</CheckSumContone><CheckSumDotProof>22</CheckSumDotProof></MX>";
                 details[0].ICC = "<ICC><InUse>true</InUse><InputProfile>" + rgb + "</InputProfile></ICC>";

@@ -1,5 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using QUARORIO.BasicTools;
 using QUARORIO.CP.SystemImpl;
 using Xunit;
@@ -33,6 +35,17 @@ namespace QUARORIO.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, content);
             return path;
+        }
+
+        /// <summary>
+        /// Polls the condition until it holds or the time is up; gives its last answer.
+        /// </summary>
+        public static bool Wait(Func<bool> condition, int milliseconds = 10000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!condition() && watch.ElapsedMilliseconds < milliseconds)
+                Thread.Sleep(20);
+            return condition();
         }
 
         public void Dispose()
