@@ -271,11 +271,12 @@ namespace QUARORIO.CP.SystemImpl
             RuleSetTemplatePool = new RuleSetTemplatePool();
             EntityConversionPool = new EntityConversionPool(SystemDB);
 
-            FileLoadService = new FileLoadService(SoftwareSuiteEnvironment.GetAppDataPathForSuite());
+            string appData = SoftwareSuiteEnvironment.GetAppDataPathForSuite();
+            FileLoadService = new FileLoadService(appData);
             EntityActivation = new EntityActivation(VisitorSystem, FileLoadService);
             EntityUpdateItemPool = new EntityUpdateItemPool(SystemDB.Entities.EntityUpdateItem);
-            ExportImportEngine = new ExportImportEngine(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools);
-            FileLoadServiceEnv = new FileLoadServiceEnv(SoftwareSuiteEnvironment.GetAppDataPathForSuite(), SystemPools, SystemDB.DBCommon,
+            ExportImportEngine = new ExportImportEngine(appData, SystemPools);
+            FileLoadServiceEnv = new FileLoadServiceEnv(appData, SystemPools, SystemDB.DBCommon,
                 EntityActivation, EntityUpdateItemPool, ExportImportEngine);
             ValidationSystem = new ValidationSystem();
             RemoteService = new ColorProofRemoteService(this);
