@@ -23,6 +23,9 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
         private readonly object _workingThreadLock = new object();
         private object _workingQueueLock = new object();
         private readonly ManualResetEvent _stopThreadEvent = new ManualResetEvent(false);
+        // Set by the worker, under the queue lock, when it finds the queue empty and ends, so a
+        // task added while that thread is still alive starts a new worker.
+        private bool _workingThreadLeaving;
 
         /// <summary>
         /// When true, a new task equal to a queued one is dropped. When false, equal CollectorTasks
@@ -249,12 +252,13 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
 
             lock (_workingThreadLock)
             {
-                if (_workingThread != null && _workingThread.IsAlive)
+                if (_workingThread != null && _workingThread.IsAlive && !_workingThreadLeaving)
                     return;
 
                 // The event is reset before the start; otherwise an earlier Stop would make the
                 // new worker exit after its first pass.
                 _stopThreadEvent.Reset();
+                _workingThreadLeaving = false;
                 _workingThread = new Thread(RunWorkingThread)
                                      {
                                          CurrentCulture = Thread.CurrentThread.CurrentCulture,
@@ -321,6 +325,7 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
                         if (_workingQueue.Count == 0)
                         {
                             Trace(TraceLevels.Debug, "Queue empty");
+                            _workingThreadLeaving = true;
                             break;
                         }
 
@@ -360,6 +365,7 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
                         if (_workingQueue.Count == 0)
                         {
                             Trace(TraceLevels.Debug, "Queue empty");
+                            _workingThreadLeaving = true;
                             break;
                         }
 
