@@ -1,4 +1,5 @@
 using System;
+using QUARORIO.CP.Printer;
 using QUARORIO.CP.Zeroconfig.Interfaces;
 using QUARORIO.CPTypes.Interfaces.Printers;
 using QUARORIO.CPTypes.System;
@@ -8,7 +9,7 @@ namespace QUARORIO.CP.CPClasses
     /// <summary>
     /// A printer found on the network: its printer type and its address.
     /// </summary>
-    public class NetworkPrinter : IPrinterBaseInfo
+    public class NetworkPrinter : IPrinterBaseInfo, ICommsItem
     {
         public NetworkPrinter(Guid printerTypeId, string printerTypeName, string ipAddress, IPrinterPool printerPool)
         {

@@ -1,17 +1,29 @@
-// Stand-in for the Bonjour (mDNS) search for printers on the network, which can't be had here:
-// no Bonjour service runs on this machine, so a search finds no printer.
 using System;
+using System.Linq;
 
 namespace QUARORIO.CP.Printer
 {
     /// <summary>
-    /// Finds the printers of a printer type that announce themselves on the network.
+    /// Finds the printers that announce themselves on the network, as the printer pool matches
+    /// them to their printer types.
     /// </summary>
     public class BonjourPrinterSearcher
     {
+        private readonly PrinterTypePoolEnvironment _environment;
+
+        public BonjourPrinterSearcher(PrinterTypePoolEnvironment environment)
+        {
+            _environment = environment;
+        }
+
+        public ICommsItem[] GetPrinters()
+        {
+            return _environment.PrinterPool.GetNetworkDiscoveredPrinters().Cast<ICommsItem>().ToArray();
+        }
+
         public ICommsItem[] GetPrinters(Guid printerTypeId)
         {
-            return new ICommsItem[0];
+            return _environment.PrinterPool.GetNetworkDiscoveredPrinters().Where(printer => printer.PrinterTypeID == printerTypeId).Cast<ICommsItem>().ToArray();
         }
     }
 }

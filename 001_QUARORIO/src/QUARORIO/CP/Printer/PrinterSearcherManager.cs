@@ -28,6 +28,8 @@ namespace QUARORIO.CP.Printer
 		private GetPrintersDelegate mGetBonjourPrinters;
 
 		private BonjourPrinterSearcher mBonjourSearcher;
+
+		private PrinterTypePoolEnvironment mEnvironment;
 		#endregion // Attributes
 
 		#region Events
@@ -81,15 +83,58 @@ namespace QUARORIO.CP.Printer
 
 		#region Constructors
 
-		public PrinterSearcherManager()
+		public PrinterSearcherManager(PrinterTypePoolEnvironment iEnvironment)
 		{
 			this.mSearches = new SearchCount();
 			this.mPrinterList = new ArrayList();
+			this.mEnvironment = iEnvironment;
 		}
 
 		#endregion // Constructors
 
 		#region Search
+
+		public bool StartSearch()
+		{
+			bool bStarted = false;
+
+			try
+			{
+				// A new search starts only when none is running; otherwise false is returned and
+				// nothing changes.
+				if (this.SearchComplete == true)
+				{
+					lock (this.mPrinterList)
+					{
+						this.mPrinterList.Clear();
+					}
+
+					if (this.mBonjourSearcher == null)
+					{
+						this.mBonjourSearcher = new BonjourPrinterSearcher(this.mEnvironment);
+					}
+
+					if (this.mGetBonjourPrinters == null)
+					{
+						lock (this.mSearches)
+						{
+							this.mSearches.Count++;
+						}
+						this.mGetBonjourPrinters = new GetPrintersDelegate(this.mBonjourSearcher.GetPrinters);
+						this.mGetBonjourPrinters.BeginInvoke(new AsyncCallback(this.BonjourSearchComplete), this.mGetBonjourPrinters);
+					}
+
+					bStarted = true;
+				}
+			}
+			catch (Exception ex)
+			{
+				Trace.TraceError("{0}: {1}: {2}", this.GetType().ToString(), "StartSearch", ex.Message);
+				throw;
+			}
+
+			return bStarted;
+		}
 
 		public bool StartSearch(Guid iPrinterTypeID)
 		{
@@ -109,7 +154,7 @@ namespace QUARORIO.CP.Printer
 
 					if (this.mBonjourSearcher == null)
 					{
-						this.mBonjourSearcher = new BonjourPrinterSearcher();
+						this.mBonjourSearcher = new BonjourPrinterSearcher(this.mEnvironment);
 					}
 
 					// The delegate field stays set until its callback clears it, so a search of

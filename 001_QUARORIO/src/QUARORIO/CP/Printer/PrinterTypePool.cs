@@ -62,7 +62,7 @@ namespace QUARORIO.CP.Printer
             LoadLicensedPrinterTypes();
             LoadNonDevPrinterTypes();
 
-            _searchManager = new PrinterSearcherManager();
+            _searchManager = new PrinterSearcherManager(_printerTypePoolEnvironment);
             _searchManager.PrinterSearchListChanged += PrinterSearchCompleteEvent;
         }
 
@@ -75,7 +75,7 @@ namespace QUARORIO.CP.Printer
             if (_searchManager == null)
                 return false;
 
-            return _searchManager.StartSearch(Guid.Empty);
+            return _searchManager.StartSearch();
         }
 
         /// <summary>

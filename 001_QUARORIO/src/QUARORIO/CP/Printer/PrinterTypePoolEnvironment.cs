@@ -16,6 +16,7 @@ namespace QUARORIO.CP.Printer
         private IUnitPool _unitPool;
 		private ICaliContainerPool _caliContainerPool;
         private QUARORIO.CPInterop.IInterop _interop;
+		private IPrinterPool _printerPool;
 
 		/// <summary>
 		/// Only the database, product info and unit pool are set here; the other pools and Interop
@@ -80,6 +81,12 @@ namespace QUARORIO.CP.Printer
 		{
 			get { return _caliContainerPool; }
 			set { _caliContainerPool = value; }
+		}
+
+		public IPrinterPool PrinterPool
+		{
+			get { return _printerPool; }
+			set { _printerPool = value; }
 		}
 	}
 }

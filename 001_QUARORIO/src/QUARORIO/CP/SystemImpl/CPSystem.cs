@@ -249,6 +249,8 @@ namespace QUARORIO.CP.SystemImpl
             printers.PrinterCalibrationPool = PrinterCalibrationPool;
             printers.UpdatesCollector = UpdatesCollector;
             PrinterPool = new PrinterPool(printers, true, new LabelsTool(), true);
+            // The printer-type pool's printer search finds the printers this pool discovers.
+            printerTypes.PrinterPool = PrinterPool;
             PrinterPool.InitPrinterConnections();
             PrinterClientSubsystemComposer.InitPrinterDriverFactory();
             PrinterClientSubsystemComposer.CreateActionPool(_database, _database);
