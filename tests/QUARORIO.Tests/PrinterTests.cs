@@ -235,28 +235,34 @@ namespace QUARORIO.Tests
         }
 
         [Fact]
-        public void PrinterSearch_EndsEmpty_AndAnnouncedPrintersAreMatchedByTheAliasFile()
+        public void PrinterSearch_FindsTheAnnouncedPrintersMatchedByTheAliasFile_OfAllTypesOrOfOne()
         {
             using (TestSystem test = new TestSystem())
             {
-                IPrinterTypePool types = test.System.SystemPools.PrinterTypePool;
-                ManualResetEvent searched = new ManualResetEvent(false);
-                types.PrinterSearchListChanged += (s, e) => { if (e.SearchComplete) searched.Set(); };
-                Assert.True(types.StartPrinterSearch(P9500));
-                Assert.True(searched.WaitOne(5000));
-                ArrayList found;
-                Assert.True(types.GetPrinterSearchList(out found));
-                Assert.Empty(found);
-
                 TxtRecord model = new TxtRecord();
                 model.Add("ty", "Unknown Printer");
                 model.Add("usb_MDL", "SC-P9500 Series");
+                TxtRecord hp = new TxtRecord();
+                hp.Add("product", "HP DesignJet Z9+");
                 TxtRecord other = new TxtRecord();
                 other.Add("product", "(Other Printer)");
-                var services = new[] { BonjourPrinters.Register("127.0.0.1", model), BonjourPrinters.Register("127.0.0.1", other) };
+                var services = new[] { BonjourPrinters.Register("127.0.0.1", model), BonjourPrinters.Register("127.0.0.2", hp), BonjourPrinters.Register("127.0.0.1", other) };
                 try
                 {
-                    NetworkPrinter printer = (NetworkPrinter)test.System.SystemPools.PrinterPool.GetNetworkDiscoveredPrinters().Single();
+                    IPrinterTypePool types = test.System.SystemPools.PrinterTypePool;
+                    AutoResetEvent searched = new AutoResetEvent(false);
+                    types.PrinterSearchListChanged += (s, e) => { if (e.SearchComplete) searched.Set(); };
+                    Assert.True(types.StartPrinterSearch());
+                    Assert.False(types.StartPrinterSearch(P9500));
+                    Assert.True(searched.WaitOne(5000));
+                    ArrayList found;
+                    Assert.True(types.GetPrinterSearchList(out found));
+                    Assert.Equal(new[] { P9500, Z9 }, found.Cast<NetworkPrinter>().Select(p => p.PrinterTypeID));
+
+                    Assert.True(types.StartPrinterSearch(P9500));
+                    Assert.True(searched.WaitOne(5000));
+                    Assert.True(types.GetPrinterSearchList(out found));
+                    NetworkPrinter printer = found.Cast<NetworkPrinter>().Single();
                     Assert.Equal(P9500, printer.PrinterTypeID);
                     Assert.Equal("Epson SC-P9500", printer.PrinterTypeName);
                     Assert.Equal("127.0.0.1", printer.IPAddress);
