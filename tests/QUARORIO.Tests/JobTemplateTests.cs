@@ -4,7 +4,6 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
 using QUARORIO.Caching;
-using QUARORIO.Caching.Interfaces;
 using QUARORIO.CPTypes.Image;
 using QUARORIO.CPTypes.JobTemplate;
 using Xunit;
@@ -13,17 +12,6 @@ namespace QUARORIO.Tests
 {
     public class JobTemplateTests
     {
-        private class Image : TestImage
-        {
-            public override string Name => "page.pdf";
-
-            public override CleanupBackupParams ImageFileCleanupBackupParams => new CleanupBackupParams();
-
-            public override Sharpening SharpeningParameters => new Sharpening();
-
-            public override IRipProperties RipProperties => null;
-        }
-
         private static XmlNode Node(string xml, string xpath)
         {
             XmlDocument doc = new XmlDocument();
@@ -60,7 +48,7 @@ namespace QUARORIO.Tests
                 label.LabelElements.Add(new LabelElement { ImagePathName = Path.Combine(fileSystem, "logo.png") });
 
                 Assert.True(pool.SetJobLabelDefaults(test.System, label));
-                Assert.True(pool.SetJobCleanupParams(test.System, new Image()));
+                Assert.True(pool.SetJobCleanupParams(test.System, new Image { ImageFileCleanupBackupParams = new CleanupBackupParams() }));
                 pool.UpdateTemplatePool();
 
                 string elements = pool.GetJobElementDefaults(JobTemplateIDs.DefaultJobTID);

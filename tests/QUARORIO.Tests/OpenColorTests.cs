@@ -65,12 +65,10 @@ namespace QUARORIO.Tests
         /// <summary>
         /// An image with Cyan and the CxF spot colour Reflex Blue.
         /// </summary>
-        private static TestImage CxfImage()
+        private static Image CxfImage(ColorProcess process = null)
         {
-            TestImage image = new TestImage().Add("Cyan", colorType.cmyk).Add("Reflex Blue", colorType.spot);
-            image.SourceImageDescription.cxfData = Cxf;
-            image.SourceImageDescription.CxFColorDefinitions["Reflex Blue"] = Cxf;
-            return image;
+            SourceImageDescription description = new SourceImageDescription { cxfData = Cxf, CxFColorDefinitions = { ["Reflex Blue"] = Cxf } };
+            return TestImage.New(process, description).Add("Cyan", colorType.cmyk).Add("Reflex Blue", colorType.spot);
         }
 
         [Fact]
@@ -193,7 +191,7 @@ namespace QUARORIO.Tests
             using (TestSystem test = new TestSystem())
             {
                 Guid project = Project(test, "ISO Coated", "Cyan");
-                TestImage image = CxfImage();
+                Image image = CxfImage();
                 IOpenColorTaskFactory tasks = Connect(test).Tasks;
 
                 MxnProfileResult preview = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
@@ -219,7 +217,7 @@ namespace QUARORIO.Tests
                     new ProfileTaskParams { HighRes = true, taskFace = progress });
                 Assert.Equal(Localized.Resources.Properties.Resources.MCP_ServiceMessage_ProfileCalculationCancelled, cancelled.ErrorMessage);
 
-                MxnProfileResult missing = tasks.RunProfileTask(new TestImage().Add("Orange", colorType.spot), project, "FOGRA51", false,
+                MxnProfileResult missing = tasks.RunProfileTask(TestImage.New().Add("Orange", colorType.spot), project, "FOGRA51", false,
                     ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
                 Assert.Equal(Localized.Resources.Properties.Resources.ErrMsg_McpCreate_AllColorsNotSupported, missing.ErrorMessage);
             }
@@ -271,9 +269,7 @@ namespace QUARORIO.Tests
             using (TestSystem test = new TestSystem())
             {
                 Guid project = Project(test, "ISO Coated", "Cyan");
-                TestImage image = CxfImage();
-                image.ColorProcess.TypeOfStandardDefinition = StandardType.OpenColor;
-                image.ColorProcess.StandardDetailID = OpenColorStandard(test, project).ID;
+                Image image = CxfImage(new ColorProcess { TypeOfStandardDefinition = StandardType.OpenColor, StandardDetailID = OpenColorStandard(test, project).ID });
                 Job job = new Job { VerificationReport = "<Report/>" };
                 job.Images.Add(image);
 
@@ -295,9 +291,8 @@ namespace QUARORIO.Tests
             using (TestSystem test = new TestSystem())
             {
                 Guid project = Project(test, "ISO Coated", "Cyan");
-                TestImage image = new TestImage().Add("Cyan", colorType.cmyk);
-                image.ColorProcess.TypeOfStandardDefinition = StandardType.OpenColor;
-                image.ColorProcess.StandardDetailID = OpenColorStandard(test, project).ID;
+                ColorProcess process = new ColorProcess { TypeOfStandardDefinition = StandardType.OpenColor, StandardDetailID = OpenColorStandard(test, project).ID };
+                Image image = TestImage.New(process).Add("Cyan", colorType.cmyk);
                 Job job = new Job();
                 test.System.WFMultiOpenColorService.StartProfileCreatorsForImage(job, image, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
                 string error;

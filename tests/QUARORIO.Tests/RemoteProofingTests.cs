@@ -17,35 +17,12 @@ namespace QUARORIO.Tests
 {
     public class RemoteProofingTests
     {
-        public class Workflow : IWorkflow
+        private static Image Image(ProcessDefinition site = null)
         {
-            public string Name { get; set; } = "Proof";
-            public bool ExportJobForRemoteProofing { get; set; }
-            public Guid RemoteSiteId { get; set; }
-            public bool PrintOnLocalPrinterBeforeExporting { get; set; }
-            public Guid NestingTemplate { get; set; }
+            return TestImage.New(description: new SourceImageDescription { ProcessDefinition = new ProcessDefinition { RemoteSite = site } });
         }
 
-        public class SiteDefinition : IProcessDefinition, IRemoteSiteDefinition
-        {
-            public IRemoteSiteDefinition RemoteSite => this;
-            public bool ExportJobForRemoteProofing { get; set; } = true;
-            public Guid RemoteSiteID { get; set; }
-            public string RemoteSiteName { get; set; }
-            public bool PrintOnLocalPrinterBeforeExporting { get; set; }
-            public string FtpServerUrl { get; set; }
-            public string FtpUserName { get; set; }
-            public string NetworkLocation { get; set; }
-        }
-
-        private static TestImage Image(SiteDefinition site = null)
-        {
-            TestImage image = new TestImage();
-            image.SourceImageDescription.ProcessDefinition = site;
-            return image;
-        }
-
-        private static Job JobOf(TestImage image)
+        private static Job JobOf(Image image)
         {
             Job job = new Job { State = PrintStatus.Ready };
             if (image != null)
@@ -71,11 +48,11 @@ namespace QUARORIO.Tests
                 IRemoteService remote = test.System.RemoteService;
                 Job job = JobOf(null);
 
-                Assert.True(remote.IsRemoteJob(job, Image(new SiteDefinition { RemoteSiteID = site }), new Workflow()));
+                Assert.True(remote.IsRemoteJob(job, Image(new ProcessDefinition { ExportJobForRemoteProofing = true, RemoteSiteID = site }), new Workflow()));
                 Assert.True(remote.IsRemoteJob(job, Image(), new Workflow { ExportJobForRemoteProofing = true }));
                 Assert.False(remote.IsRemoteJob(job, Image(), new Workflow()));
                 // An image's site that the pool does not know overrides the workflow's.
-                Assert.False(remote.IsRemoteJob(job, Image(new SiteDefinition { RemoteSiteID = Guid.NewGuid() }), new Workflow { ExportJobForRemoteProofing = true }));
+                Assert.False(remote.IsRemoteJob(job, Image(new ProcessDefinition { ExportJobForRemoteProofing = true, RemoteSiteID = Guid.NewGuid() }), new Workflow { ExportJobForRemoteProofing = true }));
             }
         }
 
@@ -120,9 +97,9 @@ namespace QUARORIO.Tests
             using (TestSystem test = new TestSystem())
             {
                 test.System.SystemDB.DBCommon.WriteDbInfo("UniqueID", "UploadID", "9999");
-                SiteDefinition ftp = new SiteDefinition
+                ProcessDefinition ftp = new ProcessDefinition
                 {
-                    FtpServerUrl = "ftp://proofs.example.com/incoming", FtpUserName = "proofer", PrintOnLocalPrinterBeforeExporting = true,
+                    ExportJobForRemoteProofing = true, FtpServerUrl = "ftp://proofs.example.com/incoming", FtpUserName = "proofer", PrintOnLocalPrinterBeforeExporting = true,
                 };
                 string server = Path.Combine(test.AppData, "FtpServer", "proofs.example.com_21", "incoming");
 
@@ -146,7 +123,7 @@ namespace QUARORIO.Tests
             using (TestSystem test = new TestSystem())
             {
                 string share = Path.Combine(test.AppData, "share");
-                SiteDefinition custom = new SiteDefinition { NetworkLocation = share };
+                ProcessDefinition custom = new ProcessDefinition { ExportJobForRemoteProofing = true, NetworkLocation = share };
 
                 Job passThrough = JobOf(Image(custom));
                 passThrough.State = PrintStatus.PassThrough;
