@@ -126,7 +126,7 @@ namespace QUARORIO.Tests
 
                 Assert.True(pool.SetPrinterStatus(a, (int)QueueStatus.Error, "Paper out"));
                 Assert.Equal(QueueStatus.Error, printer.PrinterStatus);
-                Assert.Equal("Paper out", printer.PrinterErrorMessagesString);
+                Assert.Equal(Resources.ErrorMsg_PrinterLic + Environment.NewLine + "Paper out", printer.PrinterErrorMessagesString);
                 Assert.True(pool.SetPrinterStatus(a, (int)QueueStatus.Ready, string.Empty));
                 Assert.True(pool.SetPrinterStatus(a, (int)QueueStatus.Running, string.Empty));
                 Assert.Equal(QueueStatus.Ready, db.GetPrinterStatus(a).status);
@@ -269,7 +269,7 @@ namespace QUARORIO.Tests
         }
 
         [Fact]
-        public void AReadyJob_IsPrintedOnItsInstalledPrinter_AndItsProgressReachesTheJobList()
+        public void AReadyJob_OfAPrinterWithoutLicence_GetsNoPrintAction_AndTheProgressOfItsActionReachesTheJobList()
         {
             Guid job = Guid.NewGuid(), elsewhere = Guid.NewGuid();
             using (TestSystem test = new TestSystem(false))
@@ -277,17 +277,19 @@ namespace QUARORIO.Tests
                 Guid a = Guid.NewGuid();
                 Install(test, a, "Proofer A", P9500, Guid.NewGuid());
                 CPDatabase db = (CPDatabase)test.System.SystemDB;
-                db.SetJob(elsewhere, Guid.NewGuid(), PrintStatus.Ready, "Job");
                 db.SetJob(job, a, PrintStatus.Ready, "Job");
+                db.SetJob(elsewhere, Guid.NewGuid(), PrintStatus.Ready, "Job");
                 test.System.Start();
                 IActiveJobPool jobs = ActiveJobPoolFrontend.Create();
 
-                IActiveJob active = WaitFor(() => jobs.Get(job));
-                Assert.NotNull(active);
+                Assert.NotNull(WaitFor(() => db.GetCpActions().SingleOrDefault(c => c.JobId == elsewhere)));
+                Assert.DoesNotContain(db.GetCpActions(), c => c.JobId == job);
+                Assert.Contains(job, db.GetAllReadyJobIds());
                 Assert.Null(jobs.Get(elsewhere));
-                ClientServerAction action = db.GetCpActions().Single(c => c.JobId == job);
-                Assert.Equal(CpActionState.Requested, action.State);
 
+                ClientServerAction action = new ClientServerAction { ID = Guid.NewGuid(), JobId = job, PrinterId = a, State = CpActionState.Requested, Phase = CpResponsePhases.WAITING, PhasenMessage = string.Empty };
+                Assert.True(db.SetCpAction(action));
+                IActiveJob active = WaitFor(() => jobs.Get(job));
                 ManualResetEvent changed = new ManualResetEvent(false);
                 active.Changed += (s, e) => changed.Set();
                 object added = null;

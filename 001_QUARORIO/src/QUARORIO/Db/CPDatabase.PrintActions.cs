@@ -75,15 +75,24 @@ namespace QUARORIO.Db
             return true;
         }
 
-        public bool SetCpAction(ClientServerAction action)
+        public Guid GetJobPrinterId(Guid jobId)
         {
             lock (_lock)
             {
-                if (!_cpActions.ContainsKey(action.ID))
-                    return false;
+                Tuple<Guid, PrintStatus, string> job;
+                return _jobs.TryGetValue(jobId, out job) ? job.Item1 : Guid.Empty;
+            }
+        }
+
+        public bool SetCpAction(ClientServerAction action)
+        {
+            bool insert;
+            lock (_lock)
+            {
+                insert = !_cpActions.ContainsKey(action.ID);
                 _cpActions[action.ID] = action.Copy();
             }
-            _updates.OnCpAction(new UpdateItem(action.ID, UpdateItem.ActionFlags.Update));
+            _updates.OnCpAction(new UpdateItem(action.ID, insert ? UpdateItem.ActionFlags.Insert : UpdateItem.ActionFlags.Update));
             return true;
         }
     }

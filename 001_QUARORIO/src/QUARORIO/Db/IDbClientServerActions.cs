@@ -22,7 +22,13 @@ namespace QUARORIO.Db
         bool RequestPrintJob(Guid jobId);
 
         /// <summary>
-        /// Writes an action's state and progress, as the print service does while it runs it.
+        /// The printer of the job; empty when the job is unknown.
+        /// </summary>
+        Guid GetJobPrinterId(Guid jobId);
+
+        /// <summary>
+        /// Writes an action, a new one or its state and progress, as the print service does while it
+        /// runs it.
         /// </summary>
         bool SetCpAction(ClientServerAction action);
     }

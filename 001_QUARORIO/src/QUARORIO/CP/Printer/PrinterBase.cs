@@ -148,6 +148,8 @@ namespace QUARORIO.CP.Printer
 
         private readonly List<KeyValuePair<ErrorType, string>> _errors = new List<KeyValuePair<ErrorType, string>>();
 
+        private string[] _queueMessage;
+
         /// <summary>
         /// The printer measured the width of its paper.
         /// </summary>
@@ -182,9 +184,21 @@ namespace QUARORIO.CP.Printer
         public QueueStatus PrinterStatus { get; set; }
 
         /// <summary>
-        /// The printer's errors, one a line; the queue's status message as the database keeps it.
+        /// The printer's errors, one a line, then the lines of the queue's status message (as the
+        /// database keeps it, set here) that are not among them.
         /// </summary>
-        public string PrinterErrorMessagesString { get; set; }
+        public string PrinterErrorMessagesString
+        {
+            get { return ErrorMessages(); }
+            set
+            {
+                lock (_errors)
+                {
+                    _queueMessage = (value ?? string.Empty).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
+                        .Except(_errors.Select(e => e.Value)).ToArray();
+                }
+            }
+        }
 
         public PrinterInitStatus InitStatus { get; set; }
 
@@ -269,7 +283,7 @@ namespace QUARORIO.CP.Printer
         public void CopyData(PrinterBase source)
         {
             PrinterStatus = source.PrinterStatus;
-            PrinterErrorMessagesString = source.PrinterErrorMessagesString;
+            _queueMessage = source._queueMessage;
         }
 
         /// <summary>
@@ -295,7 +309,6 @@ namespace QUARORIO.CP.Printer
                 if (_errors.Contains(error))
                     return;
                 _errors.Add(error);
-                PrinterErrorMessagesString = ErrorMessages();
             }
             OnErrorStateChanged();
         }
@@ -310,7 +323,6 @@ namespace QUARORIO.CP.Printer
             {
                 if (!_errors.Remove(new KeyValuePair<ErrorType, string>(type, message)))
                     return;
-                PrinterErrorMessagesString = ErrorMessages();
                 lastOfType = !_errors.Exists(e => e.Key == type);
             }
             OnErrorStateChanged();
@@ -328,7 +340,7 @@ namespace QUARORIO.CP.Printer
             lock (_errors)
             {
                 _errors.RemoveAll(e => e.Key == ErrorType.Status);
-                PrinterErrorMessagesString = ErrorMessages();
+                PrinterErrorMessagesString = string.Empty;
             }
         }
 
@@ -343,7 +355,10 @@ namespace QUARORIO.CP.Printer
 
         private string ErrorMessages()
         {
-            return string.Join(global::System.Environment.NewLine, _errors.Select(e => e.Value));
+            lock (_errors)
+            {
+                return string.Join(global::System.Environment.NewLine, _errors.Select(e => e.Value).Union(_queueMessage));
+            }
         }
 
         private void OnErrorStateChanged()

@@ -10,5 +10,10 @@ namespace QUARORIO.PrnShared.LocalPrinterPools
         Guid PrinterID { get; }
 
         string PrinterName { get; }
+
+        /// <summary>
+        /// The printer's errors (among them the missing printer licence) and its queue's message.
+        /// </summary>
+        string PrinterErrorMessagesString { get; }
     }
 }

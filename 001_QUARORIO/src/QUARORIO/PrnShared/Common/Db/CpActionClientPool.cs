@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using QUARORIO.Db;
+using QUARORIO.Localized.Resources.Properties;
 using QUARORIO.PrnShared.Api.CpAction;
 using QUARORIO.PrnShared.LocalPrinterPools;
 
@@ -9,9 +10,9 @@ namespace QUARORIO.PrnShared.Common.Db
 {
     /// <summary>
     /// The client side of the print actions: it asks the print service to print the jobs that
-    /// become ready, and tracks the print actions of the printers installed here as the print
-    /// service runs them. Database changes are queued by any thread and handled on the pool
-    /// thread (DoRegularWork).
+    /// become ready (not those of a printer here without a printer licence), and tracks the print
+    /// actions of the printers installed here as the print service runs them. Database changes
+    /// are queued by any thread and handled on the pool thread (DoRegularWork).
     /// </summary>
     public class CpActionClientPool : CpActionPoolBase
     {
@@ -109,11 +110,11 @@ namespace QUARORIO.PrnShared.Common.Db
             switch (e.Type)
             {
                 case DbUpdateEventType.NewJob:
-                    _db.RequestPrintJob(e.ID);
+                    RequestPrintJob(e.ID);
                     break;
                 case DbUpdateEventType.JobStatusChanged:
                     if (e.JobState == EssentialJobInfo.States.JOB_READY)
-                        _db.RequestPrintJob(e.ID);
+                        RequestPrintJob(e.ID);
                     break;
                 case DbUpdateEventType.JobDeleted:
                     lock (_actions)
@@ -126,6 +127,21 @@ namespace QUARORIO.PrnShared.Common.Db
                     CpActionClientPoolTrace.StaticTraceVerbose("Job event", e.Type, e.ID);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Asks the print service to print the job, unless its printer is installed here without a
+        /// printer licence; that job stays ready.
+        /// </summary>
+        private void RequestPrintJob(Guid jobId)
+        {
+            IInstalledPrinter printer = GetPrinterByIdCallback(_db.GetJobPrinterId(jobId));
+            if (printer != null && printer.PrinterErrorMessagesString.Contains(Resources.ErrorMsg_PrinterLic))
+            {
+                CpActionClientPoolTrace.StaticTraceVerbose("No printer licence for the job", jobId, printer.PrinterID);
+                return;
+            }
+            _db.RequestPrintJob(jobId);
         }
 
         private void HandleLoadRequest(EventHandler<NotificationEventArgs> loaded, DbUpdateEventArgs e)
