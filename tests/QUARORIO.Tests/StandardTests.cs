@@ -92,7 +92,7 @@ namespace QUARORIO.Tests
                     WorkflowPrinterSettingsLight = new List<WorkflowPrinterSettingsLight> { new WorkflowPrinterSettingsLight { StandardVersion = "1" } } });
 
                 Assert.False(pool.RemoveStandardWithDetails(std.ID));
-                Assert.True(pool.GetStandard(std.ID).HasDetail(Guid.Empty, Guid.Empty));
+                Assert.Equal(2, pool.GetStandard(std.ID).GetDetails().Length);
 
                 GUIControlingElementCheck(pool.GetStandardsForInstalledPrinters(CaliContainerTests.Printer).Single(), std);
                 GUIControlingElementCheck(pool.GetStandardsForCalibration(new Process { CaliContainerID = cali.ID }).Single(), std);

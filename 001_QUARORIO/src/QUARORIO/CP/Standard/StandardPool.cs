@@ -164,9 +164,9 @@ namespace QUARORIO.CP.Standard
     /// <summary>
     /// The detail IDs and versions are copied under the lock, and the database is then called
     /// outside it. The lock is taken again for each removal, since the pool may change in between.
-    /// The method stops at the first detail that is in use or that fails to be removed, so earlier
-    /// details may already be gone. It returns false when the standard is unknown, has no
-    /// details or has a version in use.
+    /// Nothing is removed while a version is in use. The method stops at the first detail that
+    /// fails to be removed, so earlier details may already be gone. It returns false when the
+    /// standard is unknown, has no details or has a version in use.
     /// </summary>
     public bool RemoveStandardWithDetails(Guid selStandard)
     {
@@ -200,7 +200,10 @@ namespace QUARORIO.CP.Standard
           Trace.TraceError(string.Format("{0}{1}{2}", GetType(), "RemoveStandardWithDetails", "Proof standard removal attempt is made while standard is in use."));
           return false;
         }
+      }
 
+      foreach(KeyValuePair<Guid, string> detail in details)
+      {
         string resultMsg;
         if(_standardPoolEnvironment.DbGUI.RemoveStandardDetail(detail.Key, out resultMsg))
         {
