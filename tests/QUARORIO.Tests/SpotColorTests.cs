@@ -62,9 +62,12 @@ namespace QUARORIO.Tests
                 SpotColorPool pool = (SpotColorPool)test.System.SystemPools.SpotColorPool;
                 Guid job = Guid.NewGuid();
                 Assert.Null(pool.Get());
+                CaliContainer cali = CaliContainerTests.Set(Guid.NewGuid(), "Activated", "", "");
+                Assert.True(test.System.SystemPools.CaliContainers.Set(cali).Succeeded);
                 SpotColor jobRed = pool.CreateSpotColor();
                 jobRed.Name = "Job Red";
                 jobRed.ContextID = job;
+                jobRed.GetFirstDetail().CaliContainerID = cali.ID;
                 Assert.True(pool.UpdateSpotColorPool(jobRed));
                 Guid jobDetail = jobRed.GetFirstDetail().ID;
 
@@ -75,8 +78,6 @@ namespace QUARORIO.Tests
                 Assert.Null(pool.GetSpotColorByName("Job Red"));
                 Assert.Equal(jobRed.ID, pool.GetContextSpotColorByName("job red").ID);
 
-                CaliContainer cali = CaliContainerTests.Set(Guid.NewGuid(), "Activated", "", "");
-                Assert.True(test.System.SystemPools.CaliContainers.Set(cali).Succeeded);
                 SpotColor red = pool.CreateSpotColor();
                 red.Name = "Red";
                 red.GetFirstDetail().CaliContainerID = cali.ID;

@@ -27,7 +27,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 IDbCaliContainers caliContainers = this;
-                return GetSpotColor().Where(s => s.GetDetails().Any(d =>
+                return GetSpotColor().Where(s => s.ContextID == Guid.Empty && s.GetDetails().Any(d =>
                 {
                     CaliContainer caliContainer = caliContainers.Get(d.CaliContainerID);
                     return caliContainer != null && caliContainer.ContainsPrinterType(outputType);

@@ -11,7 +11,8 @@ namespace QUARORIO.Db
         SpotColor[] GetSpotColor();
 
         /// <summary>
-        /// The spot colours with a detail whose calibration set is bound to the printer type.
+        /// The library spot colours (not bound to a job) with a detail whose calibration set is
+        /// bound to the printer type.
         /// </summary>
         SpotColor[] GetSpotColorsForOutputType(Guid outputType);
     }
