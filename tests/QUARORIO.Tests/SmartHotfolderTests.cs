@@ -59,7 +59,8 @@ namespace QUARORIO.Tests
 
                 Assert.Equal("ISO Uncoated", Apply(applier, ruleset, hf, "XU.tif", out used));
                 Assert.Equal(4, used.Priority);
-                Assert.Equal(string.Empty, Apply(applier, ruleset, hf, "Other.tif", out used));
+                applier.ApplyRules(ruleset, hf, Path.Combine(hf, "X1.tif"), out match, out used, out imageValue, out proofValue);
+                Assert.Equal(string.Empty, match + imageValue + proofValue);
                 Assert.Null(used.ProofRuleValue);
 
                 string profiles = Path.GetDirectoryName(test.WriteFile(Path.Combine("profiles", "Coated.icc"), "icc"));

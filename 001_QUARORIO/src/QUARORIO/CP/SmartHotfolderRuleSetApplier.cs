@@ -207,6 +207,9 @@ namespace QUARORIO.CP
                         usedDetail = detail;
                         break;
                     }
+                    // A detail that is not taken leaves no values.
+                    imageRuleValueWithoutWildchards = string.Empty;
+                    proofRuleValueWithoutWildchards = string.Empty;
                     #endregion compute standardName or profileName varibale
                     #endregion for each detail in priority order
 
