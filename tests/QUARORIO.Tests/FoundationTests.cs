@@ -76,6 +76,7 @@ namespace QUARORIO.Tests
 
                 Assert.Equal(first, UploadFolderManager.GetLocalFilePath("container-1"));
 
+                UploadFolderManager.DeleteLocalTempFile(Path.GetFileName(Path.GetDirectoryName(first)));
                 UploadFolderManager.DeleteLocalTempFile("container-1");
                 Assert.False(File.Exists(first));
                 Assert.True(File.Exists(second));

@@ -70,10 +70,9 @@ namespace CPTools.Pools.Updates
                 string[] paths = Directory.GetFiles(uploadFolder);
                 foreach (string path in paths)
                 {
-                    // Plain substring test on the full path, so a name that also appears in the
-                    // folder path deletes every file; only the top folder is searched, unlike
-                    // GetLocalFilePath.
-                    if (path.Contains(uploadFileNameWithoutExtension))
+                    // The file's own name without extension is compared; only the top folder is
+                    // searched, unlike GetLocalFilePath.
+                    if (Path.GetFileNameWithoutExtension(path) == uploadFileNameWithoutExtension)
                     {
                         File.Delete(path);
                     }
