@@ -13,6 +13,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -126,7 +127,8 @@ namespace QUARORIO.McpProxy
 
         /// <summary>
         /// Imports the objects of the CxF document as a project named by the image id: the
-        /// project's colours and the CxF inks.
+        /// project's colours and the CxF inks, each with the Lab values of its object (none when it
+        /// has none) and the sRGB colour computed from them.
         /// </summary>
         public bool InkImport(McpCxfData cxfData, string projectId)
         {
@@ -136,10 +138,9 @@ namespace QUARORIO.McpProxy
                 return false;
             }
 
-            List<string> inks = XDocument.Parse(cxfData.Data).Descendants().Where(e => e.Name.LocalName == "Object" && e.Attribute("Name") != null)
-                .Select(e => (string)e.Attribute("Name")).ToList();
+            List<XElement> inks = XDocument.Parse(cxfData.Data).Descendants().Where(e => e.Name.LocalName == "Object" && e.Attribute("Name") != null).ToList();
             project.ID = cxfData.ImageId;
-            project.Colors.AddRange(inks.Select(i => new ColorRecord { Name = i, Color = "#808080", Lab = new double[] { 50, 0, 0 }, Match = "exact" }));
+            project.Colors.AddRange(inks.Select(Ink));
             Write(ProjectPath(project.ID.ToString()), project);
             return inks.Count > 0;
         }
@@ -164,9 +165,10 @@ namespace QUARORIO.McpProxy
 
             string xml = File.ReadAllText(Path.Combine(folder, xmlFileName)).Replace("%XMLEND%", "&gt;").Replace("%XMLSTART%", "&lt;");
             string cgats = File.ReadAllText(Path.Combine(folder, cgatsFileName));
-            int begin = cgats.IndexOf("BEGIN_DATA", StringComparison.Ordinal);
-            int end = cgats.IndexOf("END_DATA", StringComparison.Ordinal);
-            if (begin < 0 || end < begin || cgats.Substring(begin + 10, end - begin - 10).Trim().Length == 0)
+            List<string> lines = cgats.Split('\n').Select(l => l.Trim()).ToList();
+            int begin = lines.IndexOf("BEGIN_DATA");
+            int end = lines.IndexOf("END_DATA", begin + 1);
+            if (begin < 0 || end < 0 || lines.GetRange(begin + 1, end - begin - 1).All(l => l.Length == 0))
             {
                 errorMessage = "The CGATS file holds no measurement data";
                 return Guid.Empty;
@@ -386,6 +388,32 @@ namespace QUARORIO.McpProxy
             {
                 return (T)new DataContractJsonSerializer(typeof(T)).ReadObject(stream);
             }
+        }
+
+        /// <summary>
+        /// A CxF object as an ink: the L, A and B of its ColorCIELab element (D50) and the sRGB
+        /// colour of them (through XYZ and the Bradford-adapted sRGB matrix); no colour without
+        /// that element.
+        /// </summary>
+        private static ColorRecord Ink(XElement cxfObject)
+        {
+            ColorRecord ink = new ColorRecord { Name = (string)cxfObject.Attribute("Name"), Match = "exact" };
+            XElement cieLab = cxfObject.Descendants().FirstOrDefault(e => e.Name.LocalName == "ColorCIELab");
+            if (cieLab == null)
+            {
+                return ink;
+            }
+
+            ink.Lab = new[] { "L", "A", "B" }.Select(n => double.Parse(cieLab.Elements().First(e => e.Name.LocalName == n).Value, CultureInfo.InvariantCulture)).ToArray();
+            Func<double, double> f = t => t > 6.0 / 29 ? t * t * t : 3 * (6.0 / 29) * (6.0 / 29) * (t - 4.0 / 29);
+            double fy = (ink.Lab[0] + 16) / 116;
+            double[] xyz = { 0.9642 * f(fy + ink.Lab[1] / 500), f(fy), 0.8249 * f(fy - ink.Lab[2] / 200) };
+            double[][] toRgb = { new[] { 3.1338561, -1.6168667, -0.4906146 }, new[] { -0.9787684, 1.9161415, 0.0334540 },
+                new[] { 0.0719453, -0.2289914, 1.4052427 } };
+            IEnumerable<double> rgb = toRgb.Select(r => Math.Max(0, Math.Min(1, r[0] * xyz[0] + r[1] * xyz[1] + r[2] * xyz[2])))
+                .Select(c => 255 * (c <= 0.0031308 ? 12.92 * c : 1.055 * Math.Pow(c, 1 / 2.4) - 0.055));
+            ink.Color = "#" + string.Concat(rgb.Select(c => ((int)Math.Round(c)).ToString("X2")));
+            return ink;
         }
 
         private static void Write<T>(string path, T value)

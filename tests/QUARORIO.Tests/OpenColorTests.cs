@@ -22,7 +22,8 @@ namespace QUARORIO.Tests
         private const string Server = "http://localhost:8090";
 
         private const string Cxf = "<cc:CxF xmlns:cc=\"http://colorexchangeformat.com/CxF3-core\"><cc:Resources><cc:ObjectCollection>"
-            + "<cc:Object ObjectType=\"Standard\" Name=\"Reflex Blue\" Id=\"1\"/></cc:ObjectCollection></cc:Resources></cc:CxF>";
+            + "<cc:Object ObjectType=\"Standard\" Name=\"Reflex Blue\" Id=\"1\"><cc:ColorValues><cc:ColorCIELab><cc:L>25</cc:L><cc:A>20</cc:A><cc:B>-60</cc:B>"
+            + "</cc:ColorCIELab></cc:ColorValues></cc:Object></cc:ObjectCollection></cc:Resources></cc:CxF>";
 
         private class NoMapping : IChannelMappingProvider
         {
@@ -150,7 +151,7 @@ namespace QUARORIO.Tests
                 Assert.False(connection.GetOutputConditionProgress(cancelled, out progress, out message));
                 Assert.False(connection.PublishOutputCondition(cancelled, out error));
 
-                Assert.Equal(Guid.Empty, connection.CreateOutputCondition(new OutputConditionCreationData { Name = "Empty", MeasuredCGATSData = "CGATS.17\n" }, out error));
+                Assert.Equal(Guid.Empty, connection.CreateOutputCondition(new OutputConditionCreationData { Name = "Empty", MeasuredCGATSData = cgats.Remove(cgats.IndexOf("NUMBER_OF_SETS")) }, out error));
                 Assert.NotEmpty(error);
             }
         }
@@ -213,6 +214,9 @@ namespace QUARORIO.Tests
                     new ProfileTaskParams { HighRes = true, taskFace = progress });
                 Assert.True(File.Exists(highRes.ProfilePath));
                 Assert.Equal(new[] { "Standard", "Calculating profile 50%" }, progress.Texts);
+                var blue = Connect(test).GetColorModelsFromProjectID(image.ID).Single(c => c.ColorName == "Reflex Blue");
+                Assert.Equal(new double[] { 25, 20, -60 }, blue.Lab);
+                Assert.Equal(0x003499, blue.ColorValue.ToArgb() & 0xFFFFFF);
 
                 progress.Abort = true;
                 MxnProfileResult cancelled = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping(),
