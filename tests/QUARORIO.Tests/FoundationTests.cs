@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BasicTools.Logging;
 using CPTools.Pools.Updates;
+using QUARORIO.CP.Printer;
+using QUARORIO.CP.SystemImpl;
+using QUARORIO.CPTypes;
+using QUARORIO.CPTypes.RemoteProofing;
+using QUARORIO.Db;
 using QUARORIO.Layers.ChannelParser;
 using Xunit;
 
@@ -31,6 +37,41 @@ namespace QUARORIO.Tests
                 }
                 Assert.Contains("Database", output.ToString());
                 Assert.Contains("Press Enter", output.ToString());
+            }
+        }
+
+        [Fact]
+        public void Database_ARestartOnTheSameFolderFindsWhatWasSaved()
+        {
+            using (TestSystem test = new TestSystem())
+            {
+                Guid paper = Guid.NewGuid();
+                Guid site = Guid.NewGuid();
+                Assert.True(test.System.SystemPools.PaperPool.AddPaper("Proof Semimatt", paper, Guid.NewGuid()));
+                Assert.True(test.System.RemoteSitePool.UpdateRemoteSitePool(new QUARORIORemoteSite { ID = site, Name = "Hamburg" }).Succeeded);
+                test.System.SystemPools.PrinterTypePool.GetTypeSettingsForPrinter(PrinterTypeTests.Z9).ActivationStatus = ActivationStatus.Deactivated;
+                Assert.True(test.System.SystemPools.PrinterTypePool.UpdateTypeSettingsForPrinter(new List<Guid> { PrinterTypeTests.Z9 }));
+                // The mail settings save on a thread of their own.
+                test.System.EmailSettings.SmtpServer = "smtp.example.org";
+                string smtp = null;
+                Assert.True(TestSystem.Wait(() => test.System.SystemDB.DBCommon.ReadDbInfo("ExportImport", "EmailSmtpServer", out smtp)));
+                test.System.Shutdown();
+
+                CPSystem second = new CPSystem();
+                second.Start();
+                try
+                {
+                    Assert.Equal("Proof Semimatt", second.SystemPools.PaperPool.GetPaperTypeName(paper));
+                    Assert.Equal("Hamburg", second.RemoteSitePool.GetRemoteSite(site).Name);
+                    Assert.Equal(ActivationStatus.Deactivated, second.SystemPools.PrinterTypePool.GetTypeSettingsForPrinter(PrinterTypeTests.Z9).ActivationStatus);
+                    Assert.Equal("smtp.example.org", second.EmailSettings.SmtpServer);
+                    Assert.Null(PrinterTypePaperUpdateOnFirstStart.StartIfNeeded(second.SystemPools.PrinterTypePool, (IDbInfoDetails)second.SystemDB));
+                    Assert.Contains("Database: " + Path.Combine(test.AppData, CPDatabase.DatabaseFileName), second.Describe());
+                }
+                finally
+                {
+                    second.Shutdown();
+                }
             }
         }
 

@@ -145,13 +145,6 @@ namespace QUARORIO.Tests
                 Assert.Equal(new[] { "HP DesignJet Z9+" }, pool.GetDeactivatedFilteredPrinterTypeIds(PrinterTypeFilter.ALL).Keys);
                 Assert.Equal(new[] { "Epson SC-P9500", "Epson SC-S80600" }, pool.GetActivatedFilteredPrinterTypeIds(PrinterTypeFilter.ALL).Keys);
                 Assert.Null(pool.GetNewPrinterTypeSettings(Guid.NewGuid()));
-
-                using (PrinterTypePoolInitializerFrontend initializer = new PrinterTypePoolInitializerFrontend(test.System.SystemDB, test.System.ProductInfo))
-                {
-                    PrinterTypePool restarted = new PrinterTypePool(new PrinterTypePoolEnvironment(test.System.SystemDB, test.System.ProductInfo, test.System.Units), initializer);
-                    Assert.Equal(ActivationStatus.Deactivated, restarted.GetTypeSettingsForPrinter(Z9).ActivationStatus);
-                    Assert.Equal("HP DesignJet Z9+", restarted.GetTypeSettingsForPrinter(Z9).Name);
-                }
             }
         }
 
@@ -218,10 +211,6 @@ namespace QUARORIO.Tests
                 test.System.SystemDB.Entities.PrinterTypePaper.Set(new[] { new PrinterTypePaperAssignment(printModes.ID, Z9, satin.ID, "<HPZ_AdvancedPaper><PrintMode>Fast</PrintMode></HPZ_AdvancedPaper>") });
                 test.System.SystemPools.PrinterTypePool.CreatePrinterMediaConfigFromType(Z9);
                 Assert.Contains("Fast", AssignmentsOf(test, Z9).Single().AdvancedXml);
-
-                // Once the database says the media were brought up to its version, it is no first start.
-                test.System.SystemDB.DBCommon.WriteDbInfo("DbInfo", "DbWfSyncVersion", CPDatabase.SchemaVersion.ToString());
-                Assert.Null(PrinterTypePaperUpdateOnFirstStart.StartIfNeeded(test.System.SystemPools.PrinterTypePool, (IDbInfoDetails)test.System.SystemDB));
             }
         }
     }

@@ -49,6 +49,7 @@ namespace QUARORIO.Db
                     _caliContainers[caliContainer.ID] = caliContainer.GetXml();
                 }
 
+                Save();
                 return true;
             }
         }
@@ -66,6 +67,7 @@ namespace QUARORIO.Db
                 CaliContainer caliContainer = ReadCaliContainer(xml);
                 caliContainer.ActivationStatus = status;
                 _caliContainers[caliContainerID] = caliContainer.GetXml();
+                Save();
                 return true;
             }
         }

@@ -63,6 +63,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _coZoneFiles[coZoneFile.ID] = coZoneFile;
+                Save();
                 return true;
             }
         }
@@ -71,7 +72,9 @@ namespace QUARORIO.Db
         {
             lock (_lock)
             {
-                return _coZoneFiles.Remove(id);
+                bool removed = _coZoneFiles.Remove(id);
+                Save();
+                return removed;
             }
         }
 
@@ -103,6 +106,7 @@ namespace QUARORIO.Db
             {
                 foreach (DTOCoZoneTicket ticket in tickets)
                     _coZoneTickets[ticket.ID] = ticket;
+                Save();
                 return true;
             }
         }
@@ -111,7 +115,9 @@ namespace QUARORIO.Db
         {
             lock (_lock)
             {
-                return _coZoneTickets.Remove(id);
+                bool removed = _coZoneTickets.Remove(id);
+                Save();
+                return removed;
             }
         }
 
@@ -120,6 +126,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _coZoneItems[container.ContainerId] = container;
+                Save();
                 return true;
             }
         }

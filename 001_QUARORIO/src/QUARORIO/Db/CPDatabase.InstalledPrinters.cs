@@ -50,6 +50,7 @@ namespace QUARORIO.Db
                     return false;
                 row.Status = (QueueStatus)status;
                 row.Message = message;
+                Save();
             }
             _updates.OnPrintStatus(new UpdateItem(printerId, UpdateItem.ActionFlags.StatusChange));
             return true;
@@ -90,6 +91,7 @@ namespace QUARORIO.Db
                 }
                 row.Type = printerTypeId;
                 row.Xml = printer.OuterXml;
+                Save();
             }
             _updates.OnPrinter(new UpdateItem(printerId, inserted ? UpdateItem.ActionFlags.Insert : UpdateItem.ActionFlags.Update));
             return true;
@@ -115,6 +117,7 @@ namespace QUARORIO.Db
                 if (!_installedPrinters.ContainsKey(printerId))
                     return false;
                 _printerActions.Add(new PrinterAction { ID = Guid.NewGuid(), PrinterId = printerId, WorkQueueId = workQueueId, Action = action, ActionXml = actionXml });
+                Save();
                 return true;
             }
         }
@@ -140,6 +143,7 @@ namespace QUARORIO.Db
             {
                 inserted = !_labelTemplates.ContainsKey(template.Id);
                 _labelTemplates[template.Id] = new LabelTemplate { Id = template.Id, LabelTemplateXml = template.LabelTemplateXml, LabelDesignerFilepath = template.LabelDesignerFilepath };
+                Save();
             }
             _updates.OnLabelTemplate(new UpdateItem(template.Id, inserted ? UpdateItem.ActionFlags.Insert : UpdateItem.ActionFlags.Update));
             return true;

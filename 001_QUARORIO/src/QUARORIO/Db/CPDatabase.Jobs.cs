@@ -19,6 +19,7 @@ namespace QUARORIO.Db
                 if (!_jobs.TryGetValue(jobId, out job))
                     return false;
                 _jobs[jobId] = Tuple.Create(job.Item1, (PrintStatus)state, job.Item3);
+                Save();
             }
             _updates.OnJob(new UpdateJobStatusItem(jobId, (PrintStatus)state));
             return true;

@@ -132,6 +132,7 @@ namespace QUARORIO.Db
                 foreach (PaperTypeClass paperType in paperTypes)
                     _paperTypes[paperType.ID] = Copy(paperType);
                 error = string.Empty;
+                Save();
                 return true;
             }
         }
@@ -152,6 +153,7 @@ namespace QUARORIO.Db
                     RemovePaperRows(p => p.TypeID == paperType.ID);
                 }
                 error = string.Empty;
+                Save();
                 return true;
             }
         }
@@ -168,6 +170,7 @@ namespace QUARORIO.Db
                     _papers[id] = new Paper(id, paper.TypeID, paper.SizeID);
                 }
                 error = string.Empty;
+                Save();
                 return true;
             }
         }
@@ -179,6 +182,7 @@ namespace QUARORIO.Db
                 foreach (Paper paper in papers)
                     RemovePaperRows(p => p.TypeID == paper.TypeID && p.SizeID == paper.SizeID);
                 error = string.Empty;
+                Save();
                 return true;
             }
         }
@@ -190,6 +194,7 @@ namespace QUARORIO.Db
                 foreach (PaperSizeSettings size in sizes)
                     _paperSizes[size.ID] = Copy(size);
                 error = string.Empty;
+                Save();
                 return true;
             }
         }
@@ -210,6 +215,7 @@ namespace QUARORIO.Db
                     RemovePaperRows(p => p.SizeID == size.ID);
                 }
                 error = string.Empty;
+                Save();
                 return true;
             }
         }

@@ -33,6 +33,7 @@ namespace QUARORIO.Db
             {
                 _jobs.TryGetValue(jobId, out old);
                 _jobs[jobId] = Tuple.Create(printerId, status, name);
+                Save();
             }
             if (old == null)
                 _updates.OnJob(new UpdateItem(jobId, UpdateItem.ActionFlags.Insert));
@@ -70,6 +71,7 @@ namespace QUARORIO.Db
                     return false;
                 action = new ClientServerAction { ID = Guid.NewGuid(), JobId = jobId, PrinterId = job.Item1, State = CpActionState.Requested, Phase = CpResponsePhases.WAITING, PhasenMessage = string.Empty };
                 _cpActions.Add(action.ID, action);
+                Save();
             }
             _updates.OnCpAction(new UpdateItem(action.ID, UpdateItem.ActionFlags.Insert));
             return true;
@@ -82,6 +84,7 @@ namespace QUARORIO.Db
                 if (!_cpActions.ContainsKey(action.ID))
                     return false;
                 _cpActions[action.ID] = action.Copy();
+                Save();
             }
             _updates.OnCpAction(new UpdateItem(action.ID, UpdateItem.ActionFlags.Update));
             return true;

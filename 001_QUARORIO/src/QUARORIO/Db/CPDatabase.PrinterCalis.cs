@@ -33,6 +33,7 @@ namespace QUARORIO.Db
             {
                 inserted = !_printerCalis.ContainsKey(printerCali.ID);
                 _printerCalis[printerCali.ID] = Copy(printerCali);
+                Save();
             }
             _updates.OnPrinterCali(new UpdateItem(printerCali.ID, inserted ? UpdateItem.ActionFlags.Insert : UpdateItem.ActionFlags.Update));
             return true;
@@ -44,6 +45,7 @@ namespace QUARORIO.Db
             {
                 if (!_printerCalis.Remove(printerCaliId))
                     return false;
+                Save();
             }
             _updates.OnPrinterCali(new UpdateItem(printerCaliId, UpdateItem.ActionFlags.Delete));
             return true;

@@ -36,6 +36,7 @@ namespace QUARORIO.Db
             {
                 foreach (PrinterTypePaperAssignment assignment in assignments)
                     _printerTypePapers[assignment.ID] = assignment;
+                Save();
                 return true;
             }
         }
@@ -46,6 +47,7 @@ namespace QUARORIO.Db
             {
                 foreach (PrinterTypePaperAssignment assignment in assignments)
                     _printerTypePapers.Remove(assignment.ID);
+                Save();
                 return true;
             }
         }

@@ -73,6 +73,7 @@ namespace QUARORIO.Db
                         row.SetElementValue(value.Name, value.Value);
                 }
                 error = string.Empty;
+                Save();
                 return true;
             }
         }
@@ -147,6 +148,7 @@ namespace QUARORIO.Db
                     _printerTypePapers[row.Item2.ID] = row.Item2;
                     _printerPapers[row.Item1.ID] = Tuple.Create(row.Item1.PrinterID, row.Item2.ID, row.Item3);
                 }
+                Save();
                 return true;
             }
         }
@@ -161,6 +163,7 @@ namespace QUARORIO.Db
                     if (removePrinterTypePaper)
                         _printerTypePapers.Remove(paper.PrinterTypePaperID);
                 }
+                Save();
                 return true;
             }
         }

@@ -49,6 +49,7 @@ namespace QUARORIO.Db
                 if (_remoteSites.ContainsKey(id) != overwrite)
                     return false;
                 _remoteSites[id] = siteXml;
+                Save();
                 return true;
             }
         }
@@ -57,7 +58,9 @@ namespace QUARORIO.Db
         {
             lock (_lock)
             {
-                return _remoteSites.Remove(id);
+                bool removed = _remoteSites.Remove(id);
+                Save();
+                return removed;
             }
         }
 

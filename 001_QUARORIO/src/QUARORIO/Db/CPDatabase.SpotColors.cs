@@ -40,6 +40,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _spotColors[spotColor.ID] = spotColor.GetXML(Guid.Empty);
+                Save();
                 return true;
             }
         }
@@ -57,6 +58,7 @@ namespace QUARORIO.Db
                 SpotColor stored = ReadSpotColor(xml);
                 stored.UpdateDetail(spotColorDetail, null);
                 _spotColors[stored.ID] = stored.GetXML(Guid.Empty);
+                Save();
                 return true;
             }
         }
@@ -83,6 +85,7 @@ namespace QUARORIO.Db
                     _spotColors.Remove(stored.ID);
                 }
 
+                Save();
                 return true;
             }
         }

@@ -44,6 +44,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _standards[standard.ID] = Copy(standard);
+                Save();
                 return true;
             }
         }
@@ -57,6 +58,7 @@ namespace QUARORIO.Db
                     _standards.Remove(id);
                 }
 
+                Save();
                 return true;
             }
         }
@@ -72,6 +74,7 @@ namespace QUARORIO.Db
                 }
 
                 stored.UpdateDetail(null, standardDetail);
+                Save();
                 return true;
             }
         }
@@ -80,7 +83,9 @@ namespace QUARORIO.Db
         {
             lock (_lock)
             {
-                return _standards.Values.Count(s => s.RemoveDetail(null, standardDetailID)) > 0;
+                bool removed = _standards.Values.Count(s => s.RemoveDetail(null, standardDetailID)) > 0;
+                Save();
+                return removed;
             }
         }
 
@@ -112,6 +117,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _workflows.Add(workflow);
+                Save();
             }
         }
 

@@ -32,6 +32,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _updateItems[item.Id] = item;
+                Save();
                 return true;
             }
         }
@@ -40,7 +41,9 @@ namespace QUARORIO.Db
         {
             lock (_lock)
             {
-                return _updateItems.Remove(id);
+                bool removed = _updateItems.Remove(id);
+                Save();
+                return removed;
             }
         }
 

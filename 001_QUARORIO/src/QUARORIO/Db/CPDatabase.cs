@@ -5,9 +5,10 @@ using QUARORIO.CPTypes.System;
 namespace QUARORIO.Db
 {
     /// <summary>
-    /// The server's database, its tables held in memory: the info rows by section and key, and
-    /// one table per entity kind in the partial files beside this one. Every member locks the
-    /// database while it reads or changes a table.
+    /// The server's database, its tables held in memory and kept in one file (see
+    /// CPDatabase.File.cs): the info rows by section and key, and one table per entity kind in the
+    /// partial files beside this one. Every member locks the database while it reads or changes a
+    /// table.
     /// </summary>
     public partial class CPDatabase : ICPDatabase, IDbCommon, IDbGUI
     {
@@ -43,6 +44,7 @@ namespace QUARORIO.Db
             lock (_lock)
             {
                 _info[InfoKey(section, key)] = value;
+                Save();
             }
             _updates.OnInfoDetails(new UpdateItem(Guid.Empty, UpdateItem.ActionFlags.Update));
             return true;

@@ -227,6 +227,10 @@ namespace QUARORIO.CP.SystemImpl
             printerPaperPool.Init(PaperPool, PrinterTypePool);
             PrinterPaperPool = printerPaperPool;
             _printerTypePaperUpdate = PrinterTypePaperUpdateOnFirstStart.StartIfNeeded(PrinterTypePool, (IDbInfoDetails)SystemDB);
+            // Once started, the database's media count as synced to its version: the next start
+            // on the same file is no first start.
+            if (_printerTypePaperUpdate != null)
+                SystemDB.DBCommon.WriteDbInfo("DbInfo", "DbWfSyncVersion", _database.DbVersion.ToString());
 
             RemoteSitePool = new RemoteSitePool(SystemDB.DBCommon);
             MeasurementDevices = MeasurementDevicePool.Create(SystemDB);
@@ -312,7 +316,7 @@ namespace QUARORIO.CP.SystemImpl
         public List<string> Describe()
         {
             List<string> lines = new List<string>();
-            lines.Add("Database: in memory");
+            lines.Add("Database: " + _database.DatabaseFile);
             lines.Add("System settings: length unit " + SystemDefaults.DefaultUnit + ", job cleanup " + SystemDefaults.JobCleanupMode);
             lines.Add("Papers: " + PaperPool.GetAllActivatedPaperIDs().Count + " activated types, " + PaperPool.GetAllPaperSizeSettings().Length + " sizes");
             lines.Add("Printer types: " + PrinterTypePool.GetFilteredPrinterTypeIds(PrinterTypeFilter.ALL, false).Count + " models, "
