@@ -174,7 +174,7 @@ namespace QUARORIO.Db
         }
 
         /// <summary>
-        /// From the info row DbInfo/DbWfSyncVersion.
+        /// The info row DbInfo/DbWfSyncVersion.
         /// </summary>
         public Version DbWfSyncVersion
         {
@@ -183,6 +183,7 @@ namespace QUARORIO.Db
                 string version;
                 return ReadDbInfo("DbInfo", "DbWfSyncVersion", out version) ? new Version(version) : null;
             }
+            set { WriteDbInfo("DbInfo", "DbWfSyncVersion", value.ToString()); }
         }
 
         /// <summary>

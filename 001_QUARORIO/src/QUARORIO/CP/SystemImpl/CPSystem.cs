@@ -230,7 +230,7 @@ namespace QUARORIO.CP.SystemImpl
             // Once started, the database's media count as synced to its version: the next start
             // on the same file is no first start.
             if (_printerTypePaperUpdate != null)
-                SystemDB.DBCommon.WriteDbInfo("DbInfo", "DbWfSyncVersion", _database.DbVersion.ToString());
+                _database.DbWfSyncVersion = _database.DbVersion;
 
             RemoteSitePool = new RemoteSitePool(SystemDB.DBCommon);
             MeasurementDevices = MeasurementDevicePool.Create(SystemDB);
