@@ -4,6 +4,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Xml;
 using QUARORIO.Caching;
+using QUARORIO.Caching.Interfaces;
 using QUARORIO.CPTypes.Image;
 using QUARORIO.CPTypes.JobTemplate;
 using Xunit;
@@ -36,7 +37,7 @@ namespace QUARORIO.Tests
         }
 
         [Fact]
-        public void Defaults_SavedLabelAndCleanupAreReadBackAfterUpdate()
+        public void Defaults_SavedLabelCleanupMarksAndStripsAreReadBackAfterUpdate()
         {
             using (TestSystem test = new TestSystem(start: false))
             {
@@ -49,6 +50,9 @@ namespace QUARORIO.Tests
 
                 Assert.True(pool.SetJobLabelDefaults(test.System, label));
                 Assert.True(pool.SetJobCleanupParams(test.System, new Image { ImageFileCleanupBackupParams = new CleanupBackupParams() }));
+                Assert.True(pool.SetJobMarksDefaults(test.System, new Frame { MarkDescription = "Crop marks", PaperTint = "Tint", MiddleMark = "Middle" }));
+                Assert.True(pool.SetJobStripDefaults(test.System, new List<IJobStrip> { new JobStrip { Name = "Mono strip", Position = "Bottom", MeasurementDevice = "i1", StripDefaultType = "Default" } }));
+                Assert.True(pool.SetImageStripDefaults(test.System, new List<IStrip> { new Strip { Name = "Image strip", Enable = true, Position = "Right", MeasurementDevice = "i1", StripDefaultType = "Default" } }));
                 pool.UpdateTemplatePool();
 
                 string elements = pool.GetJobElementDefaults(JobTemplateIDs.DefaultJobTID);
@@ -56,6 +60,14 @@ namespace QUARORIO.Tests
                 Assert.Equal("*FileSystem*" + Path.DirectorySeparatorChar + "logo.png",
                              Node(elements, "/JobElementDefaults/Job/Label/LabelElements/LabelElement/ImagePathName").InnerText);
                 Assert.NotNull(Node(pool.GetJobTemplateParams(JobTemplateIDs.DefaultJobTID), "/JobTemplateParams/CleanupBackupParams"));
+                Assert.Equal("Crop marks", Node(elements, "/JobElementDefaults/Marker/MarkDescription").InnerText);
+                Assert.Equal("Tint", Node(elements, "/JobElementDefaults/Marker/Marks/PaperTint").InnerText);
+                Assert.Equal("Middle", Node(elements, "/JobElementDefaults/Marker/Marks/MiddleMark").InnerText);
+                // A single full-width mono strip takes the second job-strip slot.
+                Assert.Equal("false", Node(elements, "/JobElementDefaults/Job/JobStrip[1]/Enable").InnerText);
+                Assert.Equal("Mono strip", Node(elements, "/JobElementDefaults/Job/JobStrip[2]/Name").InnerText);
+                Assert.Equal("Image strip", Node(elements, "/JobElementDefaults/Strip/Name").InnerText);
+                Assert.Equal("true", Node(elements, "/JobElementDefaults/Strip/Enable").InnerText);
             }
         }
 

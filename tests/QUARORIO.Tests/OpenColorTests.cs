@@ -25,12 +25,6 @@ namespace QUARORIO.Tests
             + "<cc:Object ObjectType=\"Standard\" Name=\"Reflex Blue\" Id=\"1\"><cc:ColorValues><cc:ColorCIELab><cc:L>25</cc:L><cc:A>20</cc:A><cc:B>-60</cc:B>"
             + "</cc:ColorCIELab></cc:ColorValues></cc:Object></cc:ObjectCollection></cc:Resources></cc:CxF>";
 
-        private class NoMapping : IChannelMappingProvider
-        {
-            public bool HasNonOpenColorActionTypes() { return false; }
-            public bool PreventSearchingOnOpenColorServer(string channelName) { return false; }
-        }
-
         private class Progress : IProgress
         {
             public List<string> Texts = new List<string>();
@@ -195,7 +189,7 @@ namespace QUARORIO.Tests
                 Image image = CxfImage();
                 IOpenColorTaskFactory tasks = Connect(test).Tasks;
 
-                MxnProfileResult preview = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
+                MxnProfileResult preview = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new ChannelMapping());
                 Assert.False(preview.IsError, preview.ErrorMessage);
                 Assert.False(preview.HasCxFError);
                 Assert.True(File.Exists(preview.ProfilePath));
@@ -208,7 +202,7 @@ namespace QUARORIO.Tests
                 Assert.True(test.System.Db3Connector.IsSpotSetCalibrated(Path.Combine(folder, spot.SpotColorDb3File), "Reflex Blue", out calibrated));
 
                 Progress progress = new Progress();
-                MxnProfileResult highRes = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping(),
+                MxnProfileResult highRes = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new ChannelMapping(),
                     new ProfileTaskParams { HighRes = true, taskFace = progress });
                 Assert.True(File.Exists(highRes.ProfilePath));
                 Assert.Equal(new[] { "Standard", "Calculating profile 50%" }, progress.Texts);
@@ -217,12 +211,12 @@ namespace QUARORIO.Tests
                 Assert.Equal(0x003499, blue.ColorValue.ToArgb() & 0xFFFFFF);
 
                 progress.Abort = true;
-                MxnProfileResult cancelled = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping(),
+                MxnProfileResult cancelled = tasks.RunProfileTask(image, project, "FOGRA51", false, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new ChannelMapping(),
                     new ProfileTaskParams { HighRes = true, taskFace = progress });
                 Assert.Equal(Localized.Resources.Properties.Resources.MCP_ServiceMessage_ProfileCalculationCancelled, cancelled.ErrorMessage);
 
                 MxnProfileResult missing = tasks.RunProfileTask(TestImage.New().Add("Orange", colorType.spot), project, "FOGRA51", false,
-                    ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
+                    ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new ChannelMapping());
                 Assert.Equal(Localized.Resources.Properties.Resources.ErrMsg_McpCreate_AllColorsNotSupported, missing.ErrorMessage);
             }
         }
@@ -234,7 +228,7 @@ namespace QUARORIO.Tests
             {
                 Guid project = Project(test, "ISO Coated", "Cyan");
                 string error;
-                ICPMcpProfileTask preview = Connect(test).Tasks.CreatePreviewTask(CxfImage(), project, new NoMapping(), "FOGRA51", false, false, out error);
+                ICPMcpProfileTask preview = Connect(test).Tasks.CreatePreviewTask(CxfImage(), project, new ChannelMapping(), "FOGRA51", false, false, out error);
                 Assert.True(preview.CreatePreviewProfile().Succeeded);
                 ICPMcpProfileTask follow = preview.CreateNonPreviewTask("FOGRA51", true);
                 Assert.True(follow.StartProfileCreation().Succeeded);
@@ -277,7 +271,7 @@ namespace QUARORIO.Tests
                 Job job = new Job { VerificationReport = "<Report/>" };
                 job.Images.Add(image);
 
-                test.System.JobOpenColorService.StartProfileCreatorsForImage(job, image, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
+                test.System.JobOpenColorService.StartProfileCreatorsForImage(job, image, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new ChannelMapping());
                 MxnProfileResult profile = Assert.IsType<MxnProfileResult>(image.ColorProcess.UsedProfile);
                 Assert.True(File.Exists(profile.ProfilePath));
                 ColorDefinition spot = image.Channels[1].ColorDefinition;
@@ -298,7 +292,7 @@ namespace QUARORIO.Tests
                 ColorProcess process = new ColorProcess { TypeOfStandardDefinition = StandardType.OpenColor, StandardDetailID = OpenColorStandard(test, project).ID };
                 Image image = TestImage.New(process).Add("Cyan", colorType.cmyk);
                 Job job = new Job();
-                test.System.WFMultiOpenColorService.StartProfileCreatorsForImage(job, image, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new NoMapping());
+                test.System.WFMultiOpenColorService.StartProfileCreatorsForImage(job, image, ChannelOrder.Method.BeepBeep_v15_x_and_higher, false, new ChannelMapping());
                 string error;
 
                 Assert.False(test.System.JobOpenColorService.IsThereLastChangeOfOpenColorStandard(image, out error));

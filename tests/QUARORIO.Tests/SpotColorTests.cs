@@ -16,12 +16,6 @@ namespace QUARORIO.Tests
 {
     public class SpotColorTests
     {
-        private class SpotSet : ISpotSetItem
-        {
-            public string SpotDBSource { get; set; }
-            public string InternalSetName { get; set; }
-        }
-
         /// <summary>
         /// A spot-colour database with the sets given as name, calibrated flag and the gradations
         /// of its colours.
@@ -138,7 +132,7 @@ namespace QUARORIO.Tests
             {
                 string file = Db3(test, "One", 1, new[] { "G7", "G7" }, "Two", 1, new[] { "G1", "G2" }, "Some", 1, new[] { "G1", null }, "None", 1, new string[] { null });
                 IDictionary<string, IList<KeyValuePair<string, string>>> contexts = new Dictionary<string, IList<KeyValuePair<string, string>>>();
-                IList<ISpotSetItem> items = new[] { "One", "Two", "Some", "None", "Missing" }.Select(n => (ISpotSetItem)new SpotSet { SpotDBSource = file, InternalSetName = n }).ToList();
+                IList<ISpotSetItem> items = new[] { "One", "Two", "Some", "None", "Missing" }.Select(n => (ISpotSetItem)new SpotSetItem { SpotDBSource = file, InternalSetName = n }).ToList();
 
                 ((SpotColorPool)test.System.SystemPools.SpotColorPool).GetGradationContextForSpotcolorSets(test.System.Db3Connector, items, ref contexts);
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using QUARORIO.Caching;
 using QUARORIO.CP.CaliContainers;
 using QUARORIO.CP.Standard;
 using QUARORIO.CPTypes;
@@ -15,15 +16,11 @@ namespace QUARORIO.Tests
     public class StandardTests
     {
         /// <summary>
-        /// A colour process printing on CaliContainerTests.Printer and Paper.
+        /// A colour process printing with the calibration set on CaliContainerTests.Printer and Paper.
         /// </summary>
-        private class Process : IColorProcessCalibration
+        private static ColorProcess Process(Guid caliContainerID)
         {
-            public bool IsCustom { get { return false; } }
-            public string Hardware { get { return string.Empty; } }
-            public Guid CaliContainerID { get; set; }
-            public Guid PrinterTypeID { get { return CaliContainerTests.Printer; } }
-            public Guid PaperTypeID { get { return CaliContainerTests.Paper; } }
+            return new ColorProcess { Hardware = string.Empty, CaliContainerID = caliContainerID, PrinterTypeID = CaliContainerTests.Printer, PaperTypeID = CaliContainerTests.Paper };
         }
 
         /// <summary>
@@ -95,8 +92,8 @@ namespace QUARORIO.Tests
                 Assert.Equal(2, pool.GetStandard(std.ID).GetDetails().Length);
 
                 GUIControlingElementCheck(pool.GetStandardsForInstalledPrinters(CaliContainerTests.Printer).Single(), std);
-                GUIControlingElementCheck(pool.GetStandardsForCalibration(new Process { CaliContainerID = cali.ID }).Single(), std);
-                Assert.Empty(pool.GetStandardsForCalibration(new Process { CaliContainerID = Guid.NewGuid() }));
+                GUIControlingElementCheck(pool.GetStandardsForCalibration(Process(cali.ID)).Single(), std);
+                Assert.Empty(pool.GetStandardsForCalibration(Process(Guid.NewGuid())));
 
                 Guid otherPaper = Guid.NewGuid();
                 Assert.True(test.System.SystemPools.CaliContainers.Set(CaliContainerTests.Set(cali.ID, "Activated", "", "", null, otherPaper)).Succeeded);

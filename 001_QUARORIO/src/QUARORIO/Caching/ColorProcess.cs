@@ -5,9 +5,10 @@ using QUARORIO.CPTypes.ColorProcessing;
 namespace QUARORIO.Caching
 {
     /// <summary>
-    /// How an image is proofed: its proof type, its standard and the profile used.
+    /// How an image is proofed: its proof type, its standard and the profile used, and the
+    /// calibration it prints with.
     /// </summary>
-    public class ColorProcess : IColorProcess
+    public class ColorProcess : IColorProcess, IColorProcessCalibration
     {
         public ProofingType ProofType { get; set; }
 
@@ -20,5 +21,15 @@ namespace QUARORIO.Caching
         public bool PaperTintSimulation { get; set; }
 
         public object UsedProfile { get; set; }
+
+        public bool IsCustom { get; set; }
+
+        public string Hardware { get; set; }
+
+        public Guid CaliContainerID { get; set; }
+
+        public Guid PrinterTypeID { get; set; }
+
+        public Guid PaperTypeID { get; set; }
     }
 }
