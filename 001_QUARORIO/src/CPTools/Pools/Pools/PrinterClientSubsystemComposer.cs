@@ -79,9 +79,15 @@ namespace CPTools.Pools.Pools
                 CpActionPoolSingleton.PoolThread.Start();
             }
 
+            if (_updatesCollector != null)
+            {
+                _updatesCollector.UpdatesJobsEvent -= collector_UpdatesJobsEvent;
+                _updatesCollector.UpdatesCpActionsEvent -= updatesCollector_UpdatesCpActionsEvent;
+            }
+
             _updatesCollector = updatesCollector;
-            // A second call without Shutdown subscribes again, so each update is enqueued once per
-            // subscription.
+            // A second call without Shutdown moves the handlers from the previous collector to
+            // this one, so each update is enqueued once.
             _updatesCollector.UpdatesJobsEvent += collector_UpdatesJobsEvent;
             _updatesCollector.UpdatesCpActionsEvent += updatesCollector_UpdatesCpActionsEvent;
 		}
