@@ -213,7 +213,14 @@ namespace CPTools.Pools.Pools
           }
           else
           {
-            _done.WaitOne();
+            try
+            {
+              _done.WaitOne();
+            }
+            catch (ObjectDisposedException)
+            {
+              // The event is only released after it was signalled, so the holder has already finished.
+            }
           }
         }
         return true;
