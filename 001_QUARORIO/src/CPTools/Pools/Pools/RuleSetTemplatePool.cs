@@ -98,8 +98,13 @@ namespace CPTools.Pools.Pools
 
         // save the file
         newRuleSetTemplate.SaveTemplate(path, out serializationError);
-        // The template is registered even when SaveTemplate reports an error in
-        // serializationError, since that value is not checked.
+        // The template is only registered when SaveTemplate reports no error in
+        // serializationError.
+        if (!string.IsNullOrEmpty(serializationError))
+        {
+          Logging.LogMessage(string.Format("Rule Template ({0}): ", Path.GetFileName(path)) + serializationError);
+          return;
+        }
         _ruleSetTemplateList.Add(newRuleSetTemplate, path);
       }
       catch (Exception ex)
@@ -127,10 +132,10 @@ namespace CPTools.Pools.Pools
       Directory.CreateDirectory(templateDirectory);
       string[] fileNames = Directory.GetFiles(templateDirectory, "*.xml");
       int numberOfRepeatedName = 0;
-      // Contains compares the exact path text, and GetFiles returns paths built on
+      // Contains compares the path text ignoring case, and GetFiles returns paths built on
       // templateDirectory, so the same prefix is needed for a match. Example: "A.xml" taken gives
       // "A_1.xml", then "A_2.xml".
-      while (fileNames.Contains(path))
+      while (fileNames.Contains(path, StringComparer.OrdinalIgnoreCase))
       {
         path = Path.Combine(templateDirectory, ruleSetTemplateName + "_" + (++numberOfRepeatedName) + ".xml");
       }
@@ -147,11 +152,44 @@ namespace CPTools.Pools.Pools
       // remember path
       string ruleTemplatePath = _ruleSetTemplateList[updatedRuleSetTemplate];
 
+      // keep a copy of the old file until the new one is saved
+      string backupPath = ruleTemplatePath + ".bak";
+      bool hasBackup = false;
+      try
+      {
+        if (File.Exists(ruleTemplatePath))
+        {
+          File.Copy(ruleTemplatePath, backupPath, true);
+          hasBackup = true;
+        }
+      }
+      catch (Exception ex)
+      {
+        Logging.LogException(ex);
+      }
+
       // delete the old file
       this.DeleteRuleSetTemplate(updatedRuleSetTemplate);
 
       // save (with the old path)
       this.SaveRuleSetTemplateInternal(updatedRuleSetTemplate, ruleTemplatePath);
+
+      try
+      {
+        if (!_ruleSetTemplateList.ContainsKey(updatedRuleSetTemplate))
+        {
+          // the save did not succeed: put the old file and entry back
+          _ruleSetTemplateList.Add(updatedRuleSetTemplate, ruleTemplatePath);
+          if (hasBackup)
+            File.Copy(backupPath, ruleTemplatePath, true);
+        }
+        if (hasBackup)
+          File.Delete(backupPath);
+      }
+      catch (Exception ex)
+      {
+        Logging.LogException(ex);
+      }
     }
 
     /// <summary>
