@@ -91,7 +91,7 @@ namespace CPTools.Pools.Updates
             {
                 if (!CanSomethingBeImported(task))
                 {
-                    if (task.QuarorioImportCompareResults[0].DetailsDifferences.Count > 0)
+                    if (task.QuarorioImportCompareResults.Count > 0 && task.QuarorioImportCompareResults[0].DetailsDifferences.Count > 0)
                     {
                         foreach (IQuarorioImportCompareResult details in task.QuarorioImportCompareResults[0].DetailsDifferences)
                         {
@@ -102,7 +102,7 @@ namespace CPTools.Pools.Updates
                             }
                         }
                     }
-                    else
+                    else if (task.QuarorioImportCompareResults.Count > 0)
                     {
                         item.ErrorMessage = task.QuarorioImportCompareResults[0].ImportMessage;
                     }
@@ -215,7 +215,11 @@ namespace CPTools.Pools.Updates
         {
             bool result = true;
 
-            if (task.QuarorioImportCompareResults[0].DetailsDifferences.Count == 0)
+            if (task.QuarorioImportCompareResults.Count == 0)
+            {
+                result = false;
+            }
+            else if (task.QuarorioImportCompareResults[0].DetailsDifferences.Count == 0)
             {
                 if (task.QuarorioImportCompareResults[0].ImportMessage != task.CreateIdenticalItemMessage())
                 {
