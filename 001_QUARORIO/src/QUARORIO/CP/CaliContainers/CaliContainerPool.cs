@@ -97,22 +97,26 @@ namespace QUARORIO.CP.CaliContainers
                 return QuarorioResultFactory.GetCustomError(QUARORIO.Localized.Resources.Properties.Resources.CaliContainerPool_WriteAccessTimeOutError);
             }
 
-            // A null array means the read failed. The old maps are then kept unchanged and an
-            // error is returned.
-            CaliContainer[] content = _dbGui.Entities.CaliContainer.Get();
-            if (content == null)
+            try
             {
-                result = QuarorioResultFactory.GetCustomError(QUARORIO.Localized.Resources.Properties.Resources.CaliContainerPool_GetPrinterCaliContainerError);
-            }
+                // A null array means the read failed. The old maps are then kept unchanged and an
+                // error is returned.
+                CaliContainer[] content = _dbGui.Entities.CaliContainer.Get();
+                if (content == null)
+                {
+                    result = QuarorioResultFactory.GetCustomError(QUARORIO.Localized.Resources.Properties.Resources.CaliContainerPool_GetPrinterCaliContainerError);
+                }
 
-            if (result.Succeeded)
+                if (result.Succeeded)
+                {
+                    result = this.FillPoolFromArray(content);
+                }
+            }
+            finally
             {
-                result = this.FillPoolFromArray(content);
+                // Released on every path, also when the read or FillPoolFromArray throws.
+                _rwLock.ReleaseWriterLock();
             }
-
-            // This is released only on the normal path. If FillPoolFromArray throws anything other
-            // than XmlException, the writer lock stays held.
-            _rwLock.ReleaseWriterLock();
 
             // Raised after the lock is released, so handlers may read from the pool again. It is
             // raised even when the load failed.
@@ -176,19 +180,24 @@ namespace QUARORIO.CP.CaliContainers
                 return QuarorioResultFactory.GetCustomError(QUARORIO.Localized.Resources.Properties.Resources.CaliContainerPool_WriteAccessTimeOutError);
             }
 
-            if (oldCaliContainer != null)
+            try
             {
-                // Removal must come before the add. The ID and binding maps use Add, which throws
-                // on a key that is already present, and a saved container keeps its ID.
-                this.RemoveOldCaliContainerFromPools(oldCaliContainer);
+                if (oldCaliContainer != null)
+                {
+                    // Removal must come before the add. The ID and binding maps use Add, which throws
+                    // on a key that is already present, and a saved container keeps its ID.
+                    this.RemoveOldCaliContainerFromPools(oldCaliContainer);
+                }
+
+                // A new factory per update, so keys are shared only among the bindings of this one
+                // container.
+                CaliContXmlHashKeyFactory xmlHashFactory = new CaliContXmlHashKeyFactory();
+                this.AddCaliContainerToPools(newCaliContainer, xmlHashFactory);
             }
-
-            // A new factory per update, so keys are shared only among the bindings of this one
-            // container.
-            CaliContXmlHashKeyFactory xmlHashFactory = new CaliContXmlHashKeyFactory();
-            this.AddCaliContainerToPools(newCaliContainer, xmlHashFactory);
-
-            _rwLock.ReleaseWriterLock();
+            finally
+            {
+                _rwLock.ReleaseWriterLock();
+            }
 
             return result;
         }
@@ -810,7 +819,7 @@ namespace QUARORIO.CP.CaliContainers
                 CaliContXmlHashKeyFactory xmlHashFactory = new CaliContXmlHashKeyFactory();
 
                 // Only XmlException is caught. A duplicate ID throws ArgumentException, which
-                // leaves the maps partly filled and the writer lock held.
+                // leaves the maps partly filled.
                 foreach (CaliContainer container in content)
                 {
                     AddCaliContainerToPools(container, xmlHashFactory);
