@@ -1374,7 +1374,7 @@ namespace QUARORIO.CP.Patterns
                 }
                 if (pos >= 0)
                 {
-                    desc = desc.Substring(pos + 1);
+                    desc = desc.Substring(Math.Min(pos + 1, desc.Length));
                 }
                 pos = desc.IndexOf("*");
                 if (pos >= 0)
@@ -1564,7 +1564,7 @@ namespace QUARORIO.CP.Patterns
                 }
                 if (pos >= 0)
                 {
-                    desc = desc.Substring(pos + 1);
+                    desc = desc.Substring(Math.Min(pos + 1, desc.Length));
                 }
                 pos = desc.IndexOf("*");
                 if (pos >= 0)
