@@ -79,8 +79,9 @@ namespace QUARORIO.Tests
         {
             using (TestSystem test = new TestSystem(false))
             {
-                Guid a = Guid.NewGuid(), paper = Guid.NewGuid();
+                Guid a = Guid.NewGuid(), paper = Guid.NewGuid(), unknownType = Guid.NewGuid();
                 Install(test, a, "Proofer A", P9500, paper);
+                Install(test, unknownType, "Proofer of an unknown type", Guid.NewGuid(), paper);
                 test.System.Start();
                 IPrinterPool pool = test.System.SystemPools.PrinterPool;
                 PrinterBase printer = pool.GetPrinter(a);
@@ -107,6 +108,11 @@ namespace QUARORIO.Tests
                 Assert.Equal(QueueStatus.Deleted, test.System.SystemDB.DBGUI.GetPrinterStatus(a).status);
                 Assert.Equal(QueueStatus.Deleted, printer.PrinterStatus);
                 Assert.Empty(pool.GetPrintersForThisType(P9500));
+
+                // A printer the pool did not load is removed from the database alone.
+                Assert.Null(pool.GetPrinter(unknownType));
+                Assert.True(pool.RemovePrinter(unknownType));
+                Assert.Equal(QueueStatus.Deleted, test.System.SystemDB.DBGUI.GetPrinterStatus(unknownType).status);
             }
         }
 

@@ -595,14 +595,14 @@ namespace QUARORIO.CP.Printer
                         }
                     }
                 }
-                // prn comes from the pool, so this line, the Deleted branch and
-                // OnPrinterErrorSetCleared all need the printer to be loaded.
-                return _printerPoolEnvironment.DbCommon.SetOutputStatus(printerID, status, prn.PrinterErrorMessagesString);
+                // prn comes from the pool and may be missing. Then no printer error messages are
+                // written here, and the Deleted branch writes only msg.
+                return _printerPoolEnvironment.DbCommon.SetOutputStatus(printerID, status, prn != null ? prn.PrinterErrorMessagesString : String.Empty);
             }
 
             if (status == (int)QueueStatus.Deleted)
             {
-                string newMsg = string.Format(Resources.LineSplitSentenceFormat, prn.PrinterErrorMessagesString, msg);
+                string newMsg = prn != null ? string.Format(Resources.LineSplitSentenceFormat, prn.PrinterErrorMessagesString, msg) : msg;
                 return _printerPoolEnvironment.DbCommon.SetOutputStatus(printerID, status, newMsg);
             }
 
