@@ -214,7 +214,16 @@ namespace QUARORIO.CP.Printer
 				// always called on that same instance.
 				if (this.mGetBonjourPrinters == (GetPrintersDelegate)iAsyncRes.AsyncState)
 				{
-					ICommsItem[] printers = this.mGetBonjourPrinters.EndInvoke(iAsyncRes);
+					ICommsItem[] printers = null;
+					try
+					{
+						printers = this.mGetBonjourPrinters.EndInvoke(iAsyncRes);
+					}
+					catch (Exception lookupEx)
+					{
+						// A failed lookup still ends this search, so the count and field are released below.
+						Trace.TraceError("{0}: {1}: {2}", this.GetType().ToString(), "BonjourSearchComplete", lookupEx.Message);
+					}
 					if ((printers != null) && (printers.Length != 0))
 					{
 						for (int i = 0; i < printers.Length; i++)
@@ -256,7 +265,16 @@ namespace QUARORIO.CP.Printer
 			{
 				if (this.mGetBonjourPrintersFromType == (GetPrintersFromTypeDelegate)iAsyncRes.AsyncState)
 				{
-					ICommsItem[] printers = this.mGetBonjourPrintersFromType.EndInvoke(iAsyncRes);
+					ICommsItem[] printers = null;
+					try
+					{
+						printers = this.mGetBonjourPrintersFromType.EndInvoke(iAsyncRes);
+					}
+					catch (Exception lookupEx)
+					{
+						// A failed lookup still ends this search, so the count and field are released below.
+						Trace.TraceError("{0}: {1}: {2}", this.GetType().ToString(), "BonjourSearchCompleteFromType", lookupEx.Message);
+					}
 					if ((printers != null) && (printers.Length != 0))
 					{
 						for (int i = 0; i < printers.Length; i++)
