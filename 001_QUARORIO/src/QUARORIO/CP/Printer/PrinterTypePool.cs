@@ -526,9 +526,8 @@ namespace QUARORIO.CP.Printer
                             throw new NotImplementedException();
                     }
 
-                    // TypeSettings is dereferenced without the null check used for activated
-                    // types, so an entry without settings that passes the filter throws here.
-                    if (addEntry && entry.TypeSettings.ActivationStatus == ActivationStatus.Deactivated)
+                    // Entries without settings are skipped, as for activated types.
+                    if (addEntry && entry.TypeSettings != null && entry.TypeSettings.ActivationStatus == ActivationStatus.Deactivated)
                         res.Add(entry.PrinterTypeName, QUARORIOIdAttribute.GetIdForType(entry.PrinterClassType));
                 }
             }
