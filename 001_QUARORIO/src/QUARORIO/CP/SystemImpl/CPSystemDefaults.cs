@@ -771,6 +771,10 @@ namespace QUARORIO.CP.SystemImpl
         {
           return _systemDB.DBCommon.WriteDbInfo(id, key, value);
         }
+        else if (_dbCommon != null)
+        {
+          return _dbCommon.WriteDbInfo(id, key, value);
+        }
         else
         {
           return _cpSystem.SystemDB.DBCommon.WriteDbInfo(id, key, value);
@@ -796,6 +800,10 @@ namespace QUARORIO.CP.SystemImpl
         else if (_systemDB != null)
         {
           return _systemDB.DBCommon.ReadDbInfo(id, key, out value);
+        }
+        else if (_dbCommon != null)
+        {
+          return _dbCommon.ReadDbInfo(id, key, out value);
         }
         else
         {
