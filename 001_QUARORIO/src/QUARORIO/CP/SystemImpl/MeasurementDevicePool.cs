@@ -17,10 +17,10 @@ namespace QUARORIO.CP.SystemImpl
     [ComVisible(false)]
     internal class MeasurementDevicePool : CPTypes.System.IMeasurementDevicePool
     {
-        private Dictionary<Guid, MeasurementDeviceInfo> _allDevices;
-        private Dictionary<Guid, MeasurementDeviceInfo> _internalDevices;
-        private Dictionary<Guid, MeasurementDeviceInfo> _swFilterDevices;
-        private Dictionary<Guid, MeasurementDeviceInfo> _externalDevices;
+        private Dictionary<Guid, MeasurementDeviceInfo> _allDevices = new Dictionary<Guid, MeasurementDeviceInfo>();
+        private Dictionary<Guid, MeasurementDeviceInfo> _internalDevices = new Dictionary<Guid, MeasurementDeviceInfo>();
+        private Dictionary<Guid, MeasurementDeviceInfo> _swFilterDevices = new Dictionary<Guid, MeasurementDeviceInfo>();
+        private Dictionary<Guid, MeasurementDeviceInfo> _externalDevices = new Dictionary<Guid, MeasurementDeviceInfo>();
 
         /// <summary>
         /// A single lock guards all four collections, so readers never see them part-way through a
@@ -360,8 +360,8 @@ namespace QUARORIO.CP.SystemImpl
                 String devicesStr = String.Empty;
                 if (db.GetMeasurementDevices(ref devicesStr) && devicesStr.Length > 0)
                 {
-                    // The collections are created only when the database call succeeds with
-                    // non-empty text. Otherwise they stay unassigned.
+                    // The collections are refilled only when the database call succeeds with
+                    // non-empty text. Otherwise they keep what they hold, empty before the first read.
                     this._allDevices = new Dictionary<Guid, MeasurementDeviceInfo>();
                     this._internalDevices = new Dictionary<Guid, MeasurementDeviceInfo>();
                     this._externalDevices = new Dictionary<Guid, MeasurementDeviceInfo>();
