@@ -82,11 +82,14 @@ namespace QUARORIO.CP.SystemImpl
 		/// </summary>
 		public IGMGRemoteSite GetRemoteSiteByName(string name)
 		{
-			foreach (var pair in this._list)
+			lock (this._list)
 			{
-				if (pair.Value.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase))
+				foreach (var pair in this._list)
 				{
-					return (IGMGRemoteSite)pair.Value.Clone();
+					if (pair.Value.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase))
+					{
+						return (IGMGRemoteSite)pair.Value.Clone();
+					}
 				}
 			}
 			return null;
