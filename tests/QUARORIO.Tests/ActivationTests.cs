@@ -245,7 +245,10 @@ namespace QUARORIO.Tests
                 Assert.True(activation.SpotActivation.CheckInputFile(Spot(test, cali, ActivationStatus.Activated, test.WriteFile("red.gmx", "gmx"))).Succeeded);
                 Assert.True(activation.SpotActivation.CheckInputFile(Spot(test, cali, ActivationStatus.Activated, lost)).IsError);
                 Assert.True(activation.SpotActivation.CheckCaliContainers(Spot(test, cali, ActivationStatus.Activated, lost)).Succeeded);
-                Assert.True(activation.SpotActivation.CheckCaliContainers(Spot(test, CaliContainerTests.Set(Guid.NewGuid(), "Activated", "", ""), ActivationStatus.Activated, lost)).IsError);
+                CaliContainer removed = CaliContainerTests.Set(Guid.NewGuid(), "Activated", "", "");
+                Assert.True(activation.SpotActivation.CheckCaliContainers(Spot(test, removed, ActivationStatus.Activated, lost)).IsError);
+                Assert.True(activation.SpotActivation.CheckInputFile(Spot(test, removed, ActivationStatus.Activated, test.WriteFile("blue.gmx", "gmx"))).IsError);
+                Assert.True(activation.StandardActivation.CheckStandardDetail(Standard(test, removed, ActivationStatus.Activated, Profile(test, "coated.icc", 7), 7u << 24)).IsError);
 
                 CaliContainerDetail detail = cali.Details.Single();
                 Assert.True(activation.CalibrationActivation.CheckCaliContainer(cali).Succeeded);

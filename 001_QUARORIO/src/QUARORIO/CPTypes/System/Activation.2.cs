@@ -202,9 +202,9 @@ namespace QUARORIO.CPTypes.System
             // fails.
             foreach (Guid id in entity.CaliContainerIDs)
             {
-                // Throws if any listed container ID is not found in the pool, since the result is
-                // not checked for null.
-                if (_caliPool.Get(id).ActivationStatus == ActivationStatus.Activated)
+                // A listed container ID that is not found in the pool is skipped.
+                CP.CaliContainers.CaliContainer cali = _caliPool.Get(id);
+                if (cali != null && cali.ActivationStatus == ActivationStatus.Activated)
                 {
                     notEmpty = true;
                     break;

@@ -192,12 +192,12 @@ namespace QUARORIO.CPTypes.System
             bool caliAsExpected = false;
             // Activation requires at least one activated calibration container. An empty ID list
             // leaves the flag false and yields the CaliSet error. The loop stops at the first
-            // activated container found.
+            // activated container found; an ID that is not in the pool is skipped.
             foreach (Guid id in entity.CaliContainerIDs)
             {
                 ICaliContainerBase cali = _caliPool.Get(id);
 
-                if (cali.ActivationStatus == ActivationStatus.Activated)
+                if (cali != null && cali.ActivationStatus == ActivationStatus.Activated)
                 {
                     caliAsExpected = true;
                     break;
