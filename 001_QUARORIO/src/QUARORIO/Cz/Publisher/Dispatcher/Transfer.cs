@@ -120,11 +120,18 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
             _cancelCompleted.Reset();
             Trace(TraceLevels.Spam, "Transmission");
            
-            CzResult result = TransferFile(_coZoneFile);
-            Trace(TraceLevels.Spam, "Transmission Result: " + result.ToString());
-            // Signalled again once TransferFile returns, which releases any Cancel that is
-            // waiting.
-            _cancelCompleted.Set();
+            CzResult result;
+            try
+            {
+                result = TransferFile(_coZoneFile);
+                Trace(TraceLevels.Spam, "Transmission Result: " + result.ToString());
+            }
+            finally
+            {
+                // Signalled again once TransferFile returns or throws, which releases any Cancel
+                // that is waiting.
+                _cancelCompleted.Set();
+            }
            
                      
             // The record is read again because it may have been canceled while the transfer ran. A
