@@ -104,7 +104,7 @@ namespace QUARORIO.Cz.ContainerServer
             imageChunk.Id = FileId;
             // Turns the byte offset into the chunk index. Every chunk before the last is full, so
             // this is exact.
-            imageChunk.ChunkNumber = GetChunksCount((int)totalTransfer);
+            imageChunk.ChunkNumber = GetChunksCount(totalTransfer);
             imageChunk.Data = data;            
             return imageChunk;
         }

@@ -99,8 +99,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                     data = download;
                 }
                 CpFileChunk imageChunk = CreateTransferData(data, transfered);
-                // TotalSize is cast to int, so sizes above int.MaxValue overflow.
-                imageChunk.ChunksCount = GetChunksCount((int)coZoneFile.TotalSize);
+                imageChunk.ChunksCount = GetChunksCount(coZoneFile.TotalSize);
                 imageChunk.FileChecksum = checksum;
                 CzResultData requestResult = _session.ExchangeData(imageChunk);
                 if (requestResult.Result != CzResult.RequestCompleted)
@@ -123,15 +122,15 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
         /// <summary>
         /// Rounds up. For example, 11 MB with 5 MB chunks gives 3, and 0 gives 0.
         /// </summary>
-        protected int GetChunksCount(int totalSize)
+        protected int GetChunksCount(long totalSize)
         {
-            int chunksCount = 0;
+            long chunksCount = 0;
             chunksCount = totalSize / _chunkSize;
             if (totalSize > _chunkSize * chunksCount)
             {
                 chunksCount++;
             }
-            return chunksCount;
+            return (int)chunksCount;
         }
         
         protected abstract CpFileChunk CreateTransferData(byte[] data, long totalTransfer);        
