@@ -1806,7 +1806,7 @@ namespace QUARORIO.CP.Printer
         {
             if (printer.PrinterID == Guid.Empty || printer.PrinterTypeID == Guid.Empty || string.IsNullOrEmpty(printer.PrinterName))
             {
-                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)"Internal Error: Invalid printer instance can not be added."));
+                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: Invalid printer instance can not be added."));
                 return QuarorioResultFactory.GetCustomError("Internal Error: Invalid printer instance can not be added.");
             }
 
@@ -1819,14 +1819,14 @@ namespace QUARORIO.CP.Printer
             // no license
             if (!isInPool && _printerPoolEnvironment.PrinterTypePool.GetPrinterTypeIfLicenseAvailable(printer.PrinterTypeName) == null)
             {
-                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)("Internal Error: " + Resources.PrinterPool_NoLicenseToAddPrinter)));
+                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: " + Resources.PrinterPool_NoLicenseToAddPrinter));
                 return QuarorioResultFactory.GetCustomError(Resources.PrinterPool_NoLicenseToAddPrinter);
             }
 
             IProductInfo productInfo = _printerPoolEnvironment.ProductInfo;
             if (productInfo == null)
             {
-                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)"Internal Error: Failed to retrieve product information."));
+                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: Failed to retrieve product information."));
                 return QuarorioResultFactory.GetCustomError("Internal Error: Failed to retrieve product information.");
             }
 
@@ -1875,7 +1875,7 @@ namespace QUARORIO.CP.Printer
             {
                 if (!existingPrinter.SetXML(strPrinterNode))
                 {
-                    Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)"Internal Error: failed to update printer instance."));
+                    Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: failed to update printer instance."));
                     return QuarorioResultFactory.GetCustomError("Internal Error: failed to update printer instance.");
                 }
                 else
@@ -1884,7 +1884,7 @@ namespace QUARORIO.CP.Printer
                     strPrinterNode = existingPrinter.GetXML();
                     if (string.IsNullOrEmpty(strPrinterNode))
                     {
-                        Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)"Internal Error: Failed to retrieve printer Xml."));
+                        Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: Failed to retrieve printer Xml."));
                         return QuarorioResultFactory.GetCustomError("Internal Error: Failed to retrieve printer Xml.");
                     }
                 }
@@ -1896,7 +1896,7 @@ namespace QUARORIO.CP.Printer
             strXml += "</Printers>";
             if (!_printerPoolEnvironment.DbGUI.SetPrinter(printer.PrinterID, printer.PrinterTypeID, strXml, doInsert))
             {
-                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)"Internal Error: Failed to write printer Xml to DB."));
+                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: Failed to write printer Xml to DB."));
                 return QuarorioResultFactory.GetCustomError("Internal Error: Failed to write printer Xml to DB.");
             }
 
@@ -1920,12 +1920,12 @@ namespace QUARORIO.CP.Printer
             XmlElement root = document.DocumentElement;
             if (root == null)
             {
-                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)"Internal Error: Failed to process printer Xml."));
+                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: Failed to process printer Xml."));
                 return QuarorioResultFactory.GetCustomError("Internal Error: Failed to process printer Xml.");
             }
             if (root.FirstChild == null)
             {
-                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", (object)GetType().FullName, (object)"Internal Error: Failed to process printer Xml."));
+                Trace(TraceLevels.Error, string.Format("{0}.SetPrinterIntern(): {1}", GetType().FullName, "Internal Error: Failed to process printer Xml."));
                 return QuarorioResultFactory.GetCustomError("Internal Error: Failed to process printer Xml.");
             }
             if (printer.Media.PaperType == Guid.Empty)
