@@ -109,7 +109,7 @@ namespace CPTools.Pools.Updates
 
                     // Nothing to import and every message is the identical-item message means
                     // AllIdentical; any other reason means Invalid.
-                    if (IsIAlldentical(task))
+                    if (IsAllIdentical(task))
                     {
                         item.UpdateType = EntityUpdateType.AllIdentical;
                     }
@@ -211,7 +211,7 @@ namespace CPTools.Pools.Updates
         /// With no detail entries the top-level message decides; otherwise all details must carry
         /// the identical-item message. An empty detail list never counts as identical by default.
         /// </summary>
-        private bool IsIAlldentical(IExportImportTask task)
+        private bool IsAllIdentical(IExportImportTask task)
         {
             bool result = true;
 
