@@ -183,7 +183,7 @@ namespace QUARORIO.Tests
             protected override CpFileChunk CreateTransferData(byte[] data, long totalTransfer)
             {
                 Chunks++;
-                return new CpContainerFileChunk() { Id = FileId, ChunkNumber = GetChunksCount((int)totalTransfer), Data = data };
+                return new CpContainerFileChunk() { Id = FileId, ChunkNumber = GetChunksCount(totalTransfer), Data = data };
             }
 
             protected override void TicketFilesTransferFinished(Guid coZoneTicketId, List<DTOCoZoneFile> files) { Outcome.Add("finished"); }
