@@ -181,8 +181,8 @@ namespace CPTools.Pools.Pools
             // thread to stop, and it stays in the singleton.
             if (CpActionPoolSingleton.Pool != null && _isActionPoolRunning)
             {
-                double secondsToWaitForClearingInternalQueues = 2;
-                TimeSpan interval = new TimeSpan(0, 0, (int)secondsToWaitForClearingInternalQueues);
+                int secondsToWaitForClearingInternalQueues = 2;
+                TimeSpan interval = new TimeSpan(0, 0, secondsToWaitForClearingInternalQueues);
                 DateTime waitingStart = DateTime.Now;
                 // The loop polls IsEmpty without sleeping, so it keeps a core busy for up to two
                 // seconds; a pool that never drains still gets stopped once the interval ends.
