@@ -14,14 +14,14 @@ namespace QUARORIO.CP.Patterns
         /// </summary>
         protected override bool CheckSpecialString(System.Collections.Generic.List<string> parts, bool fixe, int count, int pos, System.Collections.Generic.List<string> examples, System.Collections.Generic.List<int> examplesIndex)
         {
-            int num1 = parts.Count;
+            int partCount = parts.Count;
             // An empty part list never counts as a colour set, whatever the other arguments are.
-            if (num1 <= 0)
+            if (partCount <= 0)
             {
                 return false;
             }
 
-            int num2 = 0;
+            int hitCount = 0;
             // Fixed-position matching is never treated as a colour set here.
             if (fixe)
             {
@@ -29,28 +29,28 @@ namespace QUARORIO.CP.Patterns
             }
 
             int index;
-            string str1;
+            string part;
             // A second call with the examples from the first one only checks them. At least two
             // parts must equal the text after the "|" of some example.
             if (examples.Count > 0)
             {
-                for (index = 0; index < num1; ++index)
+                for (index = 0; index < partCount; ++index)
                 {
-                    str1 = parts[index];
+                    part = parts[index];
                     // One empty part rejects the whole set, even after earlier parts matched.
-                    if (string.IsNullOrEmpty(str1))
+                    if (string.IsNullOrEmpty(part))
                     {
                         return false;
                     }
 
-                    int num3 = PatternUtils.FindSign(str1, examples);
-                    if (num3 >= 0)
+                    int matchIndex = PatternUtils.FindSign(part, examples);
+                    if (matchIndex >= 0)
                     {
-                        ++num2;
+                        ++hitCount;
                     }
                 }
 
-                if (num2 >= 2)
+                if (hitCount >= 2)
                 {
                     return true;
                 }
@@ -60,23 +60,23 @@ namespace QUARORIO.CP.Patterns
 
             // Full colour words are searched anywhere in the part, ignoring case. One part can hit
             // several words, and each hit adds its own example and counts once.
-            for (index = 0; index < num1; ++index)
+            for (index = 0; index < partCount; ++index)
             {
-                str1 = parts[index];
-                if (string.IsNullOrEmpty(str1))
+                part = parts[index];
+                if (string.IsNullOrEmpty(part))
                 {
                     return false;
                 }
 
-                int num4 = PatternUtils.FindNoCase(str1, "cyan", 0);
-                if (num4 >= 0)
+                int cyanPos = PatternUtils.FindNoCase(part, "cyan", 0);
+                if (cyanPos >= 0)
                 {
-                    ++num2;
-                    string str2 = "Cyan|";
-                    string str3 = str2 + str1;
-                    examples.Add(str3);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++hitCount;
+                    string label = "Cyan|";
+                    string example = label + part;
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -85,15 +85,15 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(1);
                 }
 
-                int num5 = PatternUtils.FindNoCase(str1, "magenta", 0);
-                if (num5 >= 0)
+                int magentaPos = PatternUtils.FindNoCase(part, "magenta", 0);
+                if (magentaPos >= 0)
                 {
-                    ++num2;
-                    string str2 = "Magenta|";
-                    string str3 = str2 + str1;
-                    examples.Add(str3);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++hitCount;
+                    string label = "Magenta|";
+                    string example = label + part;
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -101,15 +101,15 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(1);
                 }
 
-                int num6 = PatternUtils.FindNoCase(str1, "yellow", 0);
-                if (num6 >= 0)
+                int yellowPos = PatternUtils.FindNoCase(part, "yellow", 0);
+                if (yellowPos >= 0)
                 {
-                    ++num2;
-                    string str2 = "Yellow|";
-                    string str3 = str2 + str1;
-                    examples.Add(str3);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++hitCount;
+                    string label = "Yellow|";
+                    string example = label + part;
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -117,15 +117,15 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(1);
                 }
 
-                int num7 = PatternUtils.FindNoCase(str1, "black", 0);
-                if (num7 >= 0)
+                int blackPos = PatternUtils.FindNoCase(part, "black", 0);
+                if (blackPos >= 0)
                 {
-                    ++num2;
-                    string str2 = "Black|";
-                    string str3 = str2 + str1;
-                    examples.Add(str3);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++hitCount;
+                    string label = "Black|";
+                    string example = label + part;
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -133,18 +133,18 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(1);
                 }
 
-                int num8 = PatternUtils.FindNoCase(str1, "pantone", 0);
-                if (num8 >= 0)
+                int pantonePos = PatternUtils.FindNoCase(part, "pantone", 0);
+                if (pantonePos >= 0)
                 {
-                    ++num2;
+                    ++hitCount;
                     // Spot colours keep only the text before the word and replace the rest with a
                     // wildcard. For "job_Pantone 185" this gives "PANTONE*|job_PANTONE*".
-                    string str2 = "PANTONE*|";
-                    string str3 = str2 + str1.Substring(0, num8);
-                    string str4 = str3 + "PANTONE*";
-                    examples.Add(str4);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    string label = "PANTONE*|";
+                    string examplePrefix = label + part.Substring(0, pantonePos);
+                    string example = examplePrefix + "PANTONE*";
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -153,16 +153,16 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(2);
                 }
 
-                int num9 = PatternUtils.FindNoCase(str1, "hks", 0);
-                if (num9 >= 0)
+                int hksPos = PatternUtils.FindNoCase(part, "hks", 0);
+                if (hksPos >= 0)
                 {
-                    ++num2;
-                    string str2 = "HKS*|";
-                    string str3 = str2 + str1.Substring(0, num9);
-                    string str4 = str3 + "HKS*";
-                    examples.Add(str4);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++hitCount;
+                    string label = "HKS*|";
+                    string examplePrefix = label + part.Substring(0, hksPos);
+                    string example = examplePrefix + "HKS*";
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -172,7 +172,7 @@ namespace QUARORIO.CP.Patterns
                 }
             }
 
-            if (num2 >= 2)
+            if (hitCount >= 2)
             {
                 return true;
             }
@@ -180,26 +180,26 @@ namespace QUARORIO.CP.Patterns
             // The word examples from the failed pass are dropped before the letter pass.
             examples.Clear();
             examplesIndex.Clear();
-            int num10 = 0;
+            int letterHitCount = 0;
             // The fallback pass accepts single-letter separations. A part counts only when it
             // starts with c, m, y or k, so "c.tif" counts but "abc.tif" does not.
-            for (index = 0; index < num1; ++index)
+            for (index = 0; index < partCount; ++index)
             {
-                str1 = parts[index];
-                if (string.IsNullOrEmpty(str1))
+                part = parts[index];
+                if (string.IsNullOrEmpty(part))
                 {
                     return false;
                 }
 
-                int num3 = PatternUtils.FindNoCase(str1, "c", 0);
-                if (num3 == 0)
+                int cPos = PatternUtils.FindNoCase(part, "c", 0);
+                if (cPos == 0)
                 {
-                    ++num10;
-                    string str2 = "Cyan|";
-                    string str3 = str2 + str1;
-                    examples.Add(str3);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++letterHitCount;
+                    string label = "Cyan|";
+                    string example = label + part;
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -207,15 +207,15 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(1);
                 }
 
-                int num4 = PatternUtils.FindNoCase(str1, "m", 0);
-                if (num4 == 0)
+                int mPos = PatternUtils.FindNoCase(part, "m", 0);
+                if (mPos == 0)
                 {
-                    ++num10;
-                    string str2 = "Magenta|";
-                    string str3 = str2 + str1;
-                    examples.Add(str3);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++letterHitCount;
+                    string label = "Magenta|";
+                    string example = label + part;
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -223,15 +223,15 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(1);
                 }
 
-                int num5 = PatternUtils.FindNoCase(str1, "y", 0);
-                if (num5 == 0)
+                int yPos = PatternUtils.FindNoCase(part, "y", 0);
+                if (yPos == 0)
                 {
-                    ++num10;
-                    string str2 = "Yellow|";
-                    string str3 = str2 + str1;
-                    examples.Add(str3);
-                    int index4 = examples.Count - 1;
-                    if (index4 < 0)
+                    ++letterHitCount;
+                    string label = "Yellow|";
+                    string example = label + part;
+                    examples.Add(example);
+                    int addedIndex = examples.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
@@ -239,20 +239,20 @@ namespace QUARORIO.CP.Patterns
                     examplesIndex.Add(1);
                 }
 
-                int num6 = PatternUtils.FindNoCase(str1, "k", 0);
+                int kPos = PatternUtils.FindNoCase(part, "k", 0);
                 // The black check comes last, so "continue" here skips only the remaining steps of
                 // this part.
-                if (num6 != 0)
+                if (kPos != 0)
                 {
                     continue;
                 }
 
-                ++num10;
-                string str4 = "Black|";
-                string str5 = str4 + str1;
-                examples.Add(str5);
-                int index5 = examples.Count - 1;
-                if (index5 < 0)
+                ++letterHitCount;
+                string blackLabel = "Black|";
+                string blackExample = blackLabel + part;
+                examples.Add(blackExample);
+                int blackAddedIndex = examples.Count - 1;
+                if (blackAddedIndex < 0)
                 {
                     return false;
                 }
@@ -262,7 +262,7 @@ namespace QUARORIO.CP.Patterns
 
             // Three leading-letter hits are needed, not two. Single letters match ordinary names
             // far more often than whole colour words.
-            if (num10 >= 3)
+            if (letterHitCount >= 3)
             {
                 return true;
             }
