@@ -16,8 +16,8 @@ namespace QUARORIO.CP.Patterns
         /// </summary>
         public static bool GetParts(char sep, string str, out System.Collections.Generic.List<string> parts)
         {
-            string[] strArray = str.Split(new char[] { sep }, System.StringSplitOptions.RemoveEmptyEntries);
-            parts = new System.Collections.Generic.List<string>(strArray);
+            string[] pieces = str.Split(new char[] { sep }, System.StringSplitOptions.RemoveEmptyEntries);
+            parts = new System.Collections.Generic.List<string>(pieces);
             if (str.Length == 0)
             {
                 return false;
@@ -42,21 +42,21 @@ namespace QUARORIO.CP.Patterns
                 return -1;
             }
 
-            int length1 = reference.Length;
-            if (chStr.Length > length1)
+            int referenceLength = reference.Length;
+            if (chStr.Length > referenceLength)
             {
                 return -1;
             }
 
-            int length2 = reference.IndexOf(chStr);
-            int num = -1;
-            while (length2 >= 0)
+            int foundPos = reference.IndexOf(chStr);
+            int lastPos = -1;
+            while (foundPos >= 0)
             {
-                num = length2;
-                length2 = reference.IndexOf(chStr, length2 + 1);
+                lastPos = foundPos;
+                foundPos = reference.IndexOf(chStr, foundPos + 1);
             }
 
-            return num;
+            return lastPos;
         }
 
         public static int FindNoCase(string input, string value, int start)
@@ -77,18 +77,18 @@ namespace QUARORIO.CP.Patterns
             }
 
             int count = input.Count;
-            int num = 0;
+            int firstIndex = 0;
             if (start > 0)
             {
-                num = start;
+                firstIndex = start;
             }
 
-            if (num >= count)
+            if (firstIndex >= count)
             {
                 return -1;
             }
 
-            for (int index = num; index < count; ++index)
+            for (int index = firstIndex; index < count; ++index)
             {
                 if (CompareNoCase(input[index], value) == 0)
                 {
@@ -146,127 +146,127 @@ namespace QUARORIO.CP.Patterns
                 return true;
             }
 
-            string name1 = names[0];
-            int length1 = name1.Length;
-            if (length1 <= 0)
+            string firstName = names[0];
+            int firstLength = firstName.Length;
+            if (firstLength <= 0)
             {
                 return false;
             }
 
-            System.Collections.Generic.List<string> stringList = new System.Collections.Generic.List<string>();
+            System.Collections.Generic.List<string> remainders = new System.Collections.Generic.List<string>();
             // Tries start positions left to right and, for each, lengths longest first, so the
             // first match is the earliest start with its longest length.
-            for (int index1 = 0; index1 < length1; ++index1)
+            for (int start = 0; start < firstLength; ++start)
             {
-                for (int index2 = length1 - index1; index2 >= 1; --index2)
+                for (int subLength = firstLength - start; subLength >= 1; --subLength)
                 {
-                    int num1 = -1;
+                    int matchPos = -1;
                     // Recursive calls (first false) skip one-character matches so remainders do
                     // not split into single letters.
-                    if (first || index2 > 1)
+                    if (first || subLength > 1)
                     {
-                        string str1 = name1.Substring(index1, index2);
-                        string str2 = name1.Substring(0, index1);
-                        if (!string.IsNullOrEmpty(str2))
+                        string common = firstName.Substring(start, subLength);
+                        string prefix = firstName.Substring(0, start);
+                        if (!string.IsNullOrEmpty(prefix))
                         {
-                            str2 += "|";
+                            prefix += "|";
                         }
 
-                        string str3 = str2 + str1;
-                        string str4 = str3 + ":";
-                        pats.Add(str4);
-                        string str5 = name1.Substring(index1 + index2);
-                        if (string.IsNullOrEmpty(str5))
+                        string prefixedCommon = prefix + common;
+                        string pat = prefixedCommon + ":";
+                        pats.Add(pat);
+                        string remainder = firstName.Substring(start + subLength);
+                        if (string.IsNullOrEmpty(remainder))
                         {
-                            str5 = "*";
+                            remainder = "*";
                         }
 
-                        stringList.Add(str5);
-                        for (int index3 = 1; index3 < count; ++index3)
+                        remainders.Add(remainder);
+                        for (int nameIndex = 1; nameIndex < count; ++nameIndex)
                         {
-                            string name2 = names[index3];
-                            num1 = FindNoCase(name2, str1, 0);
+                            string name = names[nameIndex];
+                            matchPos = FindNoCase(name, common, 0);
                             // With fixe set, the common part must start at the same offset in
                             // every name.
-                            if (fixe && num1 != index1)
+                            if (fixe && matchPos != start)
                             {
-                                num1 = -1;
+                                matchPos = -1;
                             }
 
-                            if (num1 < 0)
+                            if (matchPos < 0)
                             {
                                 break;
                             }
 
-                            string str6 = name2.Substring(0, num1);
-                            if (!string.IsNullOrEmpty(str6))
+                            string namePrefix = name.Substring(0, matchPos);
+                            if (!string.IsNullOrEmpty(namePrefix))
                             {
-                                str6 += "|";
+                                namePrefix += "|";
                             }
 
-                            string str7 = str6 + str1;
-                            string str8 = str7 + ":";
-                            pats.Add(str8);
-                            string str9 = name2.Substring(num1 + index2);
-                            if (string.IsNullOrEmpty(str9))
+                            string namePrefixedCommon = namePrefix + common;
+                            string namePat = namePrefixedCommon + ":";
+                            pats.Add(namePat);
+                            string nameRemainder = name.Substring(matchPos + subLength);
+                            if (string.IsNullOrEmpty(nameRemainder))
                             {
-                                str9 = "*";
+                                nameRemainder = "*";
                             }
 
-                            stringList.Add(str9);
+                            remainders.Add(nameRemainder);
                         }
                     }
 
                     // A failed match resets both lists for the next candidate length.
-                    if (num1 < 0)
+                    if (matchPos < 0)
                     {
                         pats.Clear();
-                        stringList.Clear();
+                        remainders.Clear();
                     }
                     else
                     {
-                        if (pats.Count != count || stringList.Count != count)
+                        if (pats.Count != count || remainders.Count != count)
                         {
                             return false;
                         }
 
                         // When any remainder is empty ("*"), remainders are appended as they are
                         // instead of being split further.
-                        int num2 = FindNoCase(stringList, "*", 0);
-                        if (num2 < 0)
+                        int wildcardIndex = FindNoCase(remainders, "*", 0);
+                        if (wildcardIndex < 0)
                         {
-                            System.Collections.Generic.List<string> pats1;
-                            if (!GetStringIntersec(stringList, out pats1, false, fixe))
+                            System.Collections.Generic.List<string> subPats;
+                            if (!GetStringIntersec(remainders, out subPats, false, fixe))
                             {
                                 return false;
                             }
 
-                            if (pats1.Count != count)
+                            if (subPats.Count != count)
                             {
                                 return false;
                             }
 
-                            for (int index3 = 0; index3 < count; ++index3)
+                            for (int index = 0; index < count; ++index)
                             {
-                                pats[index3] += "|";
-                                pats[index3] += pats1[index3];
+                                pats[index] += "|";
+                                pats[index] += subPats[index];
                             }
 
-                            pats1.Clear();
+                            subPats.Clear();
                         }
                         else
                         {
-                            for (int index3 = 0; index3 < count; ++index3)
+                            for (int index = 0; index < count; ++index)
                             {
-                                if (CompareNoCase(stringList[index3], "*") != 0)
+                                if (CompareNoCase(remainders[index], "*") != 0)
                                 {
-                                    pats[index3] += "|";
-                                    pats[index3] += stringList[index3];
+                                    pats[index] += "|";
+                                    pats[index] += remainders[index];
                                 }
                             }
                         }
 
-                        stringList.Clear();
+                        remainders.Clear();
                         return true;
                     }
                 }
@@ -289,34 +289,34 @@ namespace QUARORIO.CP.Patterns
         /// </summary>
         public static string GetFirstIntersec(string str1, string str2, bool fixe)
         {
-            string str3 = string.Empty;
+            string noMatch = string.Empty;
             if (string.IsNullOrEmpty(str1) || string.IsNullOrEmpty(str2))
             {
-                return str3;
+                return noMatch;
             }
 
-            string str4 = str1;
+            string source = str1;
             string input = str2;
-            int length = str4.Length;
-            for (int index1 = 0; index1 < length; ++index1)
+            int length = source.Length;
+            for (int start = 0; start < length; ++start)
             {
-                for (int index2 = length - index1; index2 >= 1; --index2)
+                for (int subLength = length - start; subLength >= 1; --subLength)
                 {
-                    string str5 = str4.Substring(index1, index2);
-                    int num = FindNoCase(input, str5, 0);
-                    if (fixe && num != index1)
+                    string candidate = source.Substring(start, subLength);
+                    int foundPos = FindNoCase(input, candidate, 0);
+                    if (fixe && foundPos != start)
                     {
-                        num = -1;
+                        foundPos = -1;
                     }
 
-                    if (num >= 0)
+                    if (foundPos >= 0)
                     {
-                        return str5;
+                        return candidate;
                     }
                 }
             }
 
-            return str3;
+            return noMatch;
         }
 
         /// <summary>
@@ -332,39 +332,39 @@ namespace QUARORIO.CP.Patterns
         {
             pos1 = -1;
             pos2 = -1;
-            string str3 = string.Empty;
+            string noMatch = string.Empty;
             if (string.IsNullOrEmpty(str1) || string.IsNullOrEmpty(str2))
             {
-                return str3;
+                return noMatch;
             }
 
-            string str4 = str1;
+            string source = str1;
             string input = str2;
-            for (int length = str4.Length; length > 0; --length)
+            for (int length = source.Length; length > 0; --length)
             {
                 for (int startIndex = 0; startIndex < length; ++startIndex)
                 {
-                    int index1 = length - startIndex;
-                    string str5 = str4.Substring(startIndex, index1);
-                    int index2 = FindNoCase(input, str5, 0);
-                    if (index2 < 0)
+                    int subLength = length - startIndex;
+                    string candidate = source.Substring(startIndex, subLength);
+                    int foundPos = FindNoCase(input, candidate, 0);
+                    if (foundPos < 0)
                     {
                         continue;
                     }
 
                     pos1 = startIndex;
-                    pos2 = index2;
+                    pos2 = foundPos;
                     if (fixe && pos2 == startIndex)
                     {
-                        return str5;
+                        return candidate;
                     }
 
-                    for (index2 = FindNoCase(input, str5, index2 + 1); index2 >= 0; index2 = FindNoCase(input, str5, index2 + 1))
+                    for (foundPos = FindNoCase(input, candidate, foundPos + 1); foundPos >= 0; foundPos = FindNoCase(input, candidate, foundPos + 1))
                     {
-                        pos2 = index2;
+                        pos2 = foundPos;
                         if (fixe && pos2 == startIndex)
                         {
-                            return str5;
+                            return candidate;
                         }
                     }
 
@@ -377,12 +377,12 @@ namespace QUARORIO.CP.Patterns
                     }
                     else
                     {
-                        return str5;
+                        return candidate;
                     }
                 }
             }
 
-            return str3;
+            return noMatch;
         }
 
         /// <summary>
@@ -400,10 +400,10 @@ namespace QUARORIO.CP.Patterns
             for (int index = 0; index < count; ++index)
             {
                 string str = signs[index];
-                int num = str.IndexOf("|");
-                if (num > 0)
+                int barPos = str.IndexOf("|");
+                if (barPos > 0)
                 {
-                    str = str.Substring(num + 1);
+                    str = str.Substring(barPos + 1);
                 }
                 else
                 {
