@@ -69,19 +69,19 @@ namespace QUARORIO.CP.Patterns
                 return false;
             }
 
-            PatternFile patternFile1 = null;
+            PatternFile patternFile = null;
             int index;
             for (index = 0; index < count; ++index)
             {
-                patternFile1 = new PatternFile(files[index]);
-                if (patternFile1 == null)
+                patternFile = new PatternFile(files[index]);
+                if (patternFile == null)
                 {
                     break;
                 }
 
                 parts.Clear();
                 parts.Add(pats[index]);
-                if (!patternFile1.SetParts(parts))
+                if (!patternFile.SetParts(parts))
                 {
                     break;
                 }
@@ -89,25 +89,25 @@ namespace QUARORIO.CP.Patterns
                 // The first file becomes the head, and later files are attached to it through Set.
                 if (m_files != null)
                 {
-                    if (!m_files.Set(patternFile1))
+                    if (!m_files.Set(patternFile))
                     {
                         break;
                     }
                 }
                 else
                 {
-                    m_files = patternFile1;
+                    m_files = patternFile;
                 }
 
-                patternFile1 = null;
+                patternFile = null;
             }
 
             parts.Clear();
             // Any early break leaves index below count, so a partial load is reported as failure.
             // The files loaded before the break remain in m_files.
-            if (patternFile1 != null || index < count)
+            if (patternFile != null || index < count)
             {
-                patternFile1 = null;
+                patternFile = null;
                 return false;
             }
 
@@ -192,65 +192,65 @@ namespace QUARORIO.CP.Patterns
                 return false;
             }
 
-            string str1 = pattern;
-            int index1 = 0;
-            int num1 = m_pattern.Count;
-            bool flag1 = false;
+            string rest = pattern;
+            int slot = 0;
+            int slotCount = m_pattern.Count;
+            bool firstPattern = false;
             // The first pattern defines the slot layout. Later patterns must line up with it slot
             // by slot.
-            if (num1 <= 0)
+            if (slotCount <= 0)
             {
-                flag1 = true;
+                firstPattern = true;
             }
 
-            int num2;
-            bool flag2;
-            while (!string.IsNullOrEmpty(str1))
+            int colonPos;
+            bool isFixed;
+            while (!string.IsNullOrEmpty(rest))
             {
-                flag2 = false;
+                isFixed = false;
                 // Splits off one "|"-separated piece at a time, so "pre|mid:|post" gives three
                 // slots.
-                int num3 = str1.IndexOf("|");
-                string str2;
-                if (num3 < 0)
+                int barPos = rest.IndexOf("|");
+                string piece;
+                if (barPos < 0)
                 {
-                    str2 = str1;
-                    str1 = string.Empty;
+                    piece = rest;
+                    rest = string.Empty;
                 }
                 else
                 {
-                    str2 = str1.Substring(0, num3);
-                    str1 = str1.Substring(num3 + 1);
+                    piece = rest.Substring(0, barPos);
+                    rest = rest.Substring(barPos + 1);
                 }
 
-                if (string.IsNullOrEmpty(str2))
+                if (string.IsNullOrEmpty(piece))
                 {
-                    str2 = "*";
+                    piece = "*";
                 }
                 else
                 {
-                    num2 = str2.IndexOf(":");
-                    if (num2 > 0)
+                    colonPos = piece.IndexOf(":");
+                    if (colonPos > 0)
                     {
-                        flag2 = true;
-                        str2 = str2.Substring(0, num2);
+                        isFixed = true;
+                        piece = piece.Substring(0, colonPos);
                     }
-                    else if (num2 == 0)
+                    else if (colonPos == 0)
                     {
                         return false;
                     }
                 }
 
-                if (flag1)
+                if (firstPattern)
                 {
-                    m_pattern.Add(str2);
-                    int index2 = m_pattern.Count - 1;
-                    if (index2 < 0)
+                    m_pattern.Add(piece);
+                    int addedIndex = m_pattern.Count - 1;
+                    if (addedIndex < 0)
                     {
                         return false;
                     }
 
-                    if (flag2)
+                    if (isFixed)
                     {
                         m_patternIndex.Add(true);
                     }
@@ -262,57 +262,57 @@ namespace QUARORIO.CP.Patterns
                 else
                 {
                     // A later pattern with more pieces than there are slots is rejected.
-                    if (index1 >= num1)
+                    if (slot >= slotCount)
                     {
                         return false;
                     }
 
-                    if (flag2)
+                    if (isFixed)
                     {
                         // A fixed piece that lands on a variable slot closes that slot with a
                         // wildcard and moves to the next slot. The next slot must be fixed.
-                        if (m_patternIndex.Count <= index1 || !m_patternIndex[index1])
+                        if (m_patternIndex.Count <= slot || !m_patternIndex[slot])
                         {
-                            m_pattern[index1] += "|*";
-                            ++index1;
-                            if (m_patternIndex.Count <= index1 || !m_patternIndex[index1])
+                            m_pattern[slot] += "|*";
+                            ++slot;
+                            if (m_patternIndex.Count <= slot || !m_patternIndex[slot])
                             {
                                 return false;
                             }
                         }
 
                         // Fixed pieces must agree across patterns, ignoring case.
-                        if (PatternUtils.CompareNoCase(m_pattern[index1], str2) != 0)
+                        if (PatternUtils.CompareNoCase(m_pattern[slot], piece) != 0)
                         {
                             return false;
                         }
                     }
                     else
                     {
-                        if (m_patternIndex.Count > index1 && m_patternIndex[index1])
+                        if (m_patternIndex.Count > slot && m_patternIndex[slot])
                         {
-                            System.Collections.Generic.List<string> stringList = new System.Collections.Generic.List<string>();
-                            System.Collections.Generic.List<bool> boolList = new System.Collections.Generic.List<bool>();
-                            int index3 = 0;
-                            for (; index3 < index1; ++index3)
+                            System.Collections.Generic.List<string> newPattern = new System.Collections.Generic.List<string>();
+                            System.Collections.Generic.List<bool> newPatternIndex = new System.Collections.Generic.List<bool>();
+                            int earlierSlot = 0;
+                            for (; earlierSlot < slot; ++earlierSlot)
                             {
-                                stringList.Add(m_pattern[index3]);
-                                boolList.Add(m_patternIndex[index3]);
+                                newPattern.Add(m_pattern[earlierSlot]);
+                                newPatternIndex.Add(m_patternIndex[earlierSlot]);
                             }
 
-                            stringList.Add("*");
-                            boolList.Add(false);
-                            int index4 = index1;
-                            for (; index4 < num1; index4++)
+                            newPattern.Add("*");
+                            newPatternIndex.Add(false);
+                            int laterSlot = slot;
+                            for (; laterSlot < slotCount; laterSlot++)
                             {
-                                stringList.Add(m_pattern[index4]);
-                                boolList.Add(m_patternIndex[index4]);
+                                newPattern.Add(m_pattern[laterSlot]);
+                                newPatternIndex.Add(m_patternIndex[laterSlot]);
                             }
 
-                            ++num1;
-                            m_pattern = new System.Collections.Generic.List<string>(stringList);
-                            m_patternIndex = new System.Collections.Generic.List<bool>(boolList);
-                            if (m_pattern.Count != num1)
+                            ++slotCount;
+                            m_pattern = new System.Collections.Generic.List<string>(newPattern);
+                            m_patternIndex = new System.Collections.Generic.List<bool>(newPatternIndex);
+                            if (m_pattern.Count != slotCount)
                             {
                                 return false;
                             }
@@ -320,12 +320,12 @@ namespace QUARORIO.CP.Patterns
 
                         // Variable slots collect the alternatives of each pattern, separated by
                         // "|".
-                        m_pattern[index1] += "|";
-                        m_pattern[index1] += str2;
+                        m_pattern[slot] += "|";
+                        m_pattern[slot] += piece;
                     }
                 }
 
-                ++index1;
+                ++slot;
             }
 
             return true;
