@@ -437,8 +437,8 @@ namespace QUARORIO.CP.Patterns
             char sym2 = '\0';
             bool _star = false;
             int n;
-            string str1;
-            string str2;
+            string storedSegment;
+            string newSegment;
             string target;
 
             bool tFirst = true;
@@ -616,7 +616,7 @@ namespace QUARORIO.CP.Patterns
                         {
                             return false;
                         }
-                        str1 = m_patternDesc.Substring(pos1 + 1, n - pos1 - 1);
+                        storedSegment = m_patternDesc.Substring(pos1 + 1, n - pos1 - 1);
                         pos1 = n + 1;
 
                         n = PatternUtils.FindNoCase(tmpPattern, @">", pos2);
@@ -624,13 +624,13 @@ namespace QUARORIO.CP.Patterns
                         {
                             return false;
                         }
-                        str2 = tmpPattern.Substring(pos2 + 1, n - pos2 - 1);
+                        newSegment = tmpPattern.Substring(pos2 + 1, n - pos2 - 1);
                         pos2 = n + 1;
 
                         // tFirst is true only for the first colour pair in this merge. startString
                         // is its offset in the stored pattern, and MakeIntersecString treats
                         // offset 0 specially.
-                        target = MakeIntersecString(str1, str2, tFirst, startString);
+                        target = MakeIntersecString(storedSegment, newSegment, tFirst, startString);
 
                         if (string.IsNullOrEmpty(target))
                         {
@@ -638,8 +638,8 @@ namespace QUARORIO.CP.Patterns
                         }
                         tFirst = false;
                         resultPattern += target;
-                        str1 = string.Empty;
-                        str2 = string.Empty;
+                        storedSegment = string.Empty;
+                        newSegment = string.Empty;
                         target = string.Empty;
                         // A colour segment is literal text, so a star may follow it again.
                         _star = false;
@@ -673,7 +673,7 @@ namespace QUARORIO.CP.Patterns
                         {
                             return false;
                         }
-                        str1 = m_patternDesc.Substring(pos1 + 1, n - pos1 - 1);
+                        storedSegment = m_patternDesc.Substring(pos1 + 1, n - pos1 - 1);
                         pos1 = n + 1;
 
                         n = PatternUtils.FindNoCase(tmpPattern, ":", pos2 + 1);
@@ -681,12 +681,12 @@ namespace QUARORIO.CP.Patterns
                         {
                             return false;
                         }
-                        str2 = tmpPattern.Substring(pos2 + 1, n - pos2 - 1);
+                        newSegment = tmpPattern.Substring(pos2 + 1, n - pos2 - 1);
                         pos2 = n + 1;
 
                         // Two special segments merge into the union of their '|' parts. No shared
                         // part gives an empty union, and the segment becomes '*'.
-                        target = GetStringUnion(str1, str2);
+                        target = GetStringUnion(storedSegment, newSegment);
 
                         if (string.IsNullOrEmpty(target))
                         {
@@ -1272,18 +1272,18 @@ namespace QUARORIO.CP.Patterns
                             }
                         }
 
-                        string str11;
+                        string lastLiteralMatch;
                         if (string.IsNullOrEmpty(intersecPart) || n1 < 0 || n3 < 0)
                         {
-                            str11 = string.Empty;
+                            lastLiteralMatch = string.Empty;
                         }
                         else
                         {
-                            str11 = intersecPart;
+                            lastLiteralMatch = intersecPart;
                         }
 
-                        string str12;
-                        str12 = string.Empty;
+                        string firstLiteralMatch;
+                        firstLiteralMatch = string.Empty;
 
                         if (nParts > 1)
                         {
@@ -1336,7 +1336,7 @@ namespace QUARORIO.CP.Patterns
                                     return result;
                                 } // n2 < 0 || n4 < 0
 
-                                str12 = intersecPart;
+                                firstLiteralMatch = intersecPart;
 
                             } // !intersecPart.IsEmpty()
                         }
@@ -1384,7 +1384,7 @@ namespace QUARORIO.CP.Patterns
 
                             if (nPart == nParts)
                             {
-                                if (string.IsNullOrEmpty(str11))
+                                if (string.IsNullOrEmpty(lastLiteralMatch))
                                 {
                                     nColors += tmpStr.Length;
                                     continue;
@@ -1433,12 +1433,12 @@ namespace QUARORIO.CP.Patterns
                                     resultPattern += "|";
                                 }
 
-                                resultPattern += str11;
+                                resultPattern += lastLiteralMatch;
                                 // Moves str past the matched literal, so later offsets count from
                                 // the end of the match.
                                 str = str.Substring(n3 -
-                                    (str2.Length - str.Length) + str11.Length);
-                                nColors = tmpStr.Length - n1 - str11.Length;
+                                    (str2.Length - str.Length) + lastLiteralMatch.Length);
+                                nColors = tmpStr.Length - n1 - lastLiteralMatch.Length;
                                 bWild = false;
 
                                 if (nColors < 0)
@@ -1449,7 +1449,7 @@ namespace QUARORIO.CP.Patterns
                             } // nPart==nParts
                             else
                             {
-                                if (string.IsNullOrEmpty(str12))
+                                if (string.IsNullOrEmpty(firstLiteralMatch))
                                 {
                                     nColors += tmpStr.Length;
                                     continue;
@@ -1497,10 +1497,10 @@ namespace QUARORIO.CP.Patterns
                                     resultPattern += "|";
                                 }
 
-                                resultPattern += str12;
+                                resultPattern += firstLiteralMatch;
                                 str = str.Substring(n4 - (str2.Length - str.Length) +
-                                    str12.Length);
-                                nColors = tmpStr.Length - n2 - str12.Length;
+                                    firstLiteralMatch.Length);
+                                nColors = tmpStr.Length - n2 - firstLiteralMatch.Length;
                                 bWild = false;
 
                                 if (nColors < 0)
