@@ -1415,7 +1415,7 @@ namespace QUARORIO.CP.Patterns
             else
             {
                 string desc2;
-                string str2 = String.Empty;
+                string descPrefix = String.Empty;
 
                 // Manage prefix
                 desc = ttl;
@@ -1436,19 +1436,19 @@ namespace QUARORIO.CP.Patterns
 
                 // Manage pattern
                 str = "<";
-                // Text before '*' goes into the title group and '*' closes it. str2 builds the
+                // Text before '*' goes into the title group and '*' closes it. descPrefix builds the
                 // readable description with "title" in place of the wildcard.
                 pos = desc.IndexOf("*");
                 if (pos > 0)
                 {
                     str += desc.Substring(0, pos);
-                    str2 += desc.Substring(0, pos);
+                    descPrefix += desc.Substring(0, pos);
                     str += "|";
                 }
                 if (pos >= 0)
                 {
                     str += "*";
-                    str2 += "title";
+                    descPrefix += "title";
                     desc = desc.Substring(pos + 1);
                 }
 
@@ -1460,14 +1460,14 @@ namespace QUARORIO.CP.Patterns
                         str += "|";
                     }
                     str += ">:";
-                    str2 += ":|";
+                    descPrefix += ":|";
                     str += desc;
-                    str2 += desc;
+                    descPrefix += desc;
                 }
                 else
                 {
                     str += ">:";
-                    str2 += ":|";
+                    descPrefix += ":|";
                 }
 
                 bool bln = false;
@@ -1496,7 +1496,7 @@ namespace QUARORIO.CP.Patterns
                         bln = true;
                         str += desc;
 
-                        desc2 = str2;
+                        desc2 = descPrefix;
                         desc2 += desc;
                         desc2 += "|.ext:";
 
@@ -1601,7 +1601,7 @@ namespace QUARORIO.CP.Patterns
             else
             {
                 string desc2;
-                string str2 = String.Empty;
+                string descPrefix = String.Empty;
 
                 // Manage prefix
                 desc = ttl;
@@ -1626,12 +1626,12 @@ namespace QUARORIO.CP.Patterns
                 if (pos > 0)
                 {
                     str += desc.Substring(0, pos);
-                    str2 += desc.Substring(0, pos);
+                    descPrefix += desc.Substring(0, pos);
                 }
                 if (pos >= 0)
                 {
                     str += "*";
-                    str2 += "title";
+                    descPrefix += "title";
                     desc = desc.Substring(pos + 1);
                 }
 
@@ -1641,7 +1641,7 @@ namespace QUARORIO.CP.Patterns
                 while (pos == 0)
                 {
                     str += desc.Substring(0, 1);
-                    str2 += desc.Substring(0, 1);
+                    descPrefix += desc.Substring(0, 1);
                     desc = desc.Substring(1);
                     pos = desc.IndexOf("?");
                 }
@@ -1653,7 +1653,7 @@ namespace QUARORIO.CP.Patterns
                     // the text directly and the pattern ends with ".*".
                     str += ">";
                     str += desc;
-                    str2 += desc;
+                    descPrefix += desc;
                 }
                 else
                 {
@@ -1684,7 +1684,7 @@ namespace QUARORIO.CP.Patterns
                         bln = true;
                         str += desc;
 
-                        desc2 = str2;
+                        desc2 = descPrefix;
                         desc2 += desc;
                         desc2 += "|.ext:";
 
