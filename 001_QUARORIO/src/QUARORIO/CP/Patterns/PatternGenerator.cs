@@ -84,7 +84,7 @@ namespace QUARORIO.CP.Patterns
 
             foreach (var item in _data.Wizard.Colors)
             {
-                _data.Wizard.ColorsIndex.Add(1);
+                _data.Wizard.ColorsIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
             }
         }
 
@@ -136,7 +136,7 @@ namespace QUARORIO.CP.Patterns
                 // This default catch-all colour is added after the merge, so it is not treated as
                 // an example during pattern building.
                 _data.Wizard.Colors.Add("*|*");
-                _data.Wizard.ColorsIndex.Add(0);
+                _data.Wizard.ColorsIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_DEFAULT);
             }
 
             string tmpPattern = generator.GetPattern();

@@ -82,7 +82,7 @@ namespace QUARORIO.CP.Patterns
                     }
 
                     // Index 1 marks a CMYK example, matching QUARORIO_PATTERNWIZ_CMYK.
-                    examplesIndex.Add(1);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
                 }
 
                 int magentaPos = PatternUtils.FindNoCase(part, "magenta", 0);
@@ -98,7 +98,7 @@ namespace QUARORIO.CP.Patterns
                         return false;
                     }
 
-                    examplesIndex.Add(1);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
                 }
 
                 int yellowPos = PatternUtils.FindNoCase(part, "yellow", 0);
@@ -114,7 +114,7 @@ namespace QUARORIO.CP.Patterns
                         return false;
                     }
 
-                    examplesIndex.Add(1);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
                 }
 
                 int blackPos = PatternUtils.FindNoCase(part, "black", 0);
@@ -130,7 +130,7 @@ namespace QUARORIO.CP.Patterns
                         return false;
                     }
 
-                    examplesIndex.Add(1);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
                 }
 
                 int pantonePos = PatternUtils.FindNoCase(part, "pantone", 0);
@@ -150,7 +150,7 @@ namespace QUARORIO.CP.Patterns
                     }
 
                     // Index 2 marks a Pantone example, matching QUARORIO_PATTERNWIZ_PANTONE.
-                    examplesIndex.Add(2);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_PANTONE);
                 }
 
                 int hksPos = PatternUtils.FindNoCase(part, "hks", 0);
@@ -168,7 +168,7 @@ namespace QUARORIO.CP.Patterns
                     }
 
                     // Index 3 marks an HKS example, matching QUARORIO_PATTERNWIZ_HKS.
-                    examplesIndex.Add(3);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_HKS);
                 }
             }
 
@@ -204,7 +204,7 @@ namespace QUARORIO.CP.Patterns
                         return false;
                     }
 
-                    examplesIndex.Add(1);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
                 }
 
                 int mPos = PatternUtils.FindNoCase(part, "m", 0);
@@ -220,7 +220,7 @@ namespace QUARORIO.CP.Patterns
                         return false;
                     }
 
-                    examplesIndex.Add(1);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
                 }
 
                 int yPos = PatternUtils.FindNoCase(part, "y", 0);
@@ -236,7 +236,7 @@ namespace QUARORIO.CP.Patterns
                         return false;
                     }
 
-                    examplesIndex.Add(1);
+                    examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
                 }
 
                 int kPos = PatternUtils.FindNoCase(part, "k", 0);
@@ -257,7 +257,7 @@ namespace QUARORIO.CP.Patterns
                     return false;
                 }
 
-                examplesIndex.Add(1);
+                examplesIndex.Add(PatternUtils.QUARORIO_PATTERNWIZ_CMYK);
             }
 
             // Three leading-letter hits are needed, not two. Single letters match ordinary names

@@ -1478,7 +1478,7 @@ namespace QUARORIO.CP.Patterns
                     pos = desc.IndexOf("|");
                     // Only entries with colour index 1 and a name before '|' are used. What
                     // follows the '|' becomes the alternative added to the pattern.
-                    if ((pos > 0) && (colorsIndex[i] == 1))
+                    if ((pos > 0) && (colorsIndex[i] == PatternUtils.QUARORIO_PATTERNWIZ_CMYK))
                     {
                         desc = desc.Substring(pos + 1);
                     }
@@ -1666,7 +1666,7 @@ namespace QUARORIO.CP.Patterns
                 {
                     desc = colors[i];
                     pos = desc.IndexOf("|");
-                    if ((pos > 0) && (colorsIndex[i] == 1))
+                    if ((pos > 0) && (colorsIndex[i] == PatternUtils.QUARORIO_PATTERNWIZ_CMYK))
                     {
                         desc = desc.Substring(pos + 1);
                     }
