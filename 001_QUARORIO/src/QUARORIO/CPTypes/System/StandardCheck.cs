@@ -26,17 +26,14 @@ namespace QUARORIO.CPTypes.System
 		{
 			if (det.ActivationStatus != QUARORIO.CPTypes.ActivationStatus.Activated)
 			{
-				var result = CheckConsistency(det);
-				return result;
+				return CheckConsistency(det);
 			}
 
 			var result1 = CheckConsistencyBeforeActivation(det);
 			if (!result1.Succeeded)
 				return result1;
 			
-			var result2 = CheckActiveEntity(det);
-
-			return result2;
+			return CheckActiveEntity(det);
 
 		}
 
