@@ -79,9 +79,15 @@ namespace CPTools.Pools.Pools
                 CpActionPoolSingleton.PoolThread.Start();
             }
 
+            if (_updatesCollector != null)
+            {
+                _updatesCollector.UpdatesJobsEvent -= collector_UpdatesJobsEvent;
+                _updatesCollector.UpdatesCpActionsEvent -= updatesCollector_UpdatesCpActionsEvent;
+            }
+
             _updatesCollector = updatesCollector;
-            // A second call without Shutdown subscribes again, so each update is enqueued once per
-            // subscription.
+            // A second call without Shutdown moves the handlers from the previous collector to
+            // this one, so each update is enqueued once.
             _updatesCollector.UpdatesJobsEvent += collector_UpdatesJobsEvent;
             _updatesCollector.UpdatesCpActionsEvent += updatesCollector_UpdatesCpActionsEvent;
 		}
@@ -175,8 +181,8 @@ namespace CPTools.Pools.Pools
             // thread to stop, and it stays in the singleton.
             if (CpActionPoolSingleton.Pool != null && _isActionPoolRunning)
             {
-                double secondsToWaitForClearingInternalQueues = 2;
-                TimeSpan interval = new TimeSpan(0, 0, (int)secondsToWaitForClearingInternalQueues);
+                int secondsToWaitForClearingInternalQueues = 2;
+                TimeSpan interval = new TimeSpan(0, 0, secondsToWaitForClearingInternalQueues);
                 DateTime waitingStart = DateTime.Now;
                 // The loop polls IsEmpty without sleeping, so it keeps a core busy for up to two
                 // seconds; a pool that never drains still gets stopped once the interval ends.

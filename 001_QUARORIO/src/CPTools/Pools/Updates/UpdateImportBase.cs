@@ -91,7 +91,7 @@ namespace CPTools.Pools.Updates
             {
                 if (!CanSomethingBeImported(task))
                 {
-                    if (task.QuarorioImportCompareResults[0].DetailsDifferences.Count > 0)
+                    if (task.QuarorioImportCompareResults.Count > 0 && task.QuarorioImportCompareResults[0].DetailsDifferences.Count > 0)
                     {
                         foreach (IQuarorioImportCompareResult details in task.QuarorioImportCompareResults[0].DetailsDifferences)
                         {
@@ -102,14 +102,14 @@ namespace CPTools.Pools.Updates
                             }
                         }
                     }
-                    else
+                    else if (task.QuarorioImportCompareResults.Count > 0)
                     {
                         item.ErrorMessage = task.QuarorioImportCompareResults[0].ImportMessage;
                     }
 
                     // Nothing to import and every message is the identical-item message means
                     // AllIdentical; any other reason means Invalid.
-                    if (IsIAlldentical(task))
+                    if (IsAllIdentical(task))
                     {
                         item.UpdateType = EntityUpdateType.AllIdentical;
                     }
@@ -211,11 +211,15 @@ namespace CPTools.Pools.Updates
         /// With no detail entries the top-level message decides; otherwise all details must carry
         /// the identical-item message. An empty detail list never counts as identical by default.
         /// </summary>
-        private bool IsIAlldentical(IExportImportTask task)
+        private bool IsAllIdentical(IExportImportTask task)
         {
             bool result = true;
 
-            if (task.QuarorioImportCompareResults[0].DetailsDifferences.Count == 0)
+            if (task.QuarorioImportCompareResults.Count == 0)
+            {
+                result = false;
+            }
+            else if (task.QuarorioImportCompareResults[0].DetailsDifferences.Count == 0)
             {
                 if (task.QuarorioImportCompareResults[0].ImportMessage != task.CreateIdenticalItemMessage())
                 {
