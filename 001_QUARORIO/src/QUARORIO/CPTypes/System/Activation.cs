@@ -301,7 +301,7 @@ namespace QUARORIO.CPTypes.System
 				// Checking maps to progress 10-25. Example: with 4 entities, the 2nd reports 10 +
 				// (2/4)*15 = 17. The counter only advances for entities that reach this point, so
 				// the range may not reach 25.
-				SendProgressEvent(eventHandler, 10 + (int)(((double)++i / (double)entities.Count) * 15));
+				SendProgressEvent(eventHandler, 10 + (int)(((double)++i / entities.Count) * 15));
 
 				if (!check.Succeeded)
 				{

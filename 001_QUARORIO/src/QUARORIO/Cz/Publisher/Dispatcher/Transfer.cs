@@ -193,7 +193,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
             {
                 totalTransfer = 1;
             }
-            int percent = (int)((double)totalTransfer / (double)totalSize * _progressScale);
+            int percent = (int)((double)totalTransfer / totalSize * _progressScale);
             percent *= 5; //to 100
             return percent;
         }
