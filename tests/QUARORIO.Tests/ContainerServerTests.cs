@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using BasicTools.Logging;
 using CoZoneServer;
 using CPTools.Pools.ContainerServer.System;
 using CPTools.Pools.Updates;
@@ -113,6 +115,13 @@ namespace QUARORIO.Tests
             using (TestSystem test = new TestSystem())
             using (CoZoneCloudServer server = Server(test))
             {
+                // A listener that throws while nobody listens for errors is logged.
+                int owners = 0;
+                test.System.ContainerServerSystem.UploadOwnerIdConfirmed += (s, e) => { if (Interlocked.Increment(ref owners) == 1) throw new InvalidOperationException("owner listener failed"); };
+                test.System.ContainerServerSystem.CheckUploadCredentials("lab", "secret");
+                Assert.True(TestSystem.Wait(() => owners == 1));
+                Assert.True(TestSystem.Wait(() => File.ReadAllText(Log.FilePath).Contains("owner listener failed")));
+
                 BlockingCollection<EventArgs> events = Events(test.System.ContainerServerSystem);
                 test.System.ContainerServerSystem.CheckUploadCredentials("lab", "secret");
                 UploadOwnerIdConfirmedEventArgs owner = Next<UploadOwnerIdConfirmedEventArgs>(events);

@@ -210,10 +210,10 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    // A listener that throws is reported to UploadErrorOccured listeners as a
+                    // A listener that throws is reported to any UploadErrorOccured listeners as a
                     // generic error and then logged, so the exception never leaves the pool
                     // thread.
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -234,7 +234,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -255,7 +255,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -280,7 +280,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -301,7 +301,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -366,7 +366,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -387,7 +387,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -408,7 +408,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
@@ -429,7 +429,7 @@ namespace QUARORIO.Cz.ContainerServer
                 }
                 catch (Exception ex)
                 {
-                    UploadErrorOccured(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
+                    UploadErrorOccured?.Invoke(this, new UploadErrorOccuredEventArgs(Resources.GenericError_UnexpectedException));
                     Logging.LogException(ex);
                 }
             });
