@@ -9,6 +9,7 @@ using CPTools.Pools.Interfaces;
 using CPTools.Pools.Updates;
 using QUARORIO.CPTypes.CoZone;
 using QUARORIO.CPTypes.CoZone.DTO;
+using QUARORIO.CPTypes.System;
 using QUARORIO.Cz.Network.Data;
 using QUARORIO.Cz.Network.Data.Container;
 using QUARORIO.Cz.Publisher.Communicator;
@@ -96,6 +97,12 @@ namespace QUARORIO.Tests
                 CzTimerTask czTimer = new CzTimerTask();
                 cz.RegisterTask(czTimer);
                 Assert.True(czTimer.Ran.WaitOne(10000));
+                // A collector added once the head has run, and a task added after a Reset while the
+                // head runs, are both processed.
+                cz.AddTask(new CzCollector(() => cz.AddTask(new CzCollector(null))));
+                Assert.True(TestSystem.Wait(() => CzCollector.Items == 2));
+                cz.AddTask(new CzCollector(() => { cz.Reset(); cz.AddTask(new CzCollector(null)); }));
+                Assert.True(TestSystem.Wait(() => CzCollector.Items == 4));
                 cz.Stop();
 
                 using (CloudDispatcher.TasksDispatcher cloud = new CloudDispatcher.TasksDispatcher(true))
@@ -107,12 +114,17 @@ namespace QUARORIO.Tests
                     dispatcher.RegisterTask(timer);
                     dispatcher.AddTask(gate);
                     Assert.True(gate.Started.WaitOne(10000));
-                    dispatcher.AddTask(new CountTask());
-                    dispatcher.AddTask(new CountTask());
+                    dispatcher.AddTask(new CountTask(null));
+                    dispatcher.AddTask(new CountTask(null));
                     gate.Open.Set();
                     Assert.True(TestSystem.Wait(() => !dispatcher.IsProcessing));
                     Assert.Equal(1, CountTask.Runs);
                     Assert.True(timer.Ran.WaitOne(10000));
+
+                    dispatcher.AddTask(new CountTask(() => dispatcher.AddTask(new CountTask(null))));
+                    Assert.True(TestSystem.Wait(() => CountTask.Runs == 3));
+                    dispatcher.AddTask(new CountTask(() => { dispatcher.Reset(); dispatcher.AddTask(new CountTask(null)); }));
+                    Assert.True(TestSystem.Wait(() => CountTask.Runs == 5));
                 }
             }
         }
@@ -242,14 +254,50 @@ namespace QUARORIO.Tests
             }
         }
 
+        /// <summary>
+        /// Counts its runs; then, once, does what a caller does between the run and the dequeue.
+        /// </summary>
         private class CountTask : CloudDispatcher.Task
         {
             public static int Runs;
+            private Action _afterRun;
+
+            public CountTask(Action afterRun) { _afterRun = afterRun; }
 
             protected override CloudDispatcher.TaskResult ProcessInternal()
             {
                 Runs++;
                 return CloudDispatcher.TaskResult.Succeeded;
+            }
+
+            public override void Process()
+            {
+                base.Process();
+                Action afterRun = _afterRun;
+                _afterRun = null;
+                afterRun?.Invoke();
+            }
+        }
+
+        private class CzCollector : CollectorTask
+        {
+            public static int Items;
+            private Action _afterRun;
+
+            public CzCollector(Action afterRun) : base(new UpdateItem[1]) { _afterRun = afterRun; }
+
+            protected override TaskResult ProcessInternal()
+            {
+                Items += UpdateItems.Length;
+                return TaskResult.Succeeded;
+            }
+
+            public override void Process()
+            {
+                base.Process();
+                Action afterRun = _afterRun;
+                _afterRun = null;
+                afterRun?.Invoke();
             }
         }
     }

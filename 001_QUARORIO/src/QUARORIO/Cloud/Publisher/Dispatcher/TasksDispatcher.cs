@@ -143,9 +143,10 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
                 bool exists = false;
                 foreach (Task t in _workingQueue)
                 {
-                    // Only idle tasks are compared, so the task being processed is never merged
-                    // into and never causes a drop.
-                    if (!task.InProgress && !t.InProgress &&  t.Equals(task))
+                    // Only idle tasks are compared, so the task being processed, or one that has
+                    // succeeded and waits to be dequeued, is never merged into and never causes a
+                    // drop.
+                    if (!task.InProgress && !t.InProgress && t.Result != TaskResult.Succeeded &&  t.Equals(task))
                     {
                         if (_deleteDuplicateTasks)
                         {
@@ -369,7 +370,11 @@ namespace QUARORIO.Cloud.Publisher.Dispatcher
                             break;
                         }
 
-                        _workingQueue.Dequeue();
+                        // After a Reset the head can be a task added since; that one still runs.
+                        if (_workingQueue.Peek() == currentTask)
+                        {
+                            _workingQueue.Dequeue();
+                        }
                     }
 
                     // After a success, the next wait uses this task's own WaitingInterval instead

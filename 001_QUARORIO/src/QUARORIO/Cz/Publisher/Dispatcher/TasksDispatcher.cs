@@ -89,7 +89,8 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
 
         /// <summary>
         /// Dropped with an error trace while disabled. A waiting CollectorTask that equals the new
-        /// one takes over its items instead of queuing it. Tasks in progress are never merged.
+        /// one takes over its items instead of queuing it. Tasks in progress, or already processed
+        /// and waiting to be dequeued, are never merged.
         /// </summary>
         public void AddTask(Task task)
         {
@@ -104,7 +105,7 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                 bool exists = false;
                 foreach (Task t in _workingQueue)
                 {
-                    if (!task.InProgress && !t.InProgress && t.Equals(task) && t is CollectorTask)
+                    if (!task.InProgress && !t.InProgress && t.Result != TaskResult.Succeeded && t.Equals(task) && t is CollectorTask)
                     {
 
                         if ((t as CollectorTask).Merge(task as CollectorTask))
@@ -275,7 +276,11 @@ namespace QUARORIO.Cz.Publisher.Dispatcher
                             _workingThreadLeaving = true;
                             break;
                         }
-                        _workingQueue.Dequeue();
+                        // After a Reset the head can be a task added since; that one still runs.
+                        if (_workingQueue.Peek() == task)
+                        {
+                            _workingQueue.Dequeue();
+                        }
                     }
                     nextWaitingTime = task.WaitingInterval;
                 }
