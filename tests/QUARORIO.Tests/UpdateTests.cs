@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BasicTools.Logging;
 using CPTools.Pools.Pools;
 using CPTools.Pools.Updates;
@@ -115,6 +116,24 @@ namespace QUARORIO.Tests
                 Assert.True(pool.RemoveEntityUpdateItem(item));
                 Assert.Null(pool.GetEntityUpdateItem(item.Id));
                 Assert.False(pool.RemoveEntityUpdateItem(item));
+
+                // The open colour checks read the pool while another thread changes it.
+                for (int i = 0; i < 50; i++)
+                {
+                    pool.UpdateEntityUpdateItemPool(pool.CreateEntityUpdateItem(Guid.NewGuid(), UpdateDataType.Printer));
+                }
+                Thread writer = new Thread(() =>
+                {
+                    for (int i = 0; i < 20; i++)
+                    {
+                        pool.RemoveEntityUpdateItem(pool.GetAllEntityUpdateItems()[0]);
+                    }
+                });
+                writer.Start();
+                while (writer.IsAlive)
+                {
+                    Assert.False(((EntityUpdateItemPool)pool).IsUninstalledOpenColorItemPaperAvaliable(Guid.NewGuid()));
+                }
             }
         }
 

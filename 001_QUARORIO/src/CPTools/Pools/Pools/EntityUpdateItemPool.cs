@@ -44,8 +44,7 @@ namespace CPTools.Pools.Pools
         /// <returns>true if such an open color item is available, otherwise false</returns>
         public bool IsUninstalledOpenColorItemPaperAvaliable(Guid paperTypeId)
         {
-            // This reads _list without taking the lock that the other members use.
-            foreach(SelectUpdatesDialogItem item in _list.Values)
+            foreach(SelectUpdatesDialogItem item in GetAllEntityUpdateItems())
             {
                 // Check if item is an open color item.
                 if(item.Source == UpdateDataType.OpenColor)
@@ -84,7 +83,7 @@ namespace CPTools.Pools.Pools
             // item's printer types are collected.
             var ids = new List<Guid>();
             
-            foreach (var item in _list.Values)
+            foreach (var item in GetAllEntityUpdateItems())
             {
                 // The type has to be an open color item.
                 if (item.Source != UpdateDataType.OpenColor)
@@ -127,7 +126,7 @@ namespace CPTools.Pools.Pools
         /// <param name="cali">The cali to check for.</param>
         public bool IsOpenColorItemAvailable(CaliContainer cali)
         {
-            foreach(SelectUpdatesDialogItem item in _list.Values)
+            foreach(SelectUpdatesDialogItem item in GetAllEntityUpdateItems())
             {
                 // Check if item is an open color item.
                 if(item.Source == UpdateDataType.OpenColor)
