@@ -57,6 +57,8 @@ namespace QUARORIO.Tests
                 reopened.Reset();
                 Assert.Equal(1440, reopened.GetAdvancedSetting("Resolution"));
                 Assert.False(reopened.IsResetAvailable());
+                reopened.SetAdvancedSetting("PrintMode", null);
+                Assert.True(reopened.IsResetAvailable());
 
                 IPrinterPaper client = pool.GetPrinterInstancePaper(proof, P9500, Guid.Empty);
                 Assert.Equal(PrinterPaperAccessRight.ReadOnly, client.AccessRight);

@@ -216,7 +216,7 @@ namespace QUARORIO.CP.Printer
 				object curValue = pi.GetValue(this);
 				object defValue = pi.GetValue(_printerPaper.PrinterTypePaper.AdvancedSettings);
 				// Any property that differs from the printer-type default makes Reset worth doing.
-				if (!curValue.Equals(defValue))
+				if (!object.Equals(curValue, defValue))
 				{
 					return true;
 				}
